@@ -1,0 +1,38 @@
+using BeastBreaker.Beasts;
+using BeastBreaker.Player;
+using UnityEngine;
+using Vo;
+
+namespace BeastBreaker.BeastEffects
+{
+    /// <summary>
+    /// Adds no behaviour; it can be built with or without a target object.
+    /// </summary>
+    public class BE_Burn : BeastEffect
+    {
+        public BE_BurnDefinition def
+        {
+            get
+            {
+                return this.definition as BE_BurnDefinition;
+            }
+        }
+
+        public BE_Burn(BeastEffectDefinition definition) : base(definition)
+        {
+        }
+
+        public BE_Burn(BeastEffectDefinition definition, GameObject targetObject) : base(definition, targetObject)
+        {
+        }
+
+        public override Variable GetVariable(string variableName)
+        {
+            return base.GetVariable(variableName);
+        }
+    }
+
+    public class BE_BurnDefinition : BeastEffectDefinition
+    {
+    }
+}

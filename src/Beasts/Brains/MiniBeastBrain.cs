@@ -1,0 +1,29 @@
+using BeastBreaker.Beasts;
+using UnityEngine;
+using Vo;
+using Vo.Paint;
+
+namespace BeastBreaker.Beasts.Brains
+{
+    /// <summary>
+    /// Minimal behaviour whose three turn phases do nothing.
+    /// </summary>
+    public class MiniBeastBrain : BeastBrain
+    {
+        public override void PlanTurn()
+        {
+
+        }
+
+        public override void SetupTurn()
+        {
+
+        }
+
+        public override void ResolveTurn()
+        {
+
+        }
+    }
+
+}

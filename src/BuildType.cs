@@ -1,0 +1,9 @@
+/// <summary>
+/// Build distribution targets.
+/// </summary>
+public enum BuildType
+{
+    DEFAULT,
+    AMAZON,
+    HUMBLE
+}

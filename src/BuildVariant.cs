@@ -1,0 +1,8 @@
+/// <summary>
+/// Whether this is the full build or the demo.
+/// </summary>
+public enum BuildVariant
+{
+    NORMAL,
+    DEMO
+}

@@ -1,0 +1,14 @@
+namespace BeastBreaker
+{
+    /// <summary>
+    /// Ways a fight can end.
+    /// </summary>
+    public enum EndCondition
+    {
+        None,
+        PlayerQuit,
+        AvatarDied,
+        BeastFlee,
+        BeastDefeated
+    }
+}

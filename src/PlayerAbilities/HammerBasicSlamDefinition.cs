@@ -1,0 +1,36 @@
+using ModifierExtensions;
+using UnityEngine;
+using RSG;
+using ModifierEffects;
+using DescriptionBuilder;
+using BeastBreaker.Beasts.Tiles;
+using BeastBreaker.Beasts;
+using BeastBreaker.Lane;
+using BeastBreaker.Player;
+using BeastBreaker.Player.Ability;
+using BeastBreaker.Records;
+using static BeastBreaker.Beasts.Actions.PieceCreate;
+using static BeastBreaker.Beasts.Actions.PieceRotate;
+
+namespace BeastBreaker.PlayerAbilities
+{
+    /// <summary>
+    /// Settings for the hammer slam, which sets off its area again for each point of combo.
+    /// </summary>
+    public class HammerBasicSlamDefinition : HammerAbilityDefinition
+    {
+        [Header("HammerBasicSlam Definition")]
+        public int baseDamage = 1;
+        
+        public float pauseTime = 0.01f;
+        /// <summary>
+        /// Pause in seconds before each area flash and once after the last one.
+        /// </summary>
+        public float slamPauseTime = 0.3f;
+        
+        public ShakeDefinition damageShake;
+
+        public GameObject hitEffect;
+        public AOEData aoeData;
+    }
+}

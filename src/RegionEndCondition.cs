@@ -1,0 +1,10 @@
+/// <summary>
+/// Ways a region visit can end.
+/// </summary>
+public enum RegionEndCondition
+{
+    None,
+    Quit,
+    SettlementDestroyed,
+    FightInitiated
+}
