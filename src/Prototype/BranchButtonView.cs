@@ -1,6 +1,4 @@
 using System;
-using Cyletra.Vo;
-using Cyletra.Util;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

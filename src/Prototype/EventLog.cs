@@ -1,5 +1,3 @@
-using Cyletra.Util;
-using Cyletra.Vo;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,5 +1,3 @@
-using Cyletra.Vo;
-using Cyletra.Util;
 using UnityEngine;
 using System.Collections.Generic;
 using CsvHelper;

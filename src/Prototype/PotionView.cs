@@ -1,5 +1,4 @@
 using System;
-using Cyletra.Util;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
