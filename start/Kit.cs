@@ -1,0 +1,60 @@
+using System.IO;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Start
+{
+	/// <summary>
+	/// Builds objects the way scene and prefab files would: inactive roots, named children, texts and
+	/// buttons.
+	/// </summary>
+	public static class Kit
+	{
+		public static GameObject Root(string name)
+		{
+			var go = new GameObject(name);
+			go.SetActive(false);
+			return go;
+		}
+
+		public static GameObject Obj(string name, Transform parent, bool active = true)
+		{
+			var go = new GameObject(name);
+			go.SetActive(active);
+			go.transform.SetParent(parent, false);
+			return go;
+		}
+
+		public static GameObject Obj(string name, GameObject parent, bool active = true)
+		{
+			return Obj(name, parent.transform, active);
+		}
+
+		public static TMP_Text Text(GameObject parent, string name, string text = "")
+		{
+			var t = Obj(name, parent).AddComponent<TextMeshProUGUI>();
+			t.text = text;
+			return t;
+		}
+
+		public static Button Button(GameObject parent, string name, string label)
+		{
+			var go = Obj(name, parent);
+			Text(go, "Label", label);
+			return go.AddComponent<Button>();
+		}
+
+		public static PrefabPool Pool(GameObject parent, string name, GameObject prefab)
+		{
+			var pool = Obj(name, parent).AddComponent<PrefabPool>();
+			pool.prefab = prefab;
+			return pool;
+		}
+
+		public static TextAsset Data(string file)
+		{
+			return new TextAsset(File.ReadAllText(Path.Combine(System.AppContext.BaseDirectory, "Data", file))) { name = file };
+		}
+	}
+}
