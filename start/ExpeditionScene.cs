@@ -34,7 +34,7 @@ namespace Start
 			generator.fleeMax = 6;
 			generator.fleeAdd = 0;
 			generator.attackCountMin = 1;
-			generator.attackCountMax = 2;
+			generator.attackCountMax = 3;
 			generator.attackCountAdd = 0;
 			generator.attackDamageMin = 1;
 			generator.attackDamageMax = 3;
@@ -59,7 +59,7 @@ namespace Start
 
 			var statDefs = new List<StatDefinition>
 			{
-				Stat("Health", 20, 20, persistent: true, alwaysShow: true),
+				Stat("Health", 12, 12, persistent: true, alwaysShow: true),
 				Stat("Shards", 20, persistent: true, alwaysShow: true),
 				Stat("Actions", 3, 3, alwaysShow: true),
 				Stat("Damage", 1, alwaysShow: true),

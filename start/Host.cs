@@ -57,7 +57,14 @@ namespace Start
 				if (line.Length == 0) continue;
 				if (Console.IsInputRedirected) Console.WriteLine("> " + line);
 				if (line == "quit") break;
-				host.Command(line);
+				try
+				{
+					host.Command(line);
+				}
+				catch (Exception e)
+				{
+					Debug.LogException(e);
+				}
 				host.Settle();
 			}
 		}

@@ -65,7 +65,8 @@ namespace UnityEngine
 
 		public static void LogException(Exception exception, Object context = null)
 		{
-			Console.WriteLine("Exception: " + exception);
+			var trace = exception.StackTrace?.Split('\n')[0].Trim();
+			Console.WriteLine(exception.GetType().Name + ": " + exception.Message + (trace == null ? "" : " (" + trace + ")"));
 		}
 
 		public static void LogFormat(string format, params object[] args)

@@ -198,8 +198,15 @@ namespace UnityEngine
 				methods[(type, name)] = method;
 			}
 			if (method == null) return false;
-			var result = method.Invoke(target, method.GetParameters().Length == 0 ? null : new[] { value });
-			if (result is IEnumerator routine && target is MonoBehaviour owner) owner.StartCoroutine(routine);
+			try
+			{
+				var result = method.Invoke(target, method.GetParameters().Length == 0 ? null : new[] { value });
+				if (result is IEnumerator routine && target is MonoBehaviour owner) owner.StartCoroutine(routine);
+			}
+			catch (TargetInvocationException e)
+			{
+				Debug.LogException(e.InnerException);
+			}
 			return true;
 		}
 
@@ -233,7 +240,18 @@ namespace UnityEngine
 			c.waitingOn = null;
 			while (!c.done)
 			{
-				if (!c.stack.Peek().MoveNext())
+				bool moved;
+				try
+				{
+					moved = c.stack.Peek().MoveNext();
+				}
+				catch (Exception e)
+				{
+					Debug.LogException(e);
+					c.done = true;
+					return;
+				}
+				if (!moved)
 				{
 					c.stack.Pop();
 					if (c.stack.Count == 0) c.done = true;

@@ -1,0 +1,80 @@
+using System;
+using System.IO;
+using BeastBreaker.Prototype;
+using Start;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Tests
+{
+	/// <summary>
+	/// Runs a start of the host with typed input and returns what it printed.
+	/// </summary>
+	public static class Play
+	{
+		public static string Run(string[] args, TextReader input)
+		{
+			var output = new StringWriter();
+			var console = Console.Out;
+			Console.SetOut(output);
+			try
+			{
+				Host.Run(args, input);
+			}
+			finally
+			{
+				Console.SetOut(console);
+			}
+			return output.ToString();
+		}
+
+		public static string Expedition(int seed, params string[] lines)
+		{
+			return Run(new[] { "expedition", "--seed", seed.ToString() }, new StringReader(string.Join("\n", lines)));
+		}
+
+		public static string Expedition(int seed, Func<ExpeditionProto, string> policy)
+		{
+			return Run(new[] { "expedition", "--seed", seed.ToString() }, new Policy(policy));
+		}
+
+		/// <summary>
+		/// The next command a player who wants to win would type on the screen the expedition shows.
+		/// </summary>
+		public static string ToWin(ExpeditionProto p)
+		{
+			if (p.branchZone.isActiveAndEnabled) return p.branchZone.view.branchPool.GetAll<BranchButtonView>()[0].textField.text.Replace("\n", " ") switch
+			{
+				var label when label.StartsWith("Fight") => "click Fight",
+				_ => "click Rest",
+			};
+			if (p.restZone.isActiveAndEnabled) return "click Rest";
+			if (p.shopZone.isActiveAndEnabled) return "click Leave Shop";
+			if (p.rewardZone.isActiveAndEnabled) return "click Skip Reward";
+			if (p.beastZone.isActiveAndEnabled)
+			{
+				var actions = (int)p.stats["Actions"].value;
+				var slots = new[] { AbilityComponent.Hilt, AbilityComponent.Blade, AbilityComponent.Armor };
+				return actions > 0 ? "click " + p.equipment[slots[3 - actions]].name : "click Beast Turn";
+			}
+			return null;
+		}
+
+		class Policy : TextReader
+		{
+			readonly Func<ExpeditionProto, string> next;
+			int steps;
+
+			public Policy(Func<ExpeditionProto, string> next)
+			{
+				this.next = next;
+			}
+
+			public override string ReadLine()
+			{
+				return ++steps > 500 || ExpeditionProto.I == null ? null : next(ExpeditionProto.I);
+			}
+		}
+	}
+}
