@@ -15,6 +15,7 @@ namespace UnityEngine
 		static readonly List<(Object obj, float at)> destroyQueue = new List<(Object, float)>();
 		static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
 		internal static string pendingScene;
+		internal static readonly List<Action> systems = new List<Action>();
 
 		public static IEnumerable<GameObject> SceneObjects(bool includeInactive)
 		{
@@ -49,6 +50,10 @@ namespace UnityEngine
 			foreach (var b in behaviours.Where(b => b.started))
 			{
 				if (b.live) Message(b, "Update");
+			}
+			foreach (var system in systems.ToList())
+			{
+				system();
 			}
 			foreach (var c in coroutines.ToList())
 			{
