@@ -159,7 +159,7 @@ namespace BeastBreaker
             // being taken. Damage-caused deaths already raised it.
             if (!fromDamage)
             {
-                var beforeRecord = new AttackRecord(attacker, this, health);
+                var beforeRecord = new AttackRecord(attacker, this, health, null);
                 onAttacked?.Invoke(beforeRecord);
             }
 

@@ -38,7 +38,7 @@ namespace BeastBreaker
         /// Root of the reaction tree; it has no callback and no parent, so reactions queued outside
         /// any resolution go here.
         /// </summary>
-        Reaction reactionTree = new Reaction(null, 0f, null);
+        Reaction reactionTree = new Reaction(null, 0f, null, null, null);
         Reaction resolvingReaction;
 
         /// <summary>
@@ -68,7 +68,7 @@ namespace BeastBreaker
             
             // Flee starts full at the beast's aggro and loses one per beast turn; reaching zero
             // ends the fight as a beast flee.
-            flee = new Resources.Resource((int)stats.aggro, (int)stats.aggro, manualControl: true);
+            flee = new Resources.Resource((int)stats.aggro, (int)stats.aggro, true);
             flee.onPushedZero += OnFlee;
             
             //Setup beast
@@ -194,7 +194,7 @@ namespace BeastBreaker
         {
             if (exception is FightCompleteException fightOverComplete)
             {
-                reactionTree = new Reaction(null, 0f, null);
+                reactionTree = new Reaction(null, 0f, null, null, null);
                 resolvingReaction = null;
                 EndFightInternal(fightOverComplete.endCondition);
                 return;

@@ -1,7 +1,6 @@
 using RSG;
 
 using Vo;
-using Vo.Anim;
 
 using UnityEngine;
 

@@ -10,7 +10,6 @@ using BeastBreaker.UI;
 using BeastBreaker.RegionObjects;
 using TMPro;
 using UnityEngine.SceneManagement;
-using Audio;
 using BeastBreaker.Resources;
 
 public class RegionViewController : VoSingleton<RegionViewController>

@@ -7,6 +7,8 @@ namespace BeastBreaker
 		public int value;
 		public int baseValue;
 
+		public static readonly Variable NULL = new Variable( 0 );
+
 		public Variable( int value )
 		{
 			this.value = value;

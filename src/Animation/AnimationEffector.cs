@@ -1,6 +1,5 @@
 using Vo;
 using UnityEngine;
-using Vo.Paint;
 using BeastBreaker.Arenas;
 
 namespace BeastBreaker.Animation

@@ -14,6 +14,11 @@ namespace BeastBreaker.Beasts
 
         public List<BeastModifier> modifiers { get; set; }
 
+        public static class AggroLevel
+        {
+            public const int Condor = 2;
+        }
+
         public BeastStats(BeastElement element, int level, int strength, int defense, int aggro)
         {
             this.element    = element;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Cyletra.Vo;
 using BeastBreaker.RegionObjects;
 using RSG;
 using UnityEngine;
@@ -44,14 +43,14 @@ namespace BeastBreaker.Companions
 					choice.AddOption($"{equipmentType} Equipment",()=>{
 						rvc.region.stats.baseGear = equipmentType;
 						rvc.region.stats.onUpdateItems?.Invoke();
-						Deselect();
+						Deselect(true);
 						return Promise.Resolved();
 					});
 				}
 				choice.AddOption("Cancel",()=>{
 					// Cancelling deselects with wasUsed false, so picking Cancel does not count as
 					// a use.
-					Deselect(wasUsed: false);
+					Deselect(false);
 					return Promise.Resolved();
 				});
 

@@ -1,5 +1,4 @@
 using BeastBreaker.RegionObjects;
-using Cyletra.Vo;
 using RSG;
 using UnityEngine;
 
@@ -54,7 +53,7 @@ namespace BeastBreaker.Companions
 				{
 					RegionViewController.I.Stamp("Too late!", coords);
 				}
-				Deselect();
+				Deselect(true);
 				return;
 			}
 

@@ -1,6 +1,5 @@
 using System.Linq;
 using BeastBreaker.RegionObjects;
-using Cyletra.Vo;
 using RSG;
 using UnityEngine;
 
@@ -42,7 +41,7 @@ namespace BeastBreaker.Companions
 			if(cell.regionObject == null)
 			{
 				region.SpawnObject(def.lureDef, coords);
-				Deselect();
+				Deselect(true);
 				return;
 			}
 
@@ -55,7 +54,7 @@ namespace BeastBreaker.Companions
 
 			// Any other object is overlaid by a lure spawned at the same coordinates.
 			region.SpawnObject(def.lureDef, coords);
-			Deselect();
+			Deselect(true);
 		}
 	}
 }

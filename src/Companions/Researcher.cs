@@ -1,5 +1,4 @@
 using BeastBreaker.RegionObjects;
-using Cyletra.Vo;
 using RSG;
 using UnityEngine;
 
@@ -52,7 +51,7 @@ namespace BeastBreaker.Companions
 					{
 						RegionViewController.I.Stamp("Nothing here!", coords);
 					}
-					Deselect();
+					Deselect(true);
 					return;
 				}
 			}

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using BeastBreaker.RegionObjects;
-using Cyletra.Vo;
 using RSG;
 using UnityEngine;
 
@@ -41,7 +40,7 @@ namespace BeastBreaker.Companions
 				{
 					cellX.SetVisible(true);
 				}
-				Deselect();
+				Deselect(true);
 			}
 		}
 

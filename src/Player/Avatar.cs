@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using Vo;
-using Vo.Coordinate;
 using BeastBreaker.Records;
 using RSG;
 using BeastBreaker.Player.Ability;

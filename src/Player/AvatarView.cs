@@ -1,4 +1,5 @@
 using BeastBreaker.Effects;
+using BeastBreaker.Records;
 using UnityEngine;
 using Vo;
 

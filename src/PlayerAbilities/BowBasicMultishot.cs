@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using BeastBreaker.Player.Ability;
-using BeastBreaker.Status;
 using BeastBreaker.Records;
 using Avatar = BeastBreaker.Player.Avatar;
 

@@ -1,7 +1,6 @@
 using BeastBreaker.Player;
 using BeastBreaker.Player.Ability;
 using BeastBreaker.Records;
-using BeastBreaker.Tiles;
 using RSG;
 using UnityEngine;
 

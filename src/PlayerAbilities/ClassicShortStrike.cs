@@ -2,8 +2,6 @@ using UnityEngine;
 using RSG;
 using BeastBreaker.Player.Ability;
 using BeastBreaker.Records;
-using BeastBreaker.Reactions;
-using BeastBreaker.Player.Rules;
 
 namespace BeastBreaker.PlayerAbilities {
 	public class ClassicShortStrikeDefinition : PlayerAbilityDefinition {

@@ -6,10 +6,6 @@ using BeastBreaker.Player.Ability;
 using BeastBreaker.Records;
 using RSG;
 using UnityEngine;
-using static BeastBreaker.Beasts.Actions.BreakCore;
-using static BeastBreaker.Beasts.Actions.Shoot;
-using static BeastBreaker.Beasts.Actions.ShootCenter;
-using static BeastBreaker.Beasts.Actions.ShootLine;
 using Avatar = BeastBreaker.Player.Avatar;
 
 namespace BeastBreaker.PlayerAbilities

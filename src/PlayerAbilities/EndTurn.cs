@@ -1,6 +1,5 @@
 using BeastBreaker.Player;
 using BeastBreaker.Player.Ability;
-using BeastBreaker.Tiles;
 using RSG;
 using UnityEngine;
 

@@ -1,15 +1,10 @@
-using ModifierExtensions;
 using UnityEngine;
 using RSG;
-using ModifierEffects;
-using DescriptionBuilder;
 using BeastBreaker.Beasts.Tiles;
 using BeastBreaker.Beasts;
-using BeastBreaker.Beasts.Actions;
 using BeastBreaker.Player;
+using BeastBreaker.Player.Ability;
 using BeastBreaker.Records;
-using static BeastBreaker.Beasts.Actions.Shoot;
-using static BeastBreaker.Beasts.Actions.ShootLine;
 
 namespace BeastBreaker.PlayerAbilities
 {

@@ -1,16 +1,10 @@
-using ModifierExtensions;
 using UnityEngine;
 using RSG;
-using ModifierEffects;
-using DescriptionBuilder;
 using BeastBreaker.Beasts.Tiles;
 using BeastBreaker.Beasts;
-using BeastBreaker.Lane;
 using BeastBreaker.Player;
 using BeastBreaker.Player.Ability;
 using BeastBreaker.Records;
-using static BeastBreaker.Beasts.Actions.PieceCreate;
-using static BeastBreaker.Beasts.Actions.PieceRotate;
 
 namespace BeastBreaker.PlayerAbilities
 {

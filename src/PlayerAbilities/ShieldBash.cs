@@ -2,7 +2,6 @@ using BeastBreaker.Player;
 using BeastBreaker.Player.Ability;
 using BeastBreaker.Records;
 using BeastBreaker.SpawnEffects;
-using BeastBreaker.Tiles;
 using RSG;
 using UnityEngine;
 

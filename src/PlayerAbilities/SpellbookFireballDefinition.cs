@@ -1,11 +1,9 @@
-using ModifierExtensions;
 using UnityEngine;
 using RSG;
-using ModifierEffects;
-using DescriptionBuilder;
 using BeastBreaker.Beasts.Tiles;
 using BeastBreaker.Beasts;
 using BeastBreaker.Player;
+using BeastBreaker.Player.Ability;
 using BeastBreaker.Records;
 
 namespace BeastBreaker.PlayerAbilities

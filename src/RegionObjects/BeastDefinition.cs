@@ -211,7 +211,7 @@ namespace BeastBreaker.RegionObjects
             {
                 var msg = wasAvatarMove ? "You sneak up on the beast." : "The Beast is distracted and does not see you.";
                 
-                region.stats.attackType = wasAvatarMove ? RegionStats.AttackType.Sneak : RegionStats.AttackType.Normal;
+                region.stats.attackType = wasAvatarMove ? RegionStats.AttackType.Stealth : RegionStats.AttackType.Neutral;
                 var choice = new RegionChoice(msg);
 
                 choice.AddOption("Fight", () => Promise.Rejected(new RegionCompleteException(RegionEndCondition.FightInitiated)));

@@ -125,7 +125,7 @@ namespace BeastBreaker.RegionObjects
             int emptyItemIndex = -1;
             for (int i = 0; i < 3; i++)
             {
-                if (region.stats.items[i] == RegionStats.EquipmentType.Empty)
+                if (region.stats.items[i] == RegionStats.EquipmentType.None)
                 {
                     // The slot is chosen when the menu opens. Buying returns to the base shop, so
                     // the next item visit re-scans the slots.

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using BeastBreaker.BattleActions;
 using UnityEngine;
 using Vo;
 

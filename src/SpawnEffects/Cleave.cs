@@ -34,7 +34,7 @@ namespace BeastBreaker.SpawnEffects {
                 FightManager.I.AddReaction(() => {
                     FreezeFrame(def.pauseTime);
                     Shake(def.shakeDef);
-                    return entity.Die(target.creator);
+                    return entity.Die(target.creator, false);
                 }, "Cleave: Dealing Damage");
             }
             // The pause and unspawn are queued after all the kills, so the blast stays visible

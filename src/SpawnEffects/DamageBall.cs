@@ -62,7 +62,7 @@ namespace BeastBreaker.SpawnEffects {
             }, "DamageBall: Damage touching entity");
 
             FightManager.I.AddReaction(() => {
-                return ball.entity.Die(touchedEntity, doImpactInstigator: true);
+                return ball.entity.Die(touchedEntity, fromTouch: true);
             }, "DamageBall: Die after hit");
         }
     }

@@ -1,23 +1,10 @@
 using BeastBreaker.Beasts;
-using BeastBreaker.EffectScripts;
-using BeastBreaker.ValueScripts;
 using RSG;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using VoOrigins;
-using VoTools;
 
 namespace BeastBreaker.SpawnEffects {
-    /// <summary>
-    /// Sets whether the magnitude is ignored, scales strength, or sets how many copies are spawned.
-    /// </summary>
-    public enum SpawnMagnitudeType {
-        None,
-        StrengthMagnitude,
-        SpawnCountMagnitude 
-    }
-
     [CreateAssetMenu(fileName = "NewSpawnEffect", menuName = "Beast Breaker/Spawn Effect", order = -20)]
     public class SpawnEffectDefinition : ActiveEffectDefinition {
 

@@ -5,7 +5,7 @@ namespace BeastBreaker.SpawnEffects
     /// </summary>
     public enum SpawnMagnitudeType
     {
-        NoMagnitude = 0,
+        None = 0,
         StrengthMagnitude = 1,
         SpawnCountMagnitude = 2
     }

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Rewired;
 
 using UnityEngine;
-using BeastBreaker.Statuses;
 using Vo;
 
 namespace BeastBreaker.Beasts.Brains {

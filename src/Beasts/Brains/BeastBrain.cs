@@ -5,7 +5,6 @@ using System.Linq;
 using BeastBreaker.Arenas;
 using BeastBreaker.Beasts.Tiles;
 using BeastBreaker.SpawnEffects;
-using BeastBreaker.Statuses;
 
 using UnityEngine;
 

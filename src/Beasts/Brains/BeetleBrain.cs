@@ -5,7 +5,6 @@ using BeastBreaker.Beasts.Parts;
 using BeastBreaker.Beasts.Tiles;
 using UnityEngine;
 using Vo;
-using Vo.Paint;
 
 namespace BeastBreaker.Beasts.Brains
 {

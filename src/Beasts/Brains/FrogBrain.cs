@@ -4,7 +4,6 @@ using BeastBreaker.Beasts;
 using BeastBreaker.Beasts.Tiles;
 using UnityEngine;
 using Vo;
-using Vo.Paint;
 
 namespace BeastBreaker.Beasts.Brains
 {

@@ -1,7 +1,6 @@
 using BeastBreaker.Beasts;
 using UnityEngine;
 using Vo;
-using Vo.Paint;
 
 namespace BeastBreaker.Beasts.Brains
 {

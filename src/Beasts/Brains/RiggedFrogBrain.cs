@@ -1,7 +1,6 @@
 using BeastBreaker.Arenas;
 using UnityEngine;
 using Vo;
-using Vo.Paint;
 
 namespace BeastBreaker.Beasts.Brains
 {

@@ -1,7 +1,6 @@
 using BeastBreaker.Beasts.Tiles;
 using UnityEngine;
 using Vo;
-using Vo.Paint;
 
 namespace BeastBreaker.Beasts.Brains
 {

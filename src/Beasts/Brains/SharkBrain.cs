@@ -3,7 +3,6 @@ using BeastBreaker.Arenas;
 using BeastBreaker.Beasts.Tiles;
 using UnityEngine;
 using Vo;
-using Vo.Paint;
 
 namespace BeastBreaker.Beasts.Brains
 {

@@ -3,7 +3,6 @@ using BeastBreaker.Records;
 using BeastBreaker.Resources;
 using UnityEngine;
 using Vo;
-using Vo.Paint;
 
 namespace BeastBreaker.Beasts.Parts
 {

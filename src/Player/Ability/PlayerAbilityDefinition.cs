@@ -1,15 +1,9 @@
 using System;
 using BeastBreaker.Arenas;
 using BeastBreaker.Beasts.Parts;
-using BeastBreaker.Events;
-using BeastBreaker.Player.Controller;
 using BeastBreaker.Resources;
 using BeastBreaker.StatusEffects;
-using BeastBreaker.Targeting;
-using BeastBreaker.Targeting.Tiles;
 using BeastBreaker.UI;
-using BeastBreaker.UI.Console.Logs;
-using BeastBreaker.Unity;
 using RSG;
 using TMPro;
 using UnityEngine;

@@ -1,7 +1,6 @@
 using BeastBreaker.Arenas;
 using BeastBreaker.Beasts;
 using BeastBreaker.Effects;
-using BeastBreaker.Player.Controller;
 using BeastBreaker.Resources;
 using BeastBreaker.StatusEffects;
 using BeastBreaker.UI;

@@ -1,6 +1,5 @@
 using BeastBreaker.Arenas;
 using BeastBreaker.Effects;
-using BeastBreaker.Player.Controller;
 using BeastBreaker.Resources;
 using RSG;
 using System;

@@ -4,12 +4,6 @@ using BeastBreaker.Resources;
 using RSG;
 using BeastBreaker.Beasts.Appearance;
 using BeastBreaker.Effects;
-using BeastBreaker.Targeting;
-using BeastBreaker.Targeting.Lines;
-using BeastBreaker.Targeting.Random;
-using BeastBreaker.Targeting.Tiles;
-using BeastBreaker.UI.Console.Logs;
-using JetBrains.Annotations;
 using UnityEngine;
 using Vo;
 

@@ -1,4 +1,3 @@
-using Activ8;
 using BeastBreaker.Resources;
 using UnityEngine;
 using Vo;

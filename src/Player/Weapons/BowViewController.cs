@@ -220,7 +220,7 @@ namespace BeastBreaker.Player.Weapons
                 {
                     // On touch, releasing the slide fires in the last aimed direction and moving
                     // it re-aims.
-                    if (slide.state == SlideState.ending)
+                    if (slide.state == SlideState.End)
                     {
                         FireAbility();
                     }

@@ -222,7 +222,7 @@ namespace BeastBreaker.Player.Weapons
                 {
                     // On touch, releasing the slide throws in the last aimed direction and moving
                     // it re-aims.
-                    if (slide.state == SlideState.ending)
+                    if (slide.state == SlideState.End)
                     {
                         FireAbility();
                     }

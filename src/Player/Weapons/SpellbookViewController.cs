@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using BeastBreaker.Enemy;
 using BeastBreaker.Player.Ability;
 using BeastBreaker.Resources;
 using BeastBreaker.StatusEffects;

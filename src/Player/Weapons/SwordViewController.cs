@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using BeastBreaker.Map;
 using BeastBreaker.Player.Ability;
 using BeastBreaker.Resources;
 using BeastBreaker.StatusEffects;
@@ -207,7 +206,7 @@ public class SwordViewController : WeaponViewController
       if (slide != null)
       {
         // On touch, lifting the finger fires along the last aimed direction.
-        if (slide.state == SlideState.end)
+        if (slide.state == SlideState.End)
         {
           this.FireAbility();
           return;

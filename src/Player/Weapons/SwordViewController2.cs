@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using BeastBreaker.Map;
 using BeastBreaker.Player.Ability;
 using BeastBreaker.Resources;
 using BeastBreaker.StatusEffects;
@@ -227,7 +226,7 @@ public class SwordViewController2 : WeaponViewController
       var slide = VoInput.I.GetSlide();
       if (slide != null)
       {
-        if (slide.state == SlideState.end)
+        if (slide.state == SlideState.End)
         {
           this.FireAbility();
           return;
