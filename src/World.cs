@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using RSG;
 
 using UnityEngine;
-using UnityEngine.Playables;
 
 namespace BeastBreaker
 {

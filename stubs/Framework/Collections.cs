@@ -25,6 +25,12 @@ public class VoDeck<T>
 		}
 	}
 
+	public void Remove(T card)
+	{
+		drawPile.Remove(card);
+		discardPile.Remove(card);
+	}
+
 	public void AddRange(IEnumerable<T> cards)
 	{
 		drawPile.AddRange(cards);

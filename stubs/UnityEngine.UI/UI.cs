@@ -48,6 +48,7 @@ namespace UnityEngine.UI
 	{
 		public Sprite sprite;
 		public float fillAmount = 1f;
+		public float pixelsPerUnitMultiplier = 1f;
 	}
 
 	public class Selectable : MonoBehaviour
@@ -59,6 +60,11 @@ namespace UnityEngine.UI
 		{
 			get { return m_Interactable; }
 			set { m_Interactable = value; }
+		}
+
+		public void Select()
+		{
+			EventSystems.EventSystem.current?.SetSelectedGameObject(gameObject);
 		}
 
 		public bool IsInteractable()

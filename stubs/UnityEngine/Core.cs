@@ -69,6 +69,10 @@ namespace UnityEngine
 			Console.WriteLine(exception.GetType().Name + ": " + exception.Message + (trace == null ? "" : " (" + trace + ")"));
 		}
 
+		public static void DrawLine(Vector3 start, Vector3 end, Color color = default, float duration = 0f)
+		{
+		}
+
 		public static void LogFormat(string format, params object[] args)
 		{
 			Log(string.Format(format, args));

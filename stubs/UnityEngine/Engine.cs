@@ -291,7 +291,9 @@ namespace UnityEngine
 			var clone = CreateCopies(source, map);
 			foreach (var pair in map)
 			{
+				(pair.Key as ISerializationCallbackReceiver)?.OnBeforeSerialize();
 				CopyFields(pair.Key, pair.Value, map, 0);
+				(pair.Value as ISerializationCallbackReceiver)?.OnAfterDeserialize();
 			}
 			clone.name = source.name + "(Clone)";
 			if (position.HasValue || parent != null)
@@ -410,6 +412,8 @@ namespace UnityEngine
 			Time.frameCount = 0;
 			Time.timeScale = 1f;
 			Resources.assets.Clear();
+			Input.Reset();
+			Rewired.ReInput.Reset();
 		}
 	}
 }

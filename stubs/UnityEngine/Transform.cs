@@ -43,8 +43,18 @@ namespace UnityEngine
 			set { localRotation = Quaternion.Euler(value); }
 		}
 
-		public Vector3 right => rotation * Vector3.right;
-		public Vector3 up => rotation * Vector3.up;
+		public Vector3 right
+		{
+			get { return rotation * Vector3.right; }
+			set { rotation = Quaternion.FromToRotation(Vector3.right, value); }
+		}
+
+		public Vector3 up
+		{
+			get { return rotation * Vector3.up; }
+			set { rotation = Quaternion.FromToRotation(Vector3.up, value); }
+		}
+
 		public Vector3 forward => rotation * Vector3.forward;
 
 		public Vector3 TransformPoint(Vector3 point)

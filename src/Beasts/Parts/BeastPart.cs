@@ -1,7 +1,6 @@
 using BeastBreaker.Beasts.Tiles;
 using BeastBreaker.Rendering;
 using UnityEngine;
-using UnityEngine.Sprites;
 using Vo;
 
 namespace BeastBreaker.Beasts.Parts

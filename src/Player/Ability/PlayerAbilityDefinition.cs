@@ -7,7 +7,6 @@ using BeastBreaker.UI;
 using RSG;
 using TMPro;
 using UnityEngine;
-using UnityEngine.Assertions;
 using Vo;
 using Object = UnityEngine.Object;
 
