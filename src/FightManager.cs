@@ -78,6 +78,7 @@ namespace BeastBreaker
             beast.transform.localPosition = Vector3.zero;
             beast.transform.localRotation = Quaternion.identity;
             beast.onGoldScaleDestroyed += OnGoldScaleDestroyed;
+            beast.onDie += OnBeastDie;
             beast.Setup();
             
             //Setup avatar
@@ -127,6 +128,7 @@ namespace BeastBreaker
             this.endCondition = endCondition;
             flee.onPushedZero -= OnFlee;
             beast.onGoldScaleDestroyed -= OnGoldScaleDestroyed;
+            beast.onDie -= OnBeastDie;
             
             onFightEnd?.Invoke(endCondition);
         }
@@ -319,6 +321,11 @@ namespace BeastBreaker
             Debug.Log("Flee?");
             
             EndFight(EndCondition.BeastFlee);
+        }
+
+        void OnBeastDie(BeastDeathRecord record)
+        {
+            EndFight(EndCondition.BeastDefeated);
         }
 
         void OnGoldScaleDestroyed(BeastScale scale)

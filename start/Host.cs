@@ -21,9 +21,11 @@ namespace Start
 		static readonly Dictionary<string, string> sceneNames = new Dictionary<string, string>
 		{
 			{ "expedition", "ExpeditionProto" },
+			{ "fight", "TestSetup" },
 		};
 
 		public TMP_Text logText;
+		public Func<bool> waiting;
 		int logPrinted;
 		readonly Dictionary<string, string> options = new Dictionary<string, string>();
 
@@ -36,7 +38,7 @@ namespace Start
 		{
 			if (args.Length == 0 || !sceneNames.ContainsKey(args[0]))
 			{
-				Console.WriteLine("usage: start <" + string.Join("|", sceneNames.Keys) + "> [--seed N]");
+				Console.WriteLine("usage: start <" + string.Join("|", sceneNames.Keys) + "> [--seed N] [--beast NAME] [--sword N]");
 				return;
 			}
 			var host = new Host();
@@ -44,12 +46,26 @@ namespace Start
 			{
 				host.options[args[i].TrimStart('-')] = args[i + 1];
 			}
+			var console = Console.Out;
+			Console.SetOut(new ConsoleFilter(console));
+			try
+			{
+				host.Play(args[0], input);
+			}
+			finally
+			{
+				Console.SetOut(console);
+			}
+		}
+
+		void Play(string scene, TextReader input)
+		{
 			Engine.Reset();
-			UnityEngine.Random.InitState(int.Parse(host.Option("seed", "1")));
-			SceneManager.firstScene = sceneNames[args[0]];
-			SceneManager.builder = host.Build;
-			host.Build(SceneManager.firstScene);
-			host.Settle();
+			UnityEngine.Random.InitState(int.Parse(Option("seed", "1")));
+			SceneManager.firstScene = sceneNames[scene];
+			SceneManager.builder = Build;
+			Build(SceneManager.firstScene);
+			Settle();
 			string line;
 			while ((line = input.ReadLine()) != null)
 			{
@@ -59,13 +75,13 @@ namespace Start
 				if (line == "quit") break;
 				try
 				{
-					host.Command(line);
+					Command(line);
 				}
 				catch (Exception e)
 				{
 					Debug.LogException(e);
 				}
-				host.Settle();
+				Settle();
 			}
 		}
 
@@ -73,10 +89,14 @@ namespace Start
 		{
 			logText = null;
 			logPrinted = 0;
+			waiting = null;
 			switch (scene)
 			{
 				case "ExpeditionProto":
 					ExpeditionScene.Build(this);
+					break;
+				case "TestSetup":
+					FightScene.Build(this);
 					break;
 				default:
 					Console.WriteLine("No scene named " + scene);
@@ -97,6 +117,19 @@ namespace Start
 				case "click":
 					Click(rest);
 					break;
+				case "aim":
+					var point = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(float.Parse).ToArray();
+					UnityEngine.Input.SetMousePosition(Camera.main.WorldToScreenPoint(new Vector3(point[0], point[1], 0f)));
+					break;
+				case "fire":
+					UnityEngine.Input.PressMouse(0);
+					break;
+				case "key":
+					UnityEngine.Input.PressKey(Enum.Parse<KeyCode>(rest, true));
+					break;
+				case "action":
+					Rewired.ReInput.Press(int.Parse(rest));
+					break;
 				case "wait":
 					var frames = Mathf.RoundToInt(float.Parse(rest == "" ? "1" : rest) / Time.unscaledDeltaTime);
 					for (var i = 0; i < frames; i++)
@@ -106,7 +139,7 @@ namespace Start
 					}
 					break;
 				default:
-					Console.WriteLine("Verbs: show | click <label> [#n] | wait <seconds> | quit");
+					Console.WriteLine("Verbs: show | click <label> [#n] | aim <x> <y> | fire | key <KeyCode> | action <id> | wait <seconds> | quit");
 					break;
 			}
 		}
@@ -120,7 +153,7 @@ namespace Start
 				Engine.Frame();
 				FlushLog();
 			}
-			while (Engine.busy && ++frames < FrameCap);
+			while (++frames < FrameCap && (waiting == null ? Engine.busy : frames < 2 || !waiting()));
 		}
 
 		void FlushLog()
@@ -171,7 +204,7 @@ namespace Start
 				.Where(c => c.activeInHierarchy && c.transform.childCount == 0 && c.GetComponent<TMP_Text>() != null).ToList();
 			var texts = new[] { go.GetComponent<TMP_Text>() }.Concat(leaves.Select(l => l.GetComponent<TMP_Text>()))
 				.Where(t => t != null && t != logText).Select(t => Plain(t.text)).Where(t => t != "").ToList();
-			if (depth == 1 && texts.Count == 0 && Children(go).Except(leaves).Any(c => c.activeInHierarchy)) texts.Add(go.name + ":");
+			if (depth == 1 && texts.Count == 0 && (go.GetComponentsInChildren<TMP_Text>().Any(t => t != logText) || go.GetComponentInChildren<Button>() != null)) texts.Add(go.name + ":");
 			if (texts.Count > 0) Console.WriteLine(indent + string.Join("  ", texts));
 			foreach (var child in Children(go).Except(leaves).ToList())
 			{
@@ -212,6 +245,32 @@ namespace Start
 				return;
 			}
 			button.onClick.Invoke();
+		}
+	}
+
+	/// <summary>
+	/// Drops the console-filter lines that the game appends to its log messages, as the console
+	/// that reads them would.
+	/// </summary>
+	class ConsoleFilter : TextWriter
+	{
+		readonly TextWriter output;
+
+		public ConsoleFilter(TextWriter output)
+		{
+			this.output = output;
+		}
+
+		public override System.Text.Encoding Encoding => output.Encoding;
+
+		public override void WriteLine(string value)
+		{
+			output.WriteLine(Regex.Replace(value ?? "", @"\nCPAPI:\{.*\}", ""));
+		}
+
+		public override void Write(char value)
+		{
+			output.Write(value);
 		}
 	}
 }

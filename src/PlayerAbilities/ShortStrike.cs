@@ -35,7 +35,7 @@ namespace BeastBreaker.PlayerAbilities {
 		public override void OnProjectileImpact(Projectile projectile, ImpactRecord impact, MovePath path) {
 			// Every impact after the first one in the same move is ignored.
 			if (didImpact) return;
-			if (Damage(impact, (int)GetVariable("damage"))) {
+			if (Damage(impact, (int)GetVariable("damage"), AttackTarget.Default)) {
 				// Pause, shake and particles only play when Damage reports a hit that counted.
 				FreezeFrame(def.pauseTime);
 				Shake(def.damageShake);

@@ -26,7 +26,7 @@ namespace BeastBreaker.PlayerAbilities {
 		/// Every impact during the slide deals damage, not only the first one.
 		/// </summary>
 		public override void OnProjectileImpact(Projectile projectile, ImpactRecord impact, MovePath path) {
-			if (Damage(impact, (int)GetVariable("damage"))) {
+			if (Damage(impact, (int)GetVariable("damage"), AttackTarget.Default)) {
 				SpawnParticles(impact, def.hitEffect);
 				Shake(def.damageShake);
 			}

@@ -349,6 +349,21 @@ namespace UnityEngine
 			}
 		}
 
+		internal static void InitSerialized(object obj, int depth = 0)
+		{
+			for (var t = obj.GetType(); t != null && t != typeof(Object) && depth < 10; t = t.BaseType)
+			{
+				foreach (var field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					var type = field.FieldType;
+					if (!IsSerialized(field) || field.GetValue(obj) != null || !IsSerializable(type) || typeof(Object).IsAssignableFrom(type) || type == typeof(string) || type.IsValueType) continue;
+					var value = type.IsArray ? Array.CreateInstance(type.GetElementType(), 0) : Activator.CreateInstance(type, true);
+					if (!type.IsArray && !(value is IList)) InitSerialized(value, depth + 1);
+					field.SetValue(obj, value);
+				}
+			}
+		}
+
 		static bool IsSerialized(FieldInfo field)
 		{
 			return !field.IsInitOnly && !field.IsNotSerialized && (field.IsPublic || field.IsDefined(typeof(SerializeField)));

@@ -117,6 +117,7 @@ namespace UnityEngine
 		public static ScriptableObject CreateInstance(Type type)
 		{
 			var asset = (ScriptableObject)Activator.CreateInstance(type, true);
+			Engine.InitSerialized(asset);
 			asset.name = type.Name;
 			Engine.Message(asset, "Awake");
 			Engine.Message(asset, "OnEnable");
@@ -176,6 +177,7 @@ namespace UnityEngine
 		public Component AddComponent(Type type)
 		{
 			var component = (Component)Activator.CreateInstance(type, true);
+			Engine.InitSerialized(component);
 			component.gameObject = this;
 			components.Add(component);
 			if (activeInHierarchy) Engine.Wake(component);
