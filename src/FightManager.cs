@@ -69,7 +69,7 @@ namespace BeastBreaker
             // Flee starts full at the beast's aggro and loses one per beast turn; reaching zero
             // ends the fight as a beast flee.
             flee = new Resources.Resource((int)stats.aggro, (int)stats.aggro, true);
-            flee.onPushedZero += OnFlee;
+            flee.onBecomeZero += OnFlee;
             
             //Setup beast
             beast = Instantiate(beastPrefab);
@@ -126,7 +126,7 @@ namespace BeastBreaker
             // Setting this makes isFightOver true, so ResolveNextTurn and ResolveReactionTree
             // return at once from now on.
             this.endCondition = endCondition;
-            flee.onPushedZero -= OnFlee;
+            flee.onBecomeZero -= OnFlee;
             beast.onGoldScaleDestroyed -= OnGoldScaleDestroyed;
             beast.onDie -= OnBeastDie;
             

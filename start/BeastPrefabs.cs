@@ -38,10 +38,12 @@ namespace Start
 		{
 			public string displayName;
 			public int baseStr;
-			public int baseDef = 1;
+			public int baseDef;
+			public int baseAgg = 7;
 			public Move[] moves = new Move[0];
 		}
 
+		const float ArenaSize = 3000f;
 		static readonly float c = Constants.ARENA_CENTER_RATIO;
 
 		static readonly Dictionary<string, Kind> kinds = new Dictionary<string, Kind>
@@ -100,15 +102,17 @@ namespace Start
 			beast.displayName = kind.displayName;
 			beast.baseStr = kind.baseStr;
 			beast.baseDef = kind.baseDef;
+			beast.baseAgg = kind.baseAgg;
 			go.AddComponent(brainType);
 			var spawns = go.AddComponent<AvatarSpawnPoints>();
 
-			var u = beast.arenaSize / 20f;
-			var half = Arena.GetArenaDimensions(beast.arenaSize) / 2f;
+			beast.arenaSize = ArenaSize;
+			var u = ArenaSize / 20f;
+			var half = Arena.GetArenaDimensions(ArenaSize) / 2f;
 			spawns.points = new List<Vector2>
 			{
-				new Vector2(-7, 5) * u, new Vector2(7, 5) * u, new Vector2(-7, -5) * u, new Vector2(7, -5) * u,
-				new Vector2(-8, 0) * u, new Vector2(8, 0) * u, new Vector2(0, 6) * u, new Vector2(0, -6) * u,
+				new Vector2(0, 4) * u, new Vector2(0, -4) * u, new Vector2(-6, 0) * u, new Vector2(6, 0) * u,
+				new Vector2(-5, 5) * u, new Vector2(5, 5) * u, new Vector2(-8, -5) * u, new Vector2(8, -5) * u,
 			};
 
 			var bones = Kit.Obj("Bones", go);
@@ -118,14 +122,14 @@ namespace Start
 
 			var r = u;
 			var ring = Mathf.Sqrt(3f) * r;
-			var core = Organ<BeastCore>("Core", bone.transform, Vector2.zero, r, GameLayer.BeastCore, 5);
+			var core = Organ<BeastCore>("Core", bone.transform, Vector2.zero, r, GameLayer.BeastCore, 3);
 			var parts = new List<BeastPart> { core };
 			for (var i = 0; i < 6; i++)
 			{
 				var angle = (30f + 60f * i) * Mathf.Deg2Rad;
 				parts.Add(Part<BeastScale>("Scale " + (i + 1), bone.transform, new Vector2(Mathf.Cos(angle), Mathf.Sin(angle)) * ring, r, GameLayer.BeastScale));
 			}
-			parts.Add(Organ<BeastOrgan>("Organ", bone.transform, new Vector2(3f * r, 0f), r, GameLayer.BeastOrgan, 3));
+			parts.Add(Organ<BeastOrgan>("Organ", bone.transform, new Vector2(3f * r, 0f), r, GameLayer.BeastOrgan, 2));
 			parts.Add(Part<BeastBarrier>("Barrier", bone.transform, new Vector2(-3f * r, 0f), r, GameLayer.BeastBarrier));
 			for (var i = 0; i < parts.Count; i++)
 			{

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using BeastBreaker;
 using BeastBreaker.Arenas;
 using BeastBreaker.Beasts;
@@ -102,8 +103,40 @@ namespace Start
 			setup.hammer = Kit.Obj("Warhammer", weapons).AddComponent<WeaponViewController>();
 			setup.spellbook = Kit.Obj("Spellbook", weapons).AddComponent<WeaponViewController>();
 
+			var watched = new HashSet<Projectile>();
+			host.afterFrame = () =>
+			{
+				foreach (var projectile in Projectile.allProjectiles.Where(watched.Add).ToList())
+				{
+					projectile.onTakeStep += (step, path) => Console.WriteLine($"  {projectile.name} step {step} at {Point(projectile.transform.position)}");
+					projectile.onImpact += (impact, path) => Console.WriteLine($"  {projectile.name} {(impact.isPierce ? "pierces" : impact.isBounce ? "bounces off" : "hits")} {Names(impact.hitEntities)} at {Point(impact.pos)}");
+				}
+			};
+			host.showWorld = () => ShowWorld(fightManager);
 			host.waiting = () => choice.gameObject.activeSelf || fightOver.gameObject.activeSelf || AwaitsShot(fightManager);
 			root.SetActive(true);
+		}
+
+		static string Point(Vector2 p)
+		{
+			return $"({Mathf.Round(p.x) + 0f:0}, {Mathf.Round(p.y) + 0f:0})";
+		}
+
+		static string Names(List<Entity> entities)
+		{
+			return entities.Count == 0 ? "a wall" : string.Join(", ", entities.Select(e => e.name));
+		}
+
+		static void ShowWorld(FightManager fightManager)
+		{
+			if (fightManager.beast == null) return;
+			Console.WriteLine("  World:");
+			var avatar = fightManager.avatar;
+			Console.WriteLine($"    Avatar at {Point(avatar.transform.position)}  health {avatar.entity.health.amount}/{avatar.entity.health.max}");
+			foreach (var part in fightManager.beast.GetComponentsInChildren<Entity>(true))
+			{
+				Console.WriteLine($"    {part.name} at {Point(part.transform.position)}  " + (part.isAlive ? $"health {part.health.amount}" : "destroyed"));
+			}
 		}
 
 		static bool AwaitsShot(FightManager fightManager)

@@ -26,6 +26,8 @@ namespace Start
 
 		public TMP_Text logText;
 		public Func<bool> waiting;
+		public Action afterFrame;
+		public Action showWorld;
 		int logPrinted;
 		readonly Dictionary<string, string> options = new Dictionary<string, string>();
 
@@ -90,6 +92,8 @@ namespace Start
 			logText = null;
 			logPrinted = 0;
 			waiting = null;
+			afterFrame = null;
+			showWorld = null;
 			switch (scene)
 			{
 				case "ExpeditionProto":
@@ -134,8 +138,7 @@ namespace Start
 					var frames = Mathf.RoundToInt(float.Parse(rest == "" ? "1" : rest) / Time.unscaledDeltaTime);
 					for (var i = 0; i < frames; i++)
 					{
-						Engine.Frame();
-						FlushLog();
+						Frame();
 					}
 					break;
 				default:
@@ -150,10 +153,16 @@ namespace Start
 			var frames = 0;
 			do
 			{
-				Engine.Frame();
-				FlushLog();
+				Frame();
 			}
 			while (++frames < FrameCap && (waiting == null ? Engine.busy : frames < 2 || !waiting()));
+		}
+
+		void Frame()
+		{
+			Engine.Frame();
+			afterFrame?.Invoke();
+			FlushLog();
 		}
 
 		void FlushLog()
@@ -188,6 +197,7 @@ namespace Start
 			{
 				ShowObject(root.gameObject, 0);
 			}
+			showWorld?.Invoke();
 		}
 
 		void ShowObject(GameObject go, int depth)

@@ -423,6 +423,7 @@ namespace Start
 			view.textOverlay = Kit.Text(obj, "Overlay");
 			view.darkOverlay = RectObj("Dark", obj, false);
 			view.darkOverlay.AddComponent<Image>();
+			Kit.Text(view.darkOverlay, "Label", "dimmed");
 			view.hoverAttachPoint = RectObj("HoverAttach", obj).transform;
 			view.popupPrefab = AbilityPopup(prefabs);
 			view.button = obj.AddComponent<Button>();

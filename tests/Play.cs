@@ -36,7 +36,20 @@ namespace Tests
 
 		public static string Expedition(int seed, Func<ExpeditionProto, string> policy)
 		{
-			return Run(new[] { "expedition", "--seed", seed.ToString() }, new Policy(policy));
+			return Run(new[] { "expedition", "--seed", seed.ToString() }, new Policy(() => ExpeditionProto.I == null ? null : policy(ExpeditionProto.I)));
+		}
+
+		public static string Fight(string options, params string[] lines)
+		{
+			return Run(("fight " + options).Split(' ', StringSplitOptions.RemoveEmptyEntries), new StringReader(string.Join("\n", lines)));
+		}
+
+		/// <summary>
+		/// Runs the fight scene; each command is asked for when the previous one has settled.
+		/// </summary>
+		public static string Fight(string options, Func<string> next)
+		{
+			return Run(("fight " + options).Split(' ', StringSplitOptions.RemoveEmptyEntries), new Policy(next));
 		}
 
 		/// <summary>
@@ -63,17 +76,17 @@ namespace Tests
 
 		class Policy : TextReader
 		{
-			readonly Func<ExpeditionProto, string> next;
+			readonly Func<string> next;
 			int steps;
 
-			public Policy(Func<ExpeditionProto, string> next)
+			public Policy(Func<string> next)
 			{
 				this.next = next;
 			}
 
 			public override string ReadLine()
 			{
-				return ++steps > 500 || ExpeditionProto.I == null ? null : next(ExpeditionProto.I);
+				return ++steps > 500 ? null : next();
 			}
 		}
 	}

@@ -20,8 +20,8 @@ namespace BeastBreaker.Beasts.Parts
         protected override void Awake()
         {
             base.Awake();
-            // One hit point; NoChange leaves the current value untouched.
-            entity.health.SetMax(1, ResourceMaxBehaviour.NoChange);
+            // One hit point, filled so a fresh scale starts alive like a regrown one.
+            entity.health.SetMax(1, ResourceMaxBehaviour.FillToMax);
             entity.onDie += OnDie;
             entity.onResurrect += OnResurrect;
             // Requires a Beast parent, because beast is dereferenced here without a check.

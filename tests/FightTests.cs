@@ -1,0 +1,125 @@
+using System.Collections.Generic;
+using System.Linq;
+using BeastBreaker;
+using RSG;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+	public class FightTests
+	{
+		static void InOrder(string output, params string[] parts)
+		{
+			var at = 0;
+			foreach (var part in parts)
+			{
+				var found = output.IndexOf(part, at);
+				Assert.True(found >= 0, $"\"{part}\" missing after position {at}");
+				at = found + part.Length;
+			}
+		}
+
+		[Fact]
+		public void WeaponChoiceOffersFiveWeaponsAndStartsTheFight()
+		{
+			var output = Play.Fight("--seed 1", "show", "click Sword", "show");
+
+			InOrder(output, "Choose Your Weapon", "[Sword]", "[Bow]", "[Daggers]", "[Warhammer]", "[Spellbook]");
+			InOrder(output, "> click Sword", "Phase: BEGIN", "Phase: Resolve Avatar Turn", "Rigged Boar", "Level:  7", "Turns Until Flee:  6",
+				"Health  3/3", "Charge  0/50", "[Basic Strike | 5 steps]", "Avatar at", "Core at (0, 0)  health 3");
+		}
+
+		[Fact]
+		public void ARoundRunsTheBeastsTurnAroundThePlayersAndTheFleeCounterDrops()
+		{
+			var output = Play.Fight("--seed 2", "click Sword", "click End Turn", "show");
+
+			InOrder(output, "> click End Turn", "Phase: Resolve Beast Attack", "Received Beast Trigger Attack Signal", "Avatar: Take Damage",
+				"Received Beast Turn Resolved Signal", "Phase: Plan Beast Turn", "Phase: Resolve Beast Movement", "Received Beast Turn Set Up Signal",
+				"Phase: Resolve Avatar Turn", "Turns Until Flee:  5", "Health  2/3");
+		}
+
+		[Fact]
+		public void SwordShotMovesInStepsBouncesOffScalesAndGainsCharge()
+		{
+			var output = Play.Fight("--seed 2", "click Sword", "click Basic Strike", "aim 0 0", "fire", "show");
+
+			InOrder(output, "> fire", "Avatar(Clone) step 1 at (0, -500)", "bounces off Scale 5", "BasicStrike: Gain Charge", "step 5 at", "Phase: Resolve Beast Attack",
+				"Charge  1/50");
+		}
+
+		[Fact]
+		public void AnAbilityThatCannotBePaidIsRefused()
+		{
+			var output = Play.Fight("--seed 2", "click Sword", "click Super Strike", "show", "aim 0 0", "fire");
+
+			InOrder(output, "> show", "[Super Strike | Cost 3 | 7 steps | dimmed]", "[End Turn]", "> fire");
+			Assert.DoesNotContain("step 1", output);
+		}
+
+		[Fact]
+		public void BowShotSpendsAmmoAndRewiredEndActionEndsTheTurn()
+		{
+			var output = Play.Fight("--seed 2", "click Bow", "action 10", "aim 0 0", "fire", "show", "action 14", "show");
+
+			InOrder(output, "> fire", "Arrow(Clone) step 1", "Arrow(Clone) bounces off Scale 5", "Ammo  2/3", "> action 14", "Phase: Resolve Beast Attack",
+				"Phase: Resolve Avatar Turn", "Ammo  3/3");
+		}
+
+		[Fact]
+		public void GoldScaleGivesAnActionAndBlockTurnsAnAttackAside()
+		{
+			var gold = Play.Fight("--seed 2", "click Bow", "action 12", "aim 0 0", "fire");
+			var blocked = Play.Fight("--seed 1", "click Sword", "click Cautious Strike", "aim 0 0", "fire");
+
+			Assert.Contains("Stamp: +1 Action!", gold);
+			InOrder(blocked, "BeastAttackZone: Dealing Damage", "Avatar: Take Damage", "Stamp: Blocked!");
+		}
+
+		[Fact]
+		public void EachEndOfTheFightShowsItsTextAndRestartReloads()
+		{
+			var win = Play.Fight("--seed 1", "click Sword", "click Basic Strike", "aim -40 342", "fire", "click Basic Pierce", "aim -356 110", "fire",
+				"click Short Strike", "aim -456 -585", "fire", "show", "click Restart", "show");
+			var knockedOut = Play.Fight("--seed 2", "click Sword", "click End Turn", "click End Turn", "click End Turn", "show");
+			var fled = Play.Fight("--seed 4 --beast RiggedFrog", "click Sword", "click End Turn", "click End Turn", "click End Turn", "click End Turn",
+				"click End Turn", "click End Turn", "show");
+
+			InOrder(win, "Queued End Fight Reaction: BeastDefeated", "Phase: END", "You win!", "> click Restart", "Choose Your Weapon");
+			InOrder(knockedOut, "Queued End Fight Reaction: AvatarDied", "You've been knocked out. You lose.");
+			InOrder(fled, "Queued End Fight Reaction: BeastFlee", "Turns Until Flee:  0", "The beast has fled. You lose.");
+		}
+
+		[Fact]
+		public void ReactionTreeResolvesQueuedChildrenBeforeLaterSiblings()
+		{
+			Play.Expedition(1);
+			var tree = new GameObject("Tree").AddComponent<ReactionTree>();
+			var order = new List<string>();
+			IPromise Note(string name)
+			{
+				order.Add(name);
+				return Promise.Resolved();
+			}
+			tree.Add(() =>
+			{
+				tree.Add(() => Note("A1"), "A1");
+				tree.Add(() =>
+				{
+					tree.Add(() => Note("A2a"), "A2a");
+					return Note("A2");
+				}, "A2");
+				return Note("A");
+			}, "A");
+			tree.Add(() => Note("B"), "B");
+
+			tree.Resolve();
+			tree.Add(() => Note("C"), "C");
+			tree.enabled = false;
+			tree.Resolve();
+
+			Assert.Equal(new[] { "A", "A1", "A2", "A2a", "B" }, order);
+		}
+	}
+}
