@@ -103,6 +103,8 @@ namespace Start
 			setup.hammer = Kit.Obj("Warhammer", weapons).AddComponent<WeaponViewController>();
 			setup.spellbook = Kit.Obj("Spellbook", weapons).AddComponent<WeaponViewController>();
 
+			FightExtras.Build(root, canvas, prefabs.transform);
+
 			var watched = new HashSet<Projectile>();
 			host.afterFrame = () =>
 			{

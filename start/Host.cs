@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text.RegularExpressions;
 using TMPro;
 using UnityEngine;
@@ -134,6 +135,25 @@ namespace Start
 				case "action":
 					Rewired.ReInput.Press(int.Parse(rest));
 					break;
+				case "hover":
+					var target = Find(rest, go => go.GetComponentInParent<UnityEngine.EventSystems.IPointerEnterHandler>() != null);
+					if (target != null) UnityEngine.EventSystems.EventSystem.Hover(target);
+					break;
+				case "unhover":
+					UnityEngine.EventSystems.EventSystem.Hover(null);
+					break;
+				case "link":
+					TMPro.TMP_TextUtilities.hoveredLink = rest == "" ? null : rest;
+					break;
+				case "menu":
+					Menu(rest);
+					break;
+				case "connect":
+					Rewired.ReInput.Connect(rest);
+					break;
+				case "disconnect":
+					Rewired.ReInput.Disconnect(rest);
+					break;
 				case "wait":
 					var frames = Mathf.RoundToInt(float.Parse(rest == "" ? "1" : rest) / Time.unscaledDeltaTime);
 					for (var i = 0; i < frames; i++)
@@ -142,7 +162,7 @@ namespace Start
 					}
 					break;
 				default:
-					Console.WriteLine("Verbs: show | click <label> [#n] | aim <x> <y> | fire | key <KeyCode> | action <id> | wait <seconds> | quit");
+					Console.WriteLine("Verbs: show | click <label> [#n] | aim <x> <y> | fire | key <KeyCode> | action <id> | hover <label> | unhover | link <id> | menu <object> / <item> | connect <controller> | disconnect <controller> | wait <seconds> | quit");
 					break;
 			}
 		}
@@ -227,6 +247,44 @@ namespace Start
 			for (var i = 0; i < go.transform.childCount; i++)
 			{
 				yield return go.transform.GetChild(i).gameObject;
+			}
+		}
+
+		static string Texts(GameObject go)
+		{
+			return string.Join(" | ", go.GetComponentsInChildren<TMP_Text>().Select(t => Plain(t.text)).Where(t => t != ""));
+		}
+
+		static GameObject Find(string label, Func<GameObject, bool> accepts)
+		{
+			var candidates = Screen().Where(accepts).ToList();
+			var found = candidates.FirstOrDefault(go => go.name.Equals(label, StringComparison.OrdinalIgnoreCase))
+				?? candidates.LastOrDefault(go => Texts(go).Split(" | ").Any(t => t.Equals(label, StringComparison.OrdinalIgnoreCase)))
+				?? candidates.LastOrDefault(go => Texts(go).IndexOf(label, StringComparison.OrdinalIgnoreCase) >= 0);
+			if (found == null) Console.WriteLine("Nothing called \"" + label + "\" on screen.");
+			return found;
+		}
+
+		void Menu(string rest)
+		{
+			var parts = rest.Split('/', 2);
+			var name = parts[0].Trim();
+			var item = parts.Length > 1 ? parts[1].Trim() : "";
+			var target = Engine.SceneObjects(true).FirstOrDefault(go => go.name.Equals(name, StringComparison.OrdinalIgnoreCase));
+			var method = target?.GetComponents<Component>().SelectMany(c => c.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+				.Where(m => m.GetCustomAttribute<ContextMenu>()?.menuItem == item).Select(m => (c, m))).FirstOrDefault();
+			if (method?.m == null)
+			{
+				Console.WriteLine("No menu item \"" + item + "\" on an object called \"" + name + "\".");
+				return;
+			}
+			try
+			{
+				method.Value.m.Invoke(method.Value.c, null);
+			}
+			catch (TargetInvocationException e)
+			{
+				Debug.LogException(e.InnerException);
 			}
 		}
 

@@ -19,7 +19,7 @@ namespace Start
 	/// The sword and bow panels of the fight UI as their prefabs and ability assets would lay them
 	/// out.
 	/// </summary>
-	public static class Weapons
+	public static partial class Weapons
 	{
 		public static WeaponViewController Sword(GameObject canvas, Transform prefabs)
 		{
@@ -373,7 +373,7 @@ namespace Start
 			var obj = RectObj("Weapon Status Popup", prefabs.gameObject);
 			obj.AddComponent<HoverPopup>();
 			var popup = obj.AddComponent<StatusEffectDetailView>();
-			popup.title = Kit.Text(obj, "Title");
+			popup.title = Kit.Text(obj, "Title", "Status Effect");
 			popup.icon = RectObj("Icon", obj).AddComponent<Image>();
 			popup.description = HoverText(obj, "Description");
 			return popup;
@@ -387,7 +387,7 @@ namespace Start
 			obj.AddComponent<HoverPopup>().attachDirection = HoverPopup.AttachDirection.TopSide;
 			var popup = obj.AddComponent<PlayerAbilityDetailView>();
 			popup.titleBG = obj.AddComponent<Image>();
-			popup.title = Kit.Text(obj, "Title");
+			popup.title = Kit.Text(obj, "Title", "Ability");
 			popup.effectContainer = RectObj("Effect", obj);
 			popup.effectDescription = HoverText(popup.effectContainer, "Description");
 			popup.movementContainer = RectObj("Movement", obj);
