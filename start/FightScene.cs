@@ -97,7 +97,13 @@ namespace Start
 			setup.possibleBeasts = new[] { BeastPrefabs.Build(host.Option("beast", "RiggedBoar"), prefabs.transform) };
 			setup.possibleElements = new[] { Element("Ember", RegionStats.EssenceType.Explosive) };
 			setup.choiceController = choice;
-			setup.sword = Weapons.Sword(weapons, prefabs.transform);
+			setup.sword = host.Option("sword", "1") switch
+			{
+				"2" => Weapons.Sword2(weapons, prefabs.transform),
+				"3" => Weapons.Sword3(weapons, prefabs.transform),
+				"4" => Weapons.Sword4(weapons, prefabs.transform),
+				_ => Weapons.Sword(weapons, prefabs.transform),
+			};
 			setup.bow = Weapons.Bow(weapons, prefabs.transform);
 			setup.daggers = Kit.Obj("Daggers", weapons).AddComponent<WeaponViewController>();
 			setup.hammer = Kit.Obj("Warhammer", weapons).AddComponent<WeaponViewController>();

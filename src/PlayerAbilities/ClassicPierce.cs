@@ -26,7 +26,7 @@ namespace BeastBreaker.PlayerAbilities {
 		/// Every impact along the path deals damage, so the move pierces through enemies.
 		/// </summary>
 		public override void OnProjectileImpact(Projectile projectile, ImpactRecord impact, MovePath path) {
-			if (Damage(impact, (int)GetVariable("damage"))) {
+			if (Damage(impact, (int)GetVariable("damage"), AttackTarget.Default)) {
 				SpawnParticles(impact, def.hitEffect);
 				Shake(def.damageShake);
 			}

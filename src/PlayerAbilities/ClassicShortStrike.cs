@@ -32,7 +32,7 @@ namespace BeastBreaker.PlayerAbilities {
 					targetAvatar.charge.Gain(impact.numObjectsHit);
 					return Promise.Resolved();
 				}, "ClassicShortStrike: Gain Charge");
-				if (Damage(impact, (int)GetVariable("damage"))) {
+				if (Damage(impact, (int)GetVariable("damage"), AttackTarget.Default)) {
 					FreezeFrame(def.pauseTime);
 					Shake(def.damageShake);
 					SpawnParticles(impact, def.hitEffect);

@@ -31,7 +31,7 @@ namespace BeastBreaker.PlayerAbilities {
 					targetAvatar.charge.Gain(impact.numObjectsHit);
 					return Promise.Resolved();
 				}, "ClassicStrike: Gain Charge");
-				if (Damage(impact, (int)GetVariable("damage"))) {
+				if (Damage(impact, (int)GetVariable("damage"), AttackTarget.Default)) {
 					FreezeFrame(def.pauseTime);
 					Shake(def.damageShake);
 					SpawnParticles(impact, def.hitEffect);

@@ -28,7 +28,7 @@ namespace BeastBreaker.PlayerAbilities {
 		/// Every impact deals damage and gives no charge, unlike ClassicStrike.
 		/// </summary>
 		public override void OnProjectileImpact(Projectile projectile, ImpactRecord impact, MovePath path) {
-			if (Damage(impact, (int)GetVariable("damage"))) {
+			if (Damage(impact, (int)GetVariable("damage"), AttackTarget.Default)) {
 				FreezeFrame(def.pauseTime);
 				Shake(def.damageShake);
 				SpawnParticles(impact, def.hitEffect);

@@ -1,0 +1,151 @@
+using System.Collections.Generic;
+using BeastBreaker;
+using BeastBreaker.Player.Ability;
+using BeastBreaker.Player.Weapons;
+using BeastBreaker.PlayerAbilities;
+using BeastBreaker.UI;
+using UnityEngine;
+
+namespace Start
+{
+	/// <summary>
+	/// The panels of the other sword controllers (2, 3 and 4) as their prefabs and ability assets
+	/// would lay them out.
+	/// </summary>
+	public static partial class Weapons
+	{
+		public static WeaponViewController Sword2(GameObject canvas, Transform prefabs)
+		{
+			var obj = Kit.Obj("Sword", canvas, false);
+			var sword = obj.AddComponent<SwordViewController2>();
+			sword.canvasGroup = obj.AddComponent<CanvasGroup>();
+			sword.healthDisplay = Bar(obj, "Health");
+			sword.blockDisplay = Label(obj, "Block", "{value}");
+			sword.chargeDisplay = Bar(obj, "Charge");
+			sword.speedDisplay = Label(obj, "Speed", "{value}");
+			sword.statusEffectsView = StatusEffects(obj, prefabs);
+			sword.abilityButtonPool = Kit.Pool(obj, "Abilities", AbilityView(prefabs.gameObject, "AbilityButton", prefabs, false).gameObject);
+			var endTurn = Kit.Obj("EndTurn", obj);
+			sword.endTurnGroup = endTurn.AddComponent<CanvasGroup>();
+			sword.endTurnButton = Kit.Button(endTurn, "Button", "End Turn");
+
+			var shake = Shake("Sword Hit Shake");
+			var hit = HitEffect(prefabs);
+			var trail = TrailEffect(prefabs);
+
+			var basicStrike = Ability<BasicStrikeDefinition>("Basic Strike", 0, 5, "Gain 1 charge for each object hit.", "Deal [damage] damage on each hit.");
+			basicStrike.baseDamage = 1;
+			basicStrike.damageShake = shake;
+			basicStrike.hitEffect = hit;
+
+			var shortStrike = Ability<ShortStrikeDefinition>("Short Strike", 0, 3, "", "Deal [damage] damage on the first hit only.");
+			shortStrike.baseDamage = 2;
+			shortStrike.damageShake = shake;
+			shortStrike.hitEffect = hit;
+
+			var basicPierce = Ability<BasicPierceDefinition>("Basic Pierce", 1, 6, "", "Pass through scales, dealing [damage] damage to each one.");
+			basicPierce.baseDamage = 1;
+			basicPierce.damageShake = shake;
+			basicPierce.trailEffect = trail;
+			basicPierce.hitEffect = hit;
+			basicPierce.doesModifyCollision = true;
+			basicPierce.collisionModifier = new CollisionModifier { type = CollisionModifier.Type.Remove, priority = 10, layers = new List<GameLayer> { GameLayer.BeastScale } };
+
+			var cautiousStrike = Ability<CautiousStrikeDefinition>("Cautious Strike", 0, 4, "", "Gain 1 block for each object hit. Deal [damage] damage on each hit.");
+			cautiousStrike.baseDamage = 1;
+			cautiousStrike.damageShake = shake;
+
+			var ricochet = Ability<RicochetDefinition>("Ricochet", 1, 9, "", "Deal [damage] damage on each hit.");
+			ricochet.baseDamage = 1;
+			ricochet.damageShake = shake;
+			ricochet.hitEffect = hit;
+
+			var shieldBash = Ability<ShieldBashDefinition>("Shield Bash", 0, 5, "Lose all block.", "Deal [damage] damage on each hit.");
+			shieldBash.baseDamage = 2;
+			shieldBash.damageShake = shake;
+
+			var sideStep = Ability<SideStepDefinition>("Side Step", 0, 2, "", "A short move.");
+			sideStep.baseDamage = 0;
+
+			sword.playerAbilityDefs = new List<PlayerAbilityDefinition> { basicStrike, shortStrike, basicPierce, cautiousStrike, ricochet, shieldBash, sideStep };
+			obj.SetActive(true);
+			return sword;
+		}
+
+		public static WeaponViewController Sword3(GameObject canvas, Transform prefabs)
+		{
+			var obj = Kit.Obj("Sword", canvas, false);
+			var sword = obj.AddComponent<SwordViewController3>();
+			sword.hasActions = true;
+			sword.canvasGroup = obj.AddComponent<CanvasGroup>();
+			sword.actionsDisplay = Label(obj, "Actions");
+			sword.healthDisplay = Bar(obj, "Health");
+			sword.blockDisplay = Label(obj, "Block", "{value}");
+			sword.chargeDisplay = Bar(obj, "Charge");
+			sword.speedDisplay = Label(obj, "Speed", "{value}");
+			sword.statusEffectsView = StatusEffects(obj, prefabs);
+			sword.abilityButtonPool = Kit.Pool(obj, "Abilities", AbilityView(prefabs.gameObject, "AbilityButton", prefabs, false).gameObject);
+			sword.abilityList = sword.abilityButtonPool.gameObject.AddComponent<ButtonList>();
+			sword.abilityList.axis = ButtonList.Axis.Vertical;
+			sword.endTurnButton = Kit.Button(sword.abilityButtonPool.gameObject, "EndTurn", "End Turn");
+			sword.playerAbilityDefs = ClassicAbilities(prefabs);
+			sword.endTurnDef = Ability<ClassicEndTurnDefinition>("Classic End Turn", 0, 0, "Lose all actions.", "");
+			obj.SetActive(true);
+			return sword;
+		}
+
+		public static WeaponViewController Sword4(GameObject canvas, Transform prefabs)
+		{
+			var obj = Kit.Obj("Sword", canvas, false);
+			var sword = obj.AddComponent<SwordViewController4>();
+			sword.hasActions = true;
+			sword.canvasGroup = obj.AddComponent<CanvasGroup>();
+			sword.actionsDisplay = Label(obj, "Actions");
+			sword.healthDisplay = Bar(obj, "Health");
+			sword.blockDisplay = Label(obj, "Block", "{value}");
+			sword.chargeDisplay = Bar(obj, "Charge");
+			sword.statusEffectsView = StatusEffects(obj, prefabs);
+			var abilities = Kit.Obj("Abilities", obj);
+			sword.abilityViews = new List<PlayerAbilityView>();
+			for (var i = 0; i < 4; i++)
+			{
+				sword.abilityViews.Add(AbilityView(abilities, "Ability " + (i + 1), prefabs, true));
+			}
+			sword.endTurnButton = Kit.Button(obj, "EndTurn", "End Turn");
+			sword.playerAbilityDefs = ClassicAbilities(prefabs);
+			obj.SetActive(true);
+			return sword;
+		}
+
+		static List<PlayerAbilityDefinition> ClassicAbilities(Transform prefabs)
+		{
+			var shake = Shake("Sword Hit Shake");
+			var hit = HitEffect(prefabs);
+			var trail = TrailEffect(prefabs);
+
+			var strike = Ability<ClassicStrikeDefinition>("Classic Strike", 0, 5, "Gain 1 charge for each object hit.", "Deal [damage] damage on each hit.");
+			strike.damageShake = shake;
+			strike.hitEffect = hit;
+
+			var shortStrike = Ability<ClassicShortStrikeDefinition>("Classic Short Strike", 0, 3, "Gain 1 charge for each object hit.", "Deal [damage] damage on each hit.");
+			shortStrike.baseDamage = 2;
+			shortStrike.damageShake = shake;
+			shortStrike.hitEffect = hit;
+
+			var superStrike = Ability<ClassicSuperStrikeDefinition>("Classic Super Strike", 3, 7, "", "Deal [damage] damage on each hit.");
+			superStrike.baseDamage = 3;
+			superStrike.damageShake = shake;
+			superStrike.trailEffect = trail;
+			superStrike.hitEffect = hit;
+
+			var pierce = Ability<ClassicPierceDefinition>("Classic Pierce", 1, 6, "", "Pass through scales, dealing [damage] damage to each one.");
+			pierce.damageShake = shake;
+			pierce.trailEffect = trail;
+			pierce.hitEffect = hit;
+			pierce.doesModifyCollision = true;
+			pierce.collisionModifier = new CollisionModifier { type = CollisionModifier.Type.Remove, priority = 10, layers = new List<GameLayer> { GameLayer.BeastScale } };
+
+			return new List<PlayerAbilityDefinition> { strike, shortStrike, superStrike, pierce };
+		}
+	}
+}

@@ -1,0 +1,169 @@
+using System.Collections.Generic;
+using System.Linq;
+using BeastBreaker.UI;
+using Start;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Tests
+{
+	public class SwordControllerTests
+	{
+		static void InOrder(string output, params string[] parts)
+		{
+			var at = 0;
+			foreach (var part in parts)
+			{
+				var found = output.IndexOf(part, at);
+				Assert.True(found >= 0, $"\"{part}\" missing after position {at}");
+				at = found + part.Length;
+			}
+		}
+
+		static string Between(string output, string from, string to)
+		{
+			var start = output.IndexOf(from);
+			return output.Substring(start, output.IndexOf(to, start) - start);
+		}
+
+		[Fact]
+		public void Sword2KeysWAndSMoveTheSelectionAndAShotEndsTheTurnAndDrawsAFreshAbility()
+		{
+			var output = Play.Fight("--seed 2 --sword 2", "click Sword", "show", "key S", "key S", "key W", "aim 0 0", "fire", "show");
+
+			InOrder(output, "[Basic Pierce | Cost 1 | 6 steps]", "[Shield Bash | 5 steps]", "> fire", "pierces Scale 5", "bounces off Core",
+				"Phase: Resolve Beast Attack", "Phase: Resolve Avatar Turn", "> show", "[Shield Bash | 5 steps]", "[Side Step | 2 steps]", "Core at (0, 0)  health 2");
+			Assert.DoesNotContain("Basic Pierce", output.Substring(output.LastIndexOf("> show")));
+		}
+
+		[Fact]
+		public void Sword3AttackActionFocusesTheListAndTheFiredEndTurnAbilityEndsTheTurn()
+		{
+			var output = Play.Fight("--seed 2 --sword 3", "click Sword", "action 10", "action 6", "aim 0 0", "fire", "action 9", "aim 0 0", "fire", "show");
+
+			InOrder(output, "> action 10", "ButtonList: Abilities Gains Focus", "> fire", "Phase: Resolve Beast Attack", "Phase: Resolve Avatar Turn",
+				"> action 9", "> fire", "bounces off Scale 5", "ClassicStrike: Gain Charge", "Shake: Sword Hit Shake", "> show", "Actions  1/2", "Charge  1/50",
+				"[Classic Strike | 5 steps]", "[Classic Pierce | Cost 1 | 6 steps]", "[End Turn]", "Scale 5 at (0, -260)  destroyed");
+			Assert.DoesNotContain("step 1", Between(output, "> action 6", "> action 9"));
+		}
+
+		[Fact]
+		public void Sword4RewiredActionsPickTheKeyHintedAbilitiesAndEndTheTurn()
+		{
+			var output = Play.Fight("--seed 2 --sword 4", "click Sword", "show", "action 10", "aim 0 0", "fire", "show", "action 14");
+
+			InOrder(output, "Actions  2/2", "[Classic Strike | Q | 5 steps]", "[Classic Short Strike | W | 3 steps]", "[Classic Super Strike | E | Cost 3 | 7 steps | dimmed]",
+				"[Classic Pierce | R | Cost 1 | 6 steps | dimmed]", "[End Turn]", "> fire", "bounces off Scale 5", "Shake: Sword Hit Shake", "> show",
+				"Actions  1/2", "Charge  1/50", "Scale 5 at (0, -260)  destroyed", "> action 14", "Phase: Resolve Beast Attack", "Phase: Resolve Avatar Turn");
+			Assert.DoesNotContain("Beast Attack", Between(output, "> fire", "> action 14"));
+		}
+
+		static List<Button> Buttons(GameObject root, List<string> clicks, params string[] names)
+		{
+			return names.Select(n =>
+			{
+				var button = Kit.Button(root, n, n);
+				button.onClick.AddListener(() => clicks.Add(n));
+				return button;
+			}).ToList();
+		}
+
+		static void Press(int action)
+		{
+			Rewired.ReInput.Press(action);
+			Engine.Frame();
+		}
+
+		[Fact]
+		public void ButtonListTakesFocusOnAnAttackActionThenMovesOverUsableButtonsWrappingAndClicksOrLetsGo()
+		{
+			Engine.Reset();
+			var root = new GameObject("Menu");
+			var list = root.AddComponent<ButtonList>();
+			var clicks = new List<string>();
+			var buttons = Buttons(root, clicks, "A", "B", "C", "D");
+			buttons[1].interactable = false;
+			buttons[3].gameObject.SetActive(false);
+			list.buttons.AddRange(buttons);
+			list.axis = ButtonList.Axis.Vertical;
+			list.onLoseFocus += () => clicks.Add("lost");
+			ButtonList.pendingFocusList = list;
+
+			Press(2);
+			Assert.False(list.isFocused);
+			Press(10);
+			Assert.Same(buttons[0], list.selectedButton);
+			Assert.Same(list, ButtonList.focusedList);
+			Press(9);
+			Assert.Same(buttons[0], list.selectedButton);
+			var seen = new List<Selectable>();
+			foreach (var action in new[] { 9, 9, 6, 7 })
+			{
+				Press(action);
+				seen.Add(list.selectedButton);
+			}
+			Assert.Equal(new Selectable[] { buttons[2], buttons[0], buttons[2], buttons[2] }, seen);
+
+			Press(2);
+			Assert.Equal(new[] { "lost", "C" }, clicks);
+			Assert.False(list.isFocused);
+			Assert.Null(list.selectedButton);
+			Press(11);
+			Engine.Frame();
+			Assert.Same(buttons[2], list.selectedButton);
+			Press(3);
+			Assert.False(list.isFocused);
+			Assert.Null(ButtonList.focusedList);
+			Assert.Equal(new[] { "lost", "C", "lost" }, clicks);
+		}
+
+		[Fact]
+		public void SelectionGroupFocusedInCodeMovesAlongItsAxisStopsAtTheEndsAndHonoursCancel()
+		{
+			Engine.Reset();
+			var root = new GameObject("Menu");
+			var group = root.AddComponent<SelectionGroup>();
+			var clicks = new List<string>();
+			var buttons = Buttons(root, clicks, "A", "B", "C");
+			buttons[1].interactable = false;
+			group.buttons.AddRange(buttons);
+			group.wrapSelection = false;
+			group.canManuallyLoseFocus = false;
+			var changes = 0;
+			group.onChangeFocus += () => changes++;
+			group.onLoseFocus += () => clicks.Add("lost");
+
+			Press(10);
+			Assert.False(group.isFocused);
+			group.Focus();
+			Assert.Same(buttons[0], group.selectedButton);
+			Assert.Same(group, SelectionGroup.focusedList);
+			var seen = new List<Selectable>();
+			foreach (var action in new[] { 7, 7, 7, 9, 8, 8 })
+			{
+				Press(action);
+				seen.Add(group.selectedButton);
+			}
+			Assert.Equal(new Selectable[] { buttons[0], buttons[2], buttons[2], buttons[2], buttons[0], buttons[0] }, seen);
+			Assert.Equal(3, changes);
+
+			Press(3);
+			Assert.True(group.isFocused);
+			Press(2);
+			Assert.Equal(new[] { "lost", "A" }, clicks);
+			Assert.False(group.isFocused);
+
+			group.Focus(1);
+			Assert.Same(buttons[1], group.selectedButton);
+			group.Focus(9);
+			Assert.Same(buttons[2], group.selectedButton);
+			group.canManuallyLoseFocus = true;
+			Engine.Frame();
+			Press(3);
+			Assert.False(group.isFocused);
+			Assert.Null(SelectionGroup.focusedList);
+			Assert.Equal(new[] { "lost", "A", "lost" }, clicks);
+		}
+	}
+}
