@@ -76,7 +76,7 @@ namespace BeastBreaker
 			// Moved transforms are pushed into physics first, so the overlap test sees positions
 			// from this frame.
 			Physics2D.SyncTransforms();
-			var filter = new ContactFilter2D { layerMask = layerMask };
+			var filter = new ContactFilter2D { layerMask = layerMask, useLayerMask = true };
 			// Buffer caps the test at 32 colliders per frame; any more are left out.
 			var results = new Collider2D[32];
 			var overlappedEntities = new HashSet<Entity>();

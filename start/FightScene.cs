@@ -105,9 +105,9 @@ namespace Start
 				_ => Weapons.Sword(weapons, prefabs.transform),
 			};
 			setup.bow = Weapons.Bow(weapons, prefabs.transform);
-			setup.daggers = Kit.Obj("Daggers", weapons).AddComponent<WeaponViewController>();
-			setup.hammer = Kit.Obj("Warhammer", weapons).AddComponent<WeaponViewController>();
-			setup.spellbook = Kit.Obj("Spellbook", weapons).AddComponent<WeaponViewController>();
+			setup.daggers = Weapons.Daggers(weapons, prefabs.transform);
+			setup.hammer = Weapons.Hammer(weapons, prefabs.transform);
+			setup.spellbook = Weapons.Spellbook(weapons, prefabs.transform);
 
 			FightExtras.Build(root, canvas, prefabs.transform);
 
@@ -117,6 +117,7 @@ namespace Start
 				foreach (var projectile in Projectile.allProjectiles.Where(watched.Add).ToList())
 				{
 					projectile.onTakeStep += (step, path) => Console.WriteLine($"  {projectile.name} step {step} at {Point(projectile.transform.position)}");
+					projectile.onAoeOverlap += (entities, path) => Console.WriteLine($"  {projectile.name}'s area catches {Names(entities)}");
 					projectile.onImpact += (impact, path) => Console.WriteLine($"  {projectile.name} {(impact.isPierce ? "pierces" : impact.isBounce ? "bounces off" : "hits")} {Names(impact.hitEntities)} at {Point(impact.pos)}");
 				}
 			};

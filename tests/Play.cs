@@ -18,6 +18,7 @@ namespace Tests
 			var output = new StringWriter();
 			var console = Console.Out;
 			Console.SetOut(output);
+			BeastBreaker.World.timeScale = 1f;
 			try
 			{
 				Host.Run(args, input);

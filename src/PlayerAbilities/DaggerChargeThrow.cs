@@ -65,7 +65,7 @@ namespace BeastBreaker.PlayerAbilities {
 				targetAvatar.charge.Gain(impact.numObjectsHit * (int) GetVariable("charge"));
 				return Promise.Resolved();
 			}, "BasicStrike: Gain Charge");
-			if (Damage(impact, (int) GetVariable("damage"))) {
+			if (Damage(impact, (int) GetVariable("damage"), AttackTarget.Default)) {
 				FreezeFrame(def.pauseTime);
 				Shake(def.damageShake);
 				SpawnParticles(impact, def.hitEffect);

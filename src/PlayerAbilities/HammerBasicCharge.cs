@@ -51,8 +51,7 @@ namespace BeastBreaker.PlayerAbilities
             // The projectile is stopped before damage, so it ends on its first impact.
             projectile.Stop();
 
-            // Damage reads the "combo" variable from the base class, not this ability's "damage".
-            if (Damage(impact, GetVariable("combo"), AttackTarget.Default))
+            if (Damage(impact, GetVariable("damage"), AttackTarget.Default))
             {
                 FreezeFrame(def.pauseTime);
                 Shake(def.damageShake);

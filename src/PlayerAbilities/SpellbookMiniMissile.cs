@@ -72,7 +72,7 @@ namespace BeastBreaker.PlayerAbilities
         {
             // The arrow stops on its first impact, whether or not that impact deals damage.
             projectile.Stop();
-            if (base.Damage(impact, (int)base.GetVariable("damage"), new AttackTarget[] { AttackTarget.Default }))
+            if (base.Damage(impact, (int)GetVariable("damage"), new AttackTarget[] { AttackTarget.Default }))
             {
                 base.FreezeFrame(this.def.pauseTime);
                 base.Shake(this.def.damageShake, 1f);

@@ -80,7 +80,7 @@ namespace BeastBreaker.PlayerAbilities
         public override void OnProjectileImpact(Projectile projectile, ImpactRecord impact, MovePath path)
         {
             // The arrows are not stopped here, so one arrow can hit more than once.
-            if (base.Damage(impact, (int)base.GetVariable("damage"), new AttackTarget[] { AttackTarget.Default }))
+            if (base.Damage(impact, (int)GetVariable("damage"), new AttackTarget[] { AttackTarget.Default }))
             {
                 base.FreezeFrame(this.def.pauseTime);
                 base.Shake(this.def.damageShake, 1f);

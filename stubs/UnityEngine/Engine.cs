@@ -357,11 +357,17 @@ namespace UnityEngine
 				{
 					var type = field.FieldType;
 					if (!IsSerialized(field) || field.GetValue(obj) != null || !IsSerializable(type) || typeof(Object).IsAssignableFrom(type) || type == typeof(string) || type.IsValueType) continue;
-					var value = type.IsArray ? Array.CreateInstance(type.GetElementType(), 0) : Activator.CreateInstance(type, true);
+					var value = type.IsArray ? Array.CreateInstance(type.GetElementType(), 0) : New(type);
 					if (!type.IsArray && !(value is IList)) InitSerialized(value, depth + 1);
 					field.SetValue(obj, value);
 				}
 			}
+		}
+
+		static object New(Type type)
+		{
+			return type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+				? Activator.CreateInstance(type, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
 		}
 
 		static bool IsSerialized(FieldInfo field)
@@ -408,7 +414,7 @@ namespace UnityEngine
 			}
 			var type = value.GetType();
 			if (type.IsPrimitive || type.IsEnum || depth > 10) return value;
-			var instance = type.IsValueType ? value : Activator.CreateInstance(type, true);
+			var instance = type.IsValueType ? value : New(type);
 			CopyFields(value, instance, map, depth + 1);
 			return instance;
 		}

@@ -11,7 +11,7 @@ namespace UnityEngine
 	{
 		internal bool destroyed;
 
-		public string name { get; set; }
+		public virtual string name { get; set; }
 
 		public static bool operator ==(Object a, Object b)
 		{
@@ -272,7 +272,7 @@ namespace UnityEngine
 		internal bool awoken;
 		internal bool live;
 
-		public new string name
+		public override string name
 		{
 			get { return gameObject.name; }
 			set { gameObject.name = value; }
