@@ -36,6 +36,13 @@ namespace Start
 			sword.endTurnGroup = endTurn.AddComponent<CanvasGroup>();
 			sword.endTurnButton = Kit.Button(endTurn, "Button", "End Turn");
 
+			sword.playerAbilityDefs = SwordAbilities(prefabs);
+			obj.SetActive(true);
+			return sword;
+		}
+
+		static List<PlayerAbilityDefinition> SwordAbilities(Transform prefabs)
+		{
 			var shake = Shake("Sword Hit Shake");
 			var hit = HitEffect(prefabs);
 			var trail = TrailEffect(prefabs);
@@ -109,13 +116,11 @@ namespace Start
 
 			var endTurnAbility = Ability<EndTurnDefinition>("End Turn", 0, 0, "Lose all charge.", "");
 
-			sword.playerAbilityDefs = new List<PlayerAbilityDefinition>
+			return new List<PlayerAbilityDefinition>
 			{
 				basicStrike, shortStrike, superStrike, basicPierce, cautiousStrike, ricochet, shieldBash, frenzy,
 				adrenalineAbility, pulverize, shatteringBlow, scalestorm, sideStep, slide, endTurnAbility,
 			};
-			obj.SetActive(true);
-			return sword;
 		}
 
 		public static WeaponViewController Bow(GameObject canvas, Transform prefabs)

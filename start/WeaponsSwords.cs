@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using BeastBreaker;
 using BeastBreaker.Player.Ability;
 using BeastBreaker.Player.Weapons;
@@ -29,45 +30,8 @@ namespace Start
 			sword.endTurnGroup = endTurn.AddComponent<CanvasGroup>();
 			sword.endTurnButton = Kit.Button(endTurn, "Button", "End Turn");
 
-			var shake = Shake("Sword Hit Shake");
-			var hit = HitEffect(prefabs);
-			var trail = TrailEffect(prefabs);
-
-			var basicStrike = Ability<BasicStrikeDefinition>("Basic Strike", 0, 5, "Gain 1 charge for each object hit.", "Deal [damage] damage on each hit.");
-			basicStrike.baseDamage = 1;
-			basicStrike.damageShake = shake;
-			basicStrike.hitEffect = hit;
-
-			var shortStrike = Ability<ShortStrikeDefinition>("Short Strike", 0, 3, "", "Deal [damage] damage on the first hit only.");
-			shortStrike.baseDamage = 2;
-			shortStrike.damageShake = shake;
-			shortStrike.hitEffect = hit;
-
-			var basicPierce = Ability<BasicPierceDefinition>("Basic Pierce", 1, 6, "", "Pass through scales, dealing [damage] damage to each one.");
-			basicPierce.baseDamage = 1;
-			basicPierce.damageShake = shake;
-			basicPierce.trailEffect = trail;
-			basicPierce.hitEffect = hit;
-			basicPierce.doesModifyCollision = true;
-			basicPierce.collisionModifier = new CollisionModifier { type = CollisionModifier.Type.Remove, priority = 10, layers = new List<GameLayer> { GameLayer.BeastScale } };
-
-			var cautiousStrike = Ability<CautiousStrikeDefinition>("Cautious Strike", 0, 4, "", "Gain 1 block for each object hit. Deal [damage] damage on each hit.");
-			cautiousStrike.baseDamage = 1;
-			cautiousStrike.damageShake = shake;
-
-			var ricochet = Ability<RicochetDefinition>("Ricochet", 1, 9, "", "Deal [damage] damage on each hit.");
-			ricochet.baseDamage = 1;
-			ricochet.damageShake = shake;
-			ricochet.hitEffect = hit;
-
-			var shieldBash = Ability<ShieldBashDefinition>("Shield Bash", 0, 5, "Lose all block.", "Deal [damage] damage on each hit.");
-			shieldBash.baseDamage = 2;
-			shieldBash.damageShake = shake;
-
-			var sideStep = Ability<SideStepDefinition>("Side Step", 0, 2, "", "A short move.");
-			sideStep.baseDamage = 0;
-
-			sword.playerAbilityDefs = new List<PlayerAbilityDefinition> { basicStrike, shortStrike, basicPierce, cautiousStrike, ricochet, shieldBash, sideStep };
+			var names = new[] { "Basic Strike", "Short Strike", "Basic Pierce", "Cautious Strike", "Ricochet", "Shield Bash", "Side Step" };
+			sword.playerAbilityDefs = SwordAbilities(prefabs).Where(d => names.Contains(d.name)).ToList();
 			obj.SetActive(true);
 			return sword;
 		}
