@@ -116,19 +116,15 @@ namespace Start
 			{
 				foreach (var projectile in Projectile.allProjectiles.Where(watched.Add).ToList())
 				{
-					projectile.onTakeStep += (step, path) => Console.WriteLine($"  {projectile.name} step {step} at {Point(projectile.transform.position)}");
+					projectile.onTakeStep += (step, path) => Console.WriteLine($"  {projectile.name} step {step} at {Host.Point(projectile.transform.position)}");
 					projectile.onAoeOverlap += (entities, path) => Console.WriteLine($"  {projectile.name}'s area catches {Names(entities)}");
-					projectile.onImpact += (impact, path) => Console.WriteLine($"  {projectile.name} {(impact.isPierce ? "pierces" : impact.isBounce ? "bounces off" : "hits")} {Names(impact.hitEntities)} at {Point(impact.pos)}");
+					projectile.onImpact += (impact, path) => Console.WriteLine($"  {projectile.name} {(impact.isPierce ? "pierces" : impact.isBounce ? "bounces off" : "hits")} {Names(impact.hitEntities)} at {Host.Point(impact.pos)}");
 				}
 			};
 			host.showWorld = () => ShowWorld(fightManager);
 			host.waiting = () => choice.gameObject.activeSelf || fightOver.gameObject.activeSelf || AwaitsShot(fightManager);
 			root.SetActive(true);
-		}
-
-		static string Point(Vector2 p)
-		{
-			return $"({Mathf.Round(p.x) + 0f:0}, {Mathf.Round(p.y) + 0f:0})";
+			UnityEngine.Random.InitState(int.Parse(host.Option("seed", "1")));
 		}
 
 		static string Names(List<Entity> entities)
@@ -141,10 +137,10 @@ namespace Start
 			if (fightManager.beast == null) return;
 			Console.WriteLine("  World:");
 			var avatar = fightManager.avatar;
-			Console.WriteLine($"    Avatar at {Point(avatar.transform.position)}  health {avatar.entity.health.amount}/{avatar.entity.health.max}");
+			Console.WriteLine($"    Avatar at {Host.Point(avatar.transform.position)}  health {avatar.entity.health.amount}/{avatar.entity.health.max}");
 			foreach (var part in fightManager.beast.GetComponentsInChildren<Entity>(true))
 			{
-				Console.WriteLine($"    {part.name} at {Point(part.transform.position)}  " + (part.isAlive ? $"health {part.health.amount}" : "destroyed"));
+				Console.WriteLine($"    {part.name} at {Host.Point(part.transform.position)}  " + (part.isAlive ? $"health {part.health.amount}" : "destroyed"));
 			}
 		}
 

@@ -117,7 +117,8 @@ namespace Start
 			switch (verb)
 			{
 				case "show":
-					Show();
+					if (rest == "") Show();
+					else ShowObject(rest);
 					break;
 				case "click":
 					Click(rest);
@@ -133,7 +134,8 @@ namespace Start
 					UnityEngine.Input.PressKey(Enum.Parse<KeyCode>(rest, true));
 					break;
 				case "action":
-					Rewired.ReInput.Press(int.Parse(rest));
+					var action = rest.Split(' ', 2);
+					Rewired.ReInput.Press(int.Parse(action[0]), action.Length > 1 ? action[1] : null);
 					break;
 				case "hover":
 					var target = Find(rest, go => go.GetComponentInParent<UnityEngine.EventSystems.IPointerEnterHandler>() != null);
@@ -147,6 +149,9 @@ namespace Start
 					break;
 				case "menu":
 					Menu(rest);
+					break;
+				case "move":
+					Move(rest);
 					break;
 				case "connect":
 					Rewired.ReInput.Connect(rest);
@@ -162,7 +167,7 @@ namespace Start
 					}
 					break;
 				default:
-					Console.WriteLine("Verbs: show | click <label> [#n] | aim <x> <y> | fire | key <KeyCode> | action <id> | hover <label> | unhover | link <id> | menu <object> / <item> | connect <controller> | disconnect <controller> | wait <seconds> | quit");
+					Console.WriteLine("Verbs: show [object] | click <label> [#n] | aim <x> <y> | fire | key <KeyCode> | action <id> [controller] | hover <label> | unhover | link <id> | menu <object> / <item> | move <object> <x> <y> | connect <controller> | disconnect <controller> | wait <seconds> | quit");
 					break;
 			}
 		}
@@ -270,7 +275,7 @@ namespace Start
 			var parts = rest.Split('/', 2);
 			var name = parts[0].Trim();
 			var item = parts.Length > 1 ? parts[1].Trim() : "";
-			var target = Engine.SceneObjects(true).FirstOrDefault(go => go.name.Equals(name, StringComparison.OrdinalIgnoreCase));
+			var target = Named(name);
 			var method = target?.GetComponents<Component>().SelectMany(c => c.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
 				.Where(m => m.GetCustomAttribute<ContextMenu>()?.menuItem == item).Select(m => (c, m))).FirstOrDefault();
 			if (method?.m == null)
@@ -286,6 +291,87 @@ namespace Start
 			{
 				Debug.LogException(e.InnerException);
 			}
+		}
+
+		static GameObject Named(string name)
+		{
+			return Engine.SceneObjects(false).Concat(Engine.SceneObjects(true)).FirstOrDefault(go => go.name.Equals(name, StringComparison.OrdinalIgnoreCase));
+		}
+
+		void Move(string rest)
+		{
+			var match = Regex.Match(rest, @"^(.+?)\s+(-?[\d.]+)\s+(-?[\d.]+)$");
+			var target = match.Success ? Named(match.Groups[1].Value) : null;
+			if (target == null)
+			{
+				Console.WriteLine("No object called \"" + (match.Success ? match.Groups[1].Value : rest) + "\" to move to x y.");
+				return;
+			}
+			target.transform.localPosition = new Vector3(float.Parse(match.Groups[2].Value), float.Parse(match.Groups[3].Value), target.transform.localPosition.z);
+		}
+
+		void ShowObject(string name)
+		{
+			var target = Named(name);
+			if (target == null)
+			{
+				Console.WriteLine("No object called \"" + name + "\".");
+				return;
+			}
+			Console.WriteLine("-- " + target.name + " --");
+			Detail(target, target.transform, 0);
+		}
+
+		/// <summary>
+		/// One line an object: its place (in the world for the shown object, else in the shown object's
+		/// space when it is not its parent's), its turn, its polygon colliders' points, its mesh, its
+		/// vertex colours and its property block; then its children.
+		/// </summary>
+		static void Detail(GameObject go, Transform frame, int depth)
+		{
+			Vector2 Local(Vector3 p) => go.transform == frame ? go.transform.InverseTransformPoint(p) : frame.InverseTransformPoint(p);
+			var at = go.transform == frame ? " at " + Point(go.transform.position)
+				: (Vector2)go.transform.position != (Vector2)go.transform.parent.position ? " at " + Point(frame.InverseTransformPoint(go.transform.position)) : "";
+			var parts = new List<string> { go.name + at };
+			var angle = Mathf.DeltaAngle(0f, go.transform.eulerAngles.z);
+			if (Mathf.Abs(angle) >= 0.5f) parts.Add($"turned {Mathf.Round(angle) + 0f:0}°");
+			if (!go.activeSelf) parts.Add("inactive");
+			foreach (var collider in go.GetComponents<PolygonCollider2D>())
+			{
+				var points = collider.points.Select(p => Local(go.transform.TransformPoint(p))).ToList();
+				var min = new Vector2(points.Min(p => p.x), points.Min(p => p.y));
+				var max = new Vector2(points.Max(p => p.x), points.Max(p => p.y));
+				parts.Add($"collider {points.Count} points {Point(min)} to {Point(max)}");
+			}
+			var mesh = go.GetComponent<MeshFilter>()?.sharedMesh;
+			if (mesh != null) parts.Add($"mesh {mesh.vertices.Length} vertices");
+			var renderer = go.GetComponent<Renderer>();
+			if (renderer != null)
+			{
+				var streams = (renderer as MeshRenderer)?.additionalVertexStreams;
+				if (streams != null && streams.colors.Length > 0)
+				{
+					parts.Add("colours " + string.Join(" ", streams.vertices.Zip(streams.colors, (v, c) => Point(v) + " " + Hex(c))));
+				}
+				var block = new MaterialPropertyBlock();
+				renderer.GetPropertyBlock(block);
+				if (!block.isEmpty) parts.Add("block " + block);
+			}
+			Console.WriteLine(new string(' ', depth * 2) + string.Join("  ", parts));
+			foreach (var child in Children(go).ToList())
+			{
+				Detail(child, frame, depth + 1);
+			}
+		}
+
+		public static string Point(Vector2 p)
+		{
+			return $"({Mathf.Round(p.x) + 0f:0}, {Mathf.Round(p.y) + 0f:0})";
+		}
+
+		static string Hex(Color c)
+		{
+			return "#" + string.Concat(new[] { c.r, c.g, c.b }.Select(v => Mathf.RoundToInt(Mathf.Clamp01(v) * 255f).ToString("X2")));
 		}
 
 		void Click(string rest)

@@ -100,10 +100,8 @@ namespace BeastBreaker.Rendering
             {
                 // Example: bounds (0,0)-(2,4) and vertex (1,1) give pos (0.5, 0.25).
                 Vector2 pos = Vo.VoHelp.Delerp((Vector3)min, (Vector3)max, temp.vertices[i]);
-                // Lerp runs from the right color toward the left, so pos.x of 0 yields the
-                // right-hand corner.
-                Color cTop = Color.Lerp(trColor, tlColor, pos.x);
-                Color cBot = Color.Lerp(brColor, blColor, pos.x);
+                Color cTop = Color.Lerp(tlColor, trColor, pos.x);
+                Color cBot = Color.Lerp(blColor, brColor, pos.x);
                 colors[i] = Color.Lerp(cBot, cTop, pos.y);
             }
             temp.colors = colors;

@@ -434,6 +434,7 @@ namespace UnityEngine
 			Time.timeScale = 1f;
 			Resources.assets.Clear();
 			Input.Reset();
+			TMPro.TMP_TextUtilities.hoveredLink = null;
 			Rewired.ReInput.Reset();
 		}
 	}

@@ -38,6 +38,12 @@ namespace UnityEngine
 			block.Clear();
 			if (properties != null) block.CopyFrom(properties);
 		}
+
+		public void GetPropertyBlock(MaterialPropertyBlock dest)
+		{
+			dest.Clear();
+			dest.CopyFrom(block);
+		}
 	}
 
 	public class SpriteRenderer : Renderer
@@ -169,6 +175,16 @@ namespace UnityEngine
 		public float GetFloat(string name) => values.TryGetValue(name, out var v) && v is float f ? f : 0f;
 		public Vector4 GetVector(string name) => values.TryGetValue(name, out var v) && v is Vector4 x ? x : default;
 		public Texture GetTexture(string name) => values.TryGetValue(name, out var v) ? v as Texture : null;
+		public bool isEmpty => values.Count == 0;
+
+		public override string ToString() => string.Join(", ", values.Select(pair => pair.Key + " " + pair.Value switch
+		{
+			float f => f.ToString("0.##"),
+			Vector4 v => $"({v.x:0.##}, {v.y:0.##}, {v.z:0.##}, {v.w:0.##})",
+			Object o => o.name,
+			null => "none",
+			var other => other.ToString(),
+		}));
 
 		public void Clear()
 		{
@@ -386,10 +402,15 @@ namespace UnityEngine
 		public static int width => 1920;
 		public static int height => 1080;
 		public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
-		public static Resolution[] resolutions => new[] { new Resolution { width = 1920, height = 1080 } };
+		public static Resolution[] resolutions => new[] { new Resolution { width = 1280, height = 720 }, new Resolution { width = 1920, height = 1080 }, new Resolution { width = 2560, height = 1440 } };
+		public static Resolution currentResolution { get; private set; } = new Resolution { width = 1920, height = 1080 };
+		public static bool fullScreen { get; private set; }
 
 		public static void SetResolution(int width, int height, bool fullscreen)
 		{
+			currentResolution = new Resolution { width = width, height = height };
+			fullScreen = fullscreen;
+			Debug.Log($"Screen: {width} x {height}" + (fullscreen ? ", full screen" : ""));
 		}
 	}
 

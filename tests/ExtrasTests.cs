@@ -1,0 +1,193 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.RegularExpressions;
+using UnityEngine;
+using Vo;
+using Xunit;
+
+namespace Tests
+{
+	public class ExtrasTests
+	{
+		static readonly List<Vector2> hardOutline = new List<Vector2>
+		{
+			new Vector2(-250, -150), new Vector2(-150, -250), new Vector2(150, -250), new Vector2(250, -150),
+			new Vector2(250, 150), new Vector2(150, 250), new Vector2(-150, 250), new Vector2(-250, 150),
+		};
+
+		static readonly string[] patterns = { "Single Pattern", "Grid Pattern", "Hex Pattern", "Circles Pattern", "Penrose Pattern" };
+
+		static void InOrder(string output, params string[] parts)
+		{
+			var at = 0;
+			foreach (var part in parts)
+			{
+				var found = output.IndexOf(part, at);
+				Assert.True(found >= 0, $"\"{part}\" missing after position {at}");
+				at = found + part.Length;
+			}
+		}
+
+		static List<string> Shows(string output)
+		{
+			return output.Split("\n> ").Where(s => s.StartsWith("show")).ToList();
+		}
+
+		static Transform Find(string name)
+		{
+			return Engine.SceneObjects(false).First(go => go.name == name).transform;
+		}
+
+		static string[] Previews()
+		{
+			return patterns.Select(p => "menu " + p + " / Show Preview").ToArray();
+		}
+
+		/// <summary>
+		/// How far a point lies outside the convex hard outline (negative inside).
+		/// </summary>
+		static float Outside(Vector2 p)
+		{
+			return Enumerable.Range(0, hardOutline.Count).Max(i =>
+			{
+				var a = hardOutline[i];
+				var edge = (hardOutline[(i + 1) % hardOutline.Count] - a).normalized;
+				return Vector2.Dot(p - a, new Vector2(edge.y, -edge.x));
+			});
+		}
+
+		[Fact]
+		public void HoverOpensAbilityAndStatusDetailsALinkOpensItsPopupAndLeavingClosesThem()
+		{
+			var output = Play.Fight("--seed 2", "click Sword", "hover Basic Strike", "show", "hover Adrenaline", "hover Gain 3 Adrenaline.",
+				"link StatusEffects/Adrenaline", "show", "link", "unhover", "show", "click Basic Strike", "aim 0 0", "fire", "click Adrenaline", "fire",
+				"hover Adrenaline", "show", "unhover", "show");
+			var shows = Shows(output);
+
+			InOrder(shows[0], "[End Turn]", "Basic Strike", "Gain 1 charge for each object hit.", "Move  Deal 1 damage on each hit.", "World:");
+			InOrder(shows[1], "[End Turn]", "Adrenaline", "Gain 3 Adrenaline.", "Status Effect", "World:");
+			Assert.DoesNotContain("Gain 3 Adrenaline.", shows[2]);
+			Assert.DoesNotContain("Status Effect", shows[2]);
+			InOrder(output, "> fire", "Adrenaline Ability: Apply Status");
+			InOrder(shows[3], "[End Turn]", "Adrenaline  Your next move goes 3 steps further.", "World:");
+			Assert.DoesNotContain("Your next move", shows[4]);
+		}
+
+		[Fact]
+		public void ShowPreviewBuildsEachPatternsScalesWithMeshesAndColliders()
+		{
+			var output = Play.Fight("--seed 1", Previews().Append("menu Grid Pattern / Show Preview").Concat(patterns.Select(p => "show " + p)).ToArray());
+			var shows = Shows(output);
+
+			Assert.Equal(new[] { 1, 25, 35, 24, 42 }, shows.Select(s => Regex.Matches(s, @"Scale \[\d+\]").Count));
+			Assert.All(shows, s => Assert.Single(Regex.Matches(s, "Mesh Preview")));
+			InOrder(shows[0], "Scale [0]  collider 16 points (-252, -252) to (252, 252)", "InnerScale  mesh 8 vertices", "OuterScale  mesh 16 vertices");
+			InOrder(shows[1], "Scale [7] at (183, 183)  collider 9 points (148, 148) to (252, 252)", "InnerScale  mesh 3 vertices");
+			InOrder(shows[4], "Scale [0] at (", "InnerScale  mesh 4 vertices");
+		}
+
+		[Fact]
+		public void EntityMenuItemsDamageAndKillTheBeastsParts()
+		{
+			var output = Play.Fight("--seed 2", "click Sword", "menu Scale 2 / Damage", "menu Organ / Damage", "show", "menu Core / Die");
+
+			InOrder(output, "> show", "Core at (0, 0)  health 3", "Scale 2 at (0, 260)  destroyed", "Organ at (450, 0)  health 1",
+				"> menu Core / Die", "Queued End Fight Reaction: BeastDefeated", "Phase: END");
+		}
+
+		[Fact]
+		public void RefreshMeshesColoursEachCornerOfTheColourMesh()
+		{
+			var output = Play.Fight("--seed 1", "show Color Panel", "menu Color Panel / Refresh Meshes", "show Color Panel");
+			var shows = Shows(output);
+
+			Assert.DoesNotContain("colours", shows[0]);
+			Assert.Contains("colours (-100, -100) #0000FF (100, -100) #FFFFFF (100, 100) #00FF00 (-100, 100) #FF0000", shows[1]);
+		}
+
+		[Fact]
+		public void EditModeComponentsFillTheirPropertyBlocksAndSnapNothingInPlay()
+		{
+			var output = Play.Fight("--seed 1", "show Glass Tile", "show Backdrop", "show Grid Pattern");
+
+			InOrder(output, "Glass Tile at (-1000, -3000)  collider 6 points (-100, -87) to (100, 87)",
+				"Inner  mesh 6 vertices  block SpriteRotation 45, SpriteTiling (-0.5, 0.5, 0, 0), SpriteOffset (0.25, 0, 0, 0), GlossTilt 3, ColorTilt ",
+				"Backdrop at (0, -3000)  mesh 4 vertices  block Sprite Stone, SpriteRotation 0, SpriteTiling (0.5, -0.75, 0, 0), SpriteOffset (0, 0, 0, 0)",
+				"Soft Outline  collider 4 points (-250, -250) to (250, 250)");
+		}
+
+		[Fact]
+		public void MovingTheTargetTurnsTheArmToItAndFlipBendsTheOtherWay()
+		{
+			var output = Play.Fight("--seed 1", "show Arm", "move Arm Target 100 100", "move Flipped Arm Target 100 100", "show Arm", "show Flipped Arm");
+			var shows = Shows(output);
+
+			InOrder(shows[0], "Elbow at (100, 0)\n", "Hand at (200, 0)\n", "Arm Target at (200, 0)");
+			InOrder(shows[1], "Shoulder\n", "Elbow at (100, 0)  turned 90°", "Hand at (100, 100)\n", "Arm Target at (100, 100)");
+			InOrder(shows[2], "Shoulder  turned 90°", "Elbow at (0, 100)\n", "Hand at (100, 100)\n", "Flipped Arm Target at (100, 100)");
+		}
+
+		[Fact]
+		public void ControllerChangesAreLoggedAndSwitchTheCursor()
+		{
+			var output = Play.Fight("--seed 1", "aim 100 100", "connect Pad", "action 0 Pad", "disconnect Pad", "aim 0 0");
+
+			InOrder(output, "> aim 100 100", "New active controller: Mouse", "Cursor shown", "> action 0 Pad", "New active controller: Pad [", "Cursor hidden",
+				"> disconnect Pad", "Controller disconnected.", "> aim 0 0", "New active controller: Mouse", "Cursor shown");
+		}
+
+		[Fact]
+		public void ResolutionHackPicksTheLastResolutionAndDebugUIShowsItsText()
+		{
+			var output = Play.Fight("--seed 1", "show");
+
+			InOrder(output, "Screen: 2560 x 1440, full screen", "> show", "  not implemented");
+			Assert.Equal(0, QualitySettings.vSyncCount);
+		}
+
+		[Fact]
+		public void PatternsAreClippedToTheHardOutlineAndTilingsCoverIt()
+		{
+			Play.Fight("--seed 1", Previews());
+
+			foreach (var name in patterns)
+			{
+				var generator = Find(name);
+				var scales = generator.Find("Mesh Preview").Cast<Transform>().ToList();
+				Vector2 Local(Transform t, Vector2 p) => generator.InverseTransformPoint(t.TransformPoint(p));
+				Assert.All(scales, scale => Assert.All(scale.GetComponent<PolygonCollider2D>().points, p => Assert.InRange(Outside(Local(scale, p)), -300f, 2.01f)));
+				var inners = scales.Select(s => s.Find("InnerScale")).Select(t => t.GetComponent<MeshFilter>().sharedMesh.vertices.Select(v => Local(t, v)).ToList()).ToList();
+				Assert.All(inners, inner => Assert.All(inner, p => Assert.InRange(Outside(p), -300f, 0.01f)));
+				if (name != "Grid Pattern" && name != "Hex Pattern") continue;
+				for (var x = -240f; x <= 240f; x += 20f)
+				{
+					for (var y = -240f; y <= 240f; y += 20f)
+					{
+						var p = new Vector2(x + 3f, y + 7f);
+						if (Outside(p) > -60f) continue;
+						Assert.Contains(scales, s => s.GetComponent<PolygonCollider2D>().OverlapPoint(generator.TransformPoint(p)));
+						Assert.InRange(inners.Count(inner => VoHelp2D.IsPointInPolygon(p, inner)), 0, 1);
+					}
+				}
+			}
+		}
+
+		[Fact]
+		public void TheArmBendsByTheLawOfCosinesAndStraightensTowardATargetOutOfReach()
+		{
+			float Bend(string arm) => Vector2.SignedAngle(Find(arm).Find("Shoulder/Elbow").position - Find(arm).Find("Shoulder").position,
+				Find(arm).Find("Shoulder/Elbow/Hand").position - Find(arm).Find("Shoulder/Elbow").position);
+			Vector2 Hand(string arm) => Find(arm).InverseTransformPoint(Find(arm).Find("Shoulder/Elbow/Hand").position);
+			var bend = 180f - Mathf.Acos((100f * 100f + 100f * 100f - 150f * 150f) / (2f * 100f * 100f)) * Mathf.Rad2Deg;
+
+			Play.Fight("--seed 1", "move Arm Target 100 100", "move Flipped Arm Target 100 100", "move Arm Target 0 150", "move Flipped Arm Target 0 150");
+			Assert.Equal(bend, Bend("Arm"), 2);
+			Assert.Equal(-bend, Bend("Flipped Arm"), 2);
+			Assert.True(Vector2.Distance(new Vector2(0, 150), Hand("Arm")) < 0.01f && Vector2.Distance(new Vector2(0, 150), Hand("Flipped Arm")) < 0.01f);
+
+			Play.Fight("--seed 1", "move Arm Target 400 300");
+			Assert.Equal(0f, Bend("Arm"), 2);
+			Assert.True(Vector2.Distance(new Vector2(160, 120), Hand("Arm")) < 0.01f);
+		}
+	}
+}
