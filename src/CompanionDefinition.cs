@@ -28,6 +28,6 @@ public class CompanionDefinition : ScriptableData
     /// </summary>
     public Companion GetNewInstance()
     {
-        return Activator.CreateInstance(scriptClass, this) as Companion;
+        return Activator.CreateInstance(scriptClass, new object[] { this }) as Companion;
     }
 }

@@ -51,7 +51,7 @@ public class CompanionViewController : MonoBehaviour
         selectedCompanion = companion;
         selectedCompanion.onDeselect += OnDeselectActiveCompanion;
 
-        // Kept until the avatar leaves its cell, even after deselection, so leave-cell effects
+        // Kept until the avatar leaves its cell, even after it is used, so leave-cell effects
         // still run.
         activeCompanions.Add(selectedCompanion);
         view.ShowPrompt(companion);
@@ -67,6 +67,7 @@ public class CompanionViewController : MonoBehaviour
     void OnDeselectActiveCompanion()
     {
         selectedCompanion.onDeselect -= OnDeselectActiveCompanion;
+        if (!selectedCompanion.wasUsed) activeCompanions.Remove(selectedCompanion);
         view.ShowCompanions(companions);
     }
 

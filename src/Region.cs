@@ -230,10 +230,10 @@ public class Region
                     (neighbor.regionObject.definition.blocksPath || avoidObjects.Contains(neighbor.regionObject.definition))) continue;
                 if (closed.Contains(neighbor)) continue;
 
-                float score = gScore[curr] - 1;
+                float score = gScore[curr] + 1;
 
                 if (!open.Contains(neighbor)) open.Add(neighbor);
-                else if (score < gScore[neighbor]) continue;
+                else if (score >= gScore[neighbor]) continue;
 
                 prev[neighbor] = curr;
                 gScore[neighbor] = score;
@@ -258,11 +258,11 @@ public class Region
     }
 
     /// <summary>
-    /// Squared pixel distance between cell centres.
+    /// Pixel distance between cell centres.
     /// </summary>
     float GetHeuristicEstimate(RegionCell a, RegionCell b)
     {
         var v = a.GetPixelPosition() - b.GetPixelPosition();
-        return v.sqrMagnitude;
+        return v.magnitude;
     }
 }

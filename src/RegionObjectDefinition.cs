@@ -60,7 +60,7 @@ public class RegionObjectDefinition : ScriptableData
     /// </summary>
     public RegionObject GetNewInstance()
     {
-        return Activator.CreateInstance(scriptClass, this) as RegionObject;
+        return Activator.CreateInstance(scriptClass, new object[] { this }) as RegionObject;
     }
 
 }

@@ -140,8 +140,25 @@ namespace Start
 			Console.WriteLine($"    Avatar at {Host.Point(avatar.transform.position)}  health {avatar.entity.health.amount}/{avatar.entity.health.max}");
 			foreach (var part in fightManager.beast.GetComponentsInChildren<Entity>(true))
 			{
-				Console.WriteLine($"    {part.name} at {Host.Point(part.transform.position)}  " + (part.isAlive ? $"health {part.health.amount}" : "destroyed"));
+				Console.WriteLine($"    {part.name} at {Host.Point(part.transform.position)}  " + State(part));
 			}
+			foreach (var spawned in Spawnable.allSpawnables.Where(s => s != fightManager.beast.spawnable && s.activeEffect != null)
+				.OrderBy(s => s.transform.position.x).ThenBy(s => s.transform.position.y).ThenBy(s => s.transform.localScale.x).ToList())
+			{
+				var attack = spawned.GetComponentInChildren<BeastAttack>(true);
+				Console.WriteLine($"    {spawned.name} at {Host.Point(spawned.transform.position)}  size {spawned.transform.localScale.x:0.##}"
+					+ (spawned.entity != null ? "  " + State(spawned.entity) : "")
+					+ (attack == null ? "" : attack.gameObject.activeInHierarchy && attack.meshGenerator.meshRenderer.enabled ? "  attack shown" : "  attack hidden"));
+				foreach (var part in spawned.GetComponentsInChildren<Entity>(true).Where(e => e != spawned.entity))
+				{
+					Console.WriteLine($"      {part.name} at {Host.Point(part.transform.position)}  " + State(part));
+				}
+			}
+		}
+
+		static string State(Entity part)
+		{
+			return !part.gameObject.activeInHierarchy ? "hidden" : part.isAlive ? $"health {part.health.amount}" : "destroyed";
 		}
 
 		static bool AwaitsShot(FightManager fightManager)

@@ -23,6 +23,7 @@ namespace Start
 		{
 			{ "expedition", "ExpeditionProto" },
 			{ "fight", "TestSetup" },
+			{ "region", "Region" },
 		};
 
 		public TMP_Text logText;
@@ -103,6 +104,9 @@ namespace Start
 				case "TestSetup":
 					FightScene.Build(this);
 					break;
+				case "Region":
+					RegionScene.Build(this);
+					break;
 				default:
 					Console.WriteLine("No scene named " + scene);
 					break;
@@ -129,6 +133,10 @@ namespace Start
 					break;
 				case "fire":
 					UnityEngine.Input.PressMouse(0);
+					break;
+				case "tap":
+					var at = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(float.Parse).ToArray();
+					Vo.VoInput.Tap(Camera.main.WorldToScreenPoint(new Vector3(at[0], at[1], 0f)));
 					break;
 				case "key":
 					UnityEngine.Input.PressKey(Enum.Parse<KeyCode>(rest, true));
@@ -167,7 +175,7 @@ namespace Start
 					}
 					break;
 				default:
-					Console.WriteLine("Verbs: show [object] | click <label> [#n] | aim <x> <y> | fire | key <KeyCode> | action <id> [controller] | hover <label> | unhover | link <id> | menu <object> / <item> | move <object> <x> <y> | connect <controller> | disconnect <controller> | wait <seconds> | quit");
+					Console.WriteLine("Verbs: show [object] | click <label> [#n] | aim <x> <y> | fire | tap <x> <y> | key <KeyCode> | action <id> [controller] | hover <label> | unhover | link <id> | menu <object> / <item> | move <object> <x> <y> | connect <controller> | disconnect <controller> | wait <seconds> | quit");
 					break;
 			}
 		}

@@ -45,6 +45,7 @@ namespace BeastBreaker.Beasts
 // HIDDEN ===========================================================================================
 
         public  DamageZoneTarget          damageTarget         = DamageZoneTarget.AvatarsOnly;
+        public  DamageZoneValue           damageZone;
 
         private Beast                     _beast;
 
@@ -136,6 +137,7 @@ namespace BeastBreaker.Beasts
             meshGenerator               = GetComponent<MeshGenerator>();
 
             overlappingEntities         = new List<Entity>();
+            damageZone.magnitude.SetAmount(damageZone.startingMagnitude);
         }
 
         /// <summary>
@@ -191,6 +193,11 @@ namespace BeastBreaker.Beasts
 
         public  void            TriggerAttackDeprecated()
         {
+            EvaluateAllOverlappingEntities();
+            foreach (Entity entity in overlappingEntities)
+            {
+                damageZone.def.OnEntityStopMove(entity, this, damageZone);
+            }
         }
 
         public  List<Entity>    GetAllPossibleEntities()

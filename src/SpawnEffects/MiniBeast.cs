@@ -16,6 +16,9 @@ namespace BeastBreaker.SpawnEffects {
         public MiniBeastDefinition def { get { return definition as MiniBeastDefinition; } }
 
         public override void OnSpawned(Spawnable spawnable) {
+            var stats = FightManager.I.beast.stats;
+            spawnable.beast.stats = spawnable.beast.GenerateBaseStats((int)stats.level, stats.element);
+            spawnable.beast.Setup();
         }
 
         public override void OnUnspawned(Spawnable spawnable) {
