@@ -40,6 +40,11 @@ namespace Vo
 
 		public static VoInput I => SingletonManager<VoInput>.I;
 
+		internal static void Reset()
+		{
+			tapFrame = slideFrame = -1;
+		}
+
 		public static void Tap(Vector2 screenPos)
 		{
 			tap = new Tap(screenPos);

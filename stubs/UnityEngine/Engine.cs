@@ -435,6 +435,7 @@ namespace UnityEngine
 			Resources.assets.Clear();
 			Input.Reset();
 			TMPro.TMP_TextUtilities.hoveredLink = null;
+			Vo.VoInput.Reset();
 			Rewired.ReInput.Reset();
 		}
 	}
