@@ -108,14 +108,14 @@ namespace Start
 			var beastObj = Kit.Obj("Beast", root, false);
 			var beastView = beastObj.AddComponent<ProtoBeastView>();
 			beastView.nameField = Kit.Text(beastObj, "Name");
-			beastView.healthView = Label(beastObj, "Health");
-			beastView.scalesView = Label(beastObj, "Scales");
-			beastView.fleeView = Label(beastObj, "Turns Until Flee");
-			beastView.attackCountView = Label(beastObj, "Attack Zones");
-			beastView.attackCountView2 = Label(beastObj, "Attacks Threatening", "{value}");
-			beastView.attackDamageView = Label(beastObj, "Attack Damage", "{value}");
-			beastView.moneyView = Label(beastObj, "Shards on Ground", "{value}");
-			beastView.stunAttackCount = Label(beastObj, "Stunned Attacks", "{value}");
+			beastView.healthView = Kit.Label(beastObj, "Health", "{value}/{max}");
+			beastView.scalesView = Kit.Label(beastObj, "Scales", "{value}/{max}");
+			beastView.fleeView = Kit.Label(beastObj, "Turns Until Flee", "{value}/{max}");
+			beastView.attackCountView = Kit.Label(beastObj, "Attack Zones", "{value}/{max}");
+			beastView.attackCountView2 = Kit.Label(beastObj, "Attacks Threatening", "{value}");
+			beastView.attackDamageView = Kit.Label(beastObj, "Attack Damage", "{value}");
+			beastView.moneyView = Kit.Label(beastObj, "Shards on Ground", "{value}");
+			beastView.stunAttackCount = Kit.Label(beastObj, "Stunned Attacks", "{value}");
 			beastView.coreChanceField = Row(beastObj, "Core Hit Chance");
 			beastView.attackChanceField = Row(beastObj, "Avoid Attack Chance");
 			beastView.moneyChanceField = Row(beastObj, "Pickup Chance");
@@ -212,17 +212,6 @@ namespace Start
 				isPersistent = persistent,
 				alwaysShow = alwaysShow,
 			};
-		}
-
-		static ResourceLabelView Label(GameObject parent, string name, string format = "{value}/{max}")
-		{
-			var row = Kit.Obj(name, parent);
-			Kit.Text(row, "Name", name + ":");
-			var value = Kit.Text(row, "Value");
-			var label = value.gameObject.AddComponent<ResourceLabelView>();
-			label.label = value;
-			label.format = format;
-			return label;
 		}
 
 		static TMP_Text Row(GameObject parent, string name)

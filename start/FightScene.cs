@@ -72,7 +72,7 @@ namespace Start
 			fightViewController.canvasTransform = canvasRect;
 			fightViewController.fightManager = fightManager;
 			fightViewController.beastView = BeastStats(fightUi, prefabs);
-			fightViewController.fleeView = Label(fightUi, "Turns Until Flee");
+			fightViewController.fleeView = Kit.Label(fightUi, "Turns Until Flee", "{value}");
 			fightViewController.damageFlashGroup = Kit.Obj("DamageFlash", fightUi).AddComponent<CanvasGroup>();
 			var fightOverObj = Kit.Obj("FightOver", fightUi, false);
 			var fightOver = fightOverObj.AddComponent<FightOverViewController>();
@@ -192,7 +192,7 @@ namespace Start
 			return settings;
 		}
 
-		static BeastElement Element(string name, RegionStats.EssenceType essence)
+		internal static BeastElement Element(string name, RegionStats.EssenceType essence)
 		{
 			var element = ScriptableObject.CreateInstance<BeastElement>();
 			element.name = name;
@@ -208,18 +208,7 @@ namespace Start
 			return wall.AddComponent<BoxCollider2D>();
 		}
 
-		static ResourceLabelView Label(GameObject parent, string name)
-		{
-			var row = Kit.Obj(name, parent);
-			Kit.Text(row, "Name", name + ":");
-			var value = Kit.Text(row, "Value");
-			var label = value.gameObject.AddComponent<ResourceLabelView>();
-			label.label = value;
-			label.format = "{value}";
-			return label;
-		}
-
-		static BeastStatsView BeastStats(GameObject parent, GameObject prefabs)
+		internal static BeastStatsView BeastStats(GameObject parent, GameObject prefabs)
 		{
 			var obj = Kit.Obj("BeastStats", parent);
 			var stats = obj.AddComponent<BeastStatsView>();
@@ -229,10 +218,10 @@ namespace Start
 			stats.elementView.nameField = Kit.Text(elementObj, "Name");
 			stats.elementView.icon = Kit.Obj("Icon", elementObj).AddComponent<Image>();
 			stats.elementView.banner = Kit.Obj("Banner", elementObj).AddComponent<Image>();
-			stats.levelView = Label(obj, "Level");
-			stats.aggView = Label(obj, "Aggro");
-			stats.strView = Label(obj, "Strength");
-			stats.defView = Label(obj, "Defense");
+			stats.levelView = Kit.Label(obj, "Level", "{value}");
+			stats.aggView = Kit.Label(obj, "Aggro", "{value}");
+			stats.strView = Kit.Label(obj, "Strength", "{value}");
+			stats.defView = Kit.Label(obj, "Defense", "{value}");
 			var modifier = Kit.Obj("Modifier", prefabs);
 			modifier.AddComponent<BeastModifierView>().textField = Kit.Text(modifier, "Text");
 			stats.modifierPool = Kit.Pool(obj, "Modifiers", modifier);

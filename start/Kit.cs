@@ -1,4 +1,5 @@
 using System.IO;
+using BeastBreaker.Resources;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -43,6 +44,17 @@ namespace Start
 			var go = Obj(name, parent);
 			Text(go, "Label", label);
 			return go.AddComponent<Button>();
+		}
+
+		public static ResourceLabelView Label(GameObject parent, string name, string format)
+		{
+			var row = Obj(name, parent);
+			Text(row, "Name", name + ":");
+			var value = Text(row, "Value");
+			var label = value.gameObject.AddComponent<ResourceLabelView>();
+			label.label = value;
+			label.format = format;
+			return label;
 		}
 
 		public static PrefabPool Pool(GameObject parent, string name, GameObject prefab)

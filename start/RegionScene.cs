@@ -45,7 +45,7 @@ namespace Start
 			((RectTransform)canvas.transform).sizeDelta = new Vector2(1920f, 1080f);
 
 			var statsView = Stats(canvas);
-			var beastStatsView = BeastStats(canvas, prefabs);
+			var beastStatsView = FightScene.BeastStats(canvas, prefabs);
 			var bonusObj = Kit.Obj("CrystalBonuses", canvas);
 			Kit.Text(bonusObj, "Header", "Crystal bonuses:");
 			var bonusView = bonusObj.AddComponent<CrystalBonusView>();
@@ -137,9 +137,9 @@ namespace Start
 			};
 			controller.possibleElements = new List<BeastElement>
 			{
-				Element("Ember", RegionStats.EssenceType.Explosive),
-				Element("Venom", RegionStats.EssenceType.Poison),
-				Element("Corrosion", RegionStats.EssenceType.Acid),
+				FightScene.Element("Ember", RegionStats.EssenceType.Explosive),
+				FightScene.Element("Venom", RegionStats.EssenceType.Poison),
+				FightScene.Element("Corrosion", RegionStats.EssenceType.Acid),
 			};
 			controller.availableCompanions = Companions(defs);
 			controller.beastLevel = 3;
@@ -278,61 +278,20 @@ namespace Start
 			return shake;
 		}
 
-		static BeastElement Element(string name, RegionStats.EssenceType essence)
-		{
-			var element = ScriptableObject.CreateInstance<BeastElement>();
-			element.name = name;
-			element.displayName = name;
-			element.essenceMatch = essence;
-			return element;
-		}
-
-		static ResourceLabelView Label(GameObject parent, string name, string format = "{value}")
-		{
-			var row = Kit.Obj(name, parent);
-			Kit.Text(row, "Name", name + ":");
-			var value = Kit.Text(row, "Value");
-			var label = value.gameObject.AddComponent<ResourceLabelView>();
-			label.label = value;
-			label.format = format;
-			return label;
-		}
-
 		static RegionStatsView Stats(GameObject parent)
 		{
 			var obj = Kit.Obj("RegionStats", parent);
 			var stats = obj.AddComponent<RegionStatsView>();
-			stats.turnsView = Label(obj, "Turns");
-			stats.foodView = Label(obj, "Materials");
-			stats.gearView = Label(obj, "Gear");
-			stats.reconView = Label(obj, "Recon", "{value}/{max}");
-			stats.crystalView = Label(obj, "Crystals Eaten", "{value}/{max}");
+			stats.turnsView = Kit.Label(obj, "Turns", "{value}");
+			stats.foodView = Kit.Label(obj, "Materials", "{value}");
+			stats.gearView = Kit.Label(obj, "Gear", "{value}");
+			stats.reconView = Kit.Label(obj, "Recon", "{value}/{max}");
+			stats.crystalView = Kit.Label(obj, "Crystals Eaten", "{value}/{max}");
 			stats.baseGearField = Kit.Text(obj, "BaseGear");
 			stats.essenceField = Kit.Text(obj, "Essence");
 			stats.item1Field = Kit.Text(obj, "Item1");
 			stats.item2Field = Kit.Text(obj, "Item2");
 			stats.item3Field = Kit.Text(obj, "Item3");
-			return stats;
-		}
-
-		static BeastStatsView BeastStats(GameObject parent, GameObject prefabs)
-		{
-			var obj = Kit.Obj("BeastStats", parent);
-			var stats = obj.AddComponent<BeastStatsView>();
-			stats.nameField = Kit.Text(obj, "Name");
-			var elementObj = Kit.Obj("Element", obj);
-			stats.elementView = elementObj.AddComponent<BeastElementView>();
-			stats.elementView.nameField = Kit.Text(elementObj, "Name");
-			stats.elementView.icon = Kit.Obj("Icon", elementObj).AddComponent<Image>();
-			stats.elementView.banner = Kit.Obj("Banner", elementObj).AddComponent<Image>();
-			stats.levelView = Label(obj, "Level");
-			stats.aggView = Label(obj, "Aggro");
-			stats.strView = Label(obj, "Strength");
-			stats.defView = Label(obj, "Defense");
-			var modifier = Kit.Obj("Modifier", prefabs);
-			modifier.AddComponent<BeastModifierView>().textField = Kit.Text(modifier, "Text");
-			stats.modifierPool = Kit.Pool(obj, "Modifiers", modifier);
-			stats.unknownElement = Element("Unknown", RegionStats.EssenceType.None);
 			return stats;
 		}
 

@@ -45,17 +45,6 @@ namespace Tests
 			});
 		}
 
-		static void InOrder(string output, params string[] parts)
-		{
-			var at = 0;
-			foreach (var part in parts)
-			{
-				var found = output.IndexOf(part, at);
-				Assert.True(found >= 0, $"\"{part}\" missing after position {at}");
-				at = found + part.Length;
-			}
-		}
-
 		static int Count(string output, string part)
 		{
 			return output.Split(part).Length - 1;
@@ -66,7 +55,7 @@ namespace Tests
 		{
 			var output = Fight("Basic", 1, ThreeStrikes.Take(6).Append("show").Concat(ThreeStrikes.Skip(6)).Append("show").ToArray());
 
-			InOrder(output, "pierces Scale 1", "pierces Scale 2", "bounces off Core", "> show", "Core at (0, 0)  health 2", "Scale 1 at (225, 130)  health 1",
+			Play.InOrder(output, "pierces Scale 1", "pierces Scale 2", "bounces off Core", "> show", "Core at (0, 0)  health 2", "Scale 1 at (225, 130)  health 1",
 				"Scale 2 at (0, 260)  destroyed", "> click Short Strike", "Queued End Fight Reaction: BeastDefeated", "You win!", "Core at (0, 0)  destroyed",
 				"Scale 1 at (225, 130)  destroyed", "Scale 6 at (225, -130)  destroyed", "Organ at (450, 0)  destroyed", "Barrier at (-450, 0)  health 0");
 		}
@@ -77,10 +66,10 @@ namespace Tests
 			var output = Fight("Beetle", 3, "click Basic Strike", "aim -750 -600", "fire", "click Basic Pierce", "aim -750 -600", "fire", "show");
 			var won = Won("Beetle");
 
-			InOrder(output, "Beetle(Clone): Received Beast Turn Set Up Signal", "Brain: Spawning", "Phase: Resolve Avatar Turn", "> click Basic Pierce",
+			Play.InOrder(output, "Beetle(Clone): Received Beast Turn Set Up Signal", "Brain: Spawning", "Phase: Resolve Avatar Turn", "> click Basic Pierce",
 				"bounces off Core at (-866, -631)", "MiniBeast: Unspawning on death", "Brain: Spawning", "Turns Until Flee:  5");
 			Assert.Equal(2, Count(output.Substring(output.LastIndexOf("> show")), "Mini Beast(Clone) at (-750, -600)"));
-			InOrder(won, "Beetle(Clone): Received Beast Trigger Attack Signal", "Avatar: Take Damage", "You win!");
+			Play.InOrder(won, "Beetle(Clone): Received Beast Trigger Attack Signal", "Avatar: Take Damage", "You win!");
 		}
 
 		[Fact]
@@ -89,10 +78,10 @@ namespace Tests
 			var won = Won("Diamond");
 			var poisoned = Fight("Diamond", 1, "click End Turn", "click Basic Strike", "aim 900 -1000", "fire", "hover Poison", "show");
 
-			InOrder(won, "Diamond(Clone): Received Beast Custom Event Signal", "Brain: Spawning", "Diamond(Clone): Received Beast Custom Event Signal", "Brain: Spawning",
+			Play.InOrder(won, "Diamond(Clone): Received Beast Custom Event Signal", "Brain: Spawning", "Diamond(Clone): Received Beast Custom Event Signal", "Brain: Spawning",
 				"pierces Scale 2", "TriggerTile: Custom Event", "Brain: Spawning", "You win!", "Acid Puddle(Clone) at (-900, -600)  size 3  attack shown",
 				"Sticky Puddle(Clone) at (-900, 600)  size 4", "Poison Puddle(Clone) at (900, -450)  size 3", "Poison Puddle(Clone) at (900, -450)  size 3");
-			InOrder(poisoned, "step 5 at (900, -500)", "PoisonZone: Apply Poison", "Phase: Resolve Beast Attack", "Poison: Deal Damage", "Stamp: -2",
+			Play.InOrder(poisoned, "step 5 at (900, -500)", "PoisonZone: Apply Poison", "Phase: Resolve Beast Attack", "Poison: Deal Damage", "Stamp: -2",
 				"Poison: Change Magnitude", "Phase: Resolve Avatar Turn", "> show", "Health  1/3", "Poison  Take 1 damage at the start of your turn",
 				"Poison Puddle(Clone) at (900, -450)  size 3  attack hidden");
 		}
@@ -104,12 +93,12 @@ namespace Tests
 				"click End Turn", "show");
 			var won = Won("Frog");
 
-			InOrder(output, "Frog(Clone): Received Beast Custom Event Signal", "Brain: Spawning", "Brain: Spawning", "> show", "Croaker Left at (-338, 585)  hidden",
+			Play.InOrder(output, "Frog(Clone): Received Beast Custom Event Signal", "Brain: Spawning", "Brain: Spawning", "> show", "Croaker Left at (-338, 585)  hidden",
 				"Acid Puddle(Clone) at (-1050, 450)  size 4  attack shown", "Poison Puddle(Clone) at (-900, -750)  size 4  attack shown", "step 5 at (-1058, 474)",
 				"Acid Zone: Deal Damage", "Avatar: Take Damage", "> click End Turn", "Acid Zone: Deal Damage", "> show", "Health  1/3", "Croaker Right at (338, 585)  hidden",
 				"Acid Puddle(Clone) at (-1050, 450)  size 3", "Sticky Puddle(Clone) at (0, 750)  size 2", "Sticky Puddle(Clone) at (0, 750)  size 4");
 			Assert.Equal(1, Count(output.Substring(output.LastIndexOf("> show")), "Acid Puddle"));
-			InOrder(won, "Frog(Clone): Received Beast Trigger Attack Signal", "Avatar: Take Damage", "You win!");
+			Play.InOrder(won, "Frog(Clone): Received Beast Trigger Attack Signal", "Avatar: Take Damage", "You win!");
 		}
 
 		[Fact]
@@ -118,7 +107,7 @@ namespace Tests
 			var output = Fight("GunTurtle", 2, "show", "click End Turn", "click Basic Strike", "aim 0 -1000", "fire", "click Basic Strike", "aim 0 0", "fire", "show");
 			var won = Won("GunTurtle");
 
-			InOrder(output, "Brain: Spawning", "> show", "Damage Ball(Clone) at (0, -450)  size 1  health 0  attack shown", "> click End Turn", "DamageBall: Damage touching entity",
+			Play.InOrder(output, "Brain: Spawning", "> show", "Damage Ball(Clone) at (0, -450)  size 1  health 0  attack shown", "> click End Turn", "DamageBall: Damage touching entity",
 				"Avatar: Take Damage", "DamageBall: Die after hit", "DamageBall: Unspawn", "Brain: Spawning", "> click Basic Strike", "step 5 at (0, -1100)",
 				"Phase: Resolve Beast Attack", "> aim 0 0", "bounces off Damage Ball(Clone) at (0, -1061)", "DamageBall: Unspawn", "DamageBall: Damage touching entity",
 				"> show", "Health  1/3", "Damage Ball(Clone) at (0, -450)");
@@ -131,7 +120,7 @@ namespace Tests
 		{
 			var output = Fight("MiniBeast", 1, "click Basic Strike", "aim 0 0", "fire", "click Basic Strike", "aim 0 0", "fire", "click Basic Pierce", "aim 0 0", "fire", "show");
 
-			InOrder(output, "MiniBeast(Clone): Received Beast Trigger Attack Signal", "BeastAttackZone: Dealing Damage", "Avatar: Take Damage", "bounces off Scale 6",
+			Play.InOrder(output, "MiniBeast(Clone): Received Beast Trigger Attack Signal", "BeastAttackZone: Dealing Damage", "Avatar: Take Damage", "bounces off Scale 6",
 				"BasicStrike: Gain Charge", "pierces Scale 1", "bounces off Core", "You win!", "Core at (0, 0)  destroyed");
 		}
 
@@ -150,14 +139,14 @@ namespace Tests
 		{
 			var output = Fight("RiggedFrog", 2, "click End Turn");
 
-			InOrder(output, "> click End Turn", "RiggedFrog(Clone): Received Beast Trigger Attack Signal", "BeastAttackZone: Dealing Damage", "Avatar: Take Damage");
+			Play.InOrder(output, "> click End Turn", "RiggedFrog(Clone): Received Beast Trigger Attack Signal", "BeastAttackZone: Dealing Damage", "Avatar: Take Damage");
 			Assert.Contains("You win!", Won("RiggedFrog"));
 		}
 
 		[Fact]
 		public void RoughDraftFallsToThreeStrikes()
 		{
-			InOrder(Won("RoughDraft"), "RoughDraft(Clone): Received Beast Trigger Attack Signal", "Queued End Fight Reaction: BeastDefeated", "You win!");
+			Play.InOrder(Won("RoughDraft"), "RoughDraft(Clone): Received Beast Trigger Attack Signal", "Queued End Fight Reaction: BeastDefeated", "You win!");
 		}
 
 		[Fact]
@@ -166,10 +155,10 @@ namespace Tests
 			var output = Fight("Shark", 1, "click Basic Strike", "aim 450 450", "fire", "click End Turn", "show");
 			var won = Won("Shark");
 
-			InOrder(output, "bounces off Fin Core at (583, 318)", "Shark(Clone): Received Beast Trigger Attack Signal", "Avatar: Take Damage", "> show", "Core at (0, 0)  health 3",
+			Play.InOrder(output, "bounces off Fin Core at (583, 318)", "Shark(Clone): Received Beast Trigger Attack Signal", "Avatar: Take Damage", "> show", "Core at (0, 0)  health 3",
 				"Fin Core at (450, 450)  destroyed", "Fin Scale 1 at (675, 580)  destroyed", "Fin Scale 2 at (450, 710)  destroyed", "Tail Core at (-450, -450)  health 1",
 				"Tail Scale 2 at (-450, -710)  health 1");
-			InOrder(won, "You win!", "Core at (0, 0)  destroyed", "Fin Core at (450, 450)  destroyed", "Tail Core at (-450, -450)  destroyed", "Tail Scale 2 at (-450, -710)  destroyed");
+			Play.InOrder(won, "You win!", "Core at (0, 0)  destroyed", "Fin Core at (450, 450)  destroyed", "Tail Core at (-450, -450)  destroyed", "Tail Scale 2 at (-450, -710)  destroyed");
 		}
 
 		[Fact]

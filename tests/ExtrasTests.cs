@@ -17,17 +17,6 @@ namespace Tests
 
 		static readonly string[] patterns = { "Single Pattern", "Grid Pattern", "Hex Pattern", "Circles Pattern", "Penrose Pattern" };
 
-		static void InOrder(string output, params string[] parts)
-		{
-			var at = 0;
-			foreach (var part in parts)
-			{
-				var found = output.IndexOf(part, at);
-				Assert.True(found >= 0, $"\"{part}\" missing after position {at}");
-				at = found + part.Length;
-			}
-		}
-
 		static List<string> Shows(string output)
 		{
 			return output.Split("\n> ").Where(s => s.StartsWith("show")).ToList();
@@ -64,12 +53,12 @@ namespace Tests
 				"hover Adrenaline", "show", "unhover", "show");
 			var shows = Shows(output);
 
-			InOrder(shows[0], "[End Turn]", "Basic Strike", "Gain 1 charge for each object hit.", "Move  Deal 1 damage on each hit.", "World:");
-			InOrder(shows[1], "[End Turn]", "Adrenaline", "Gain 3 Adrenaline.", "Status Effect", "World:");
+			Play.InOrder(shows[0], "[End Turn]", "Basic Strike", "Gain 1 charge for each object hit.", "Move  Deal 1 damage on each hit.", "World:");
+			Play.InOrder(shows[1], "[End Turn]", "Adrenaline", "Gain 3 Adrenaline.", "Status Effect", "World:");
 			Assert.DoesNotContain("Gain 3 Adrenaline.", shows[2]);
 			Assert.DoesNotContain("Status Effect", shows[2]);
-			InOrder(output, "> fire", "Adrenaline Ability: Apply Status");
-			InOrder(shows[3], "[End Turn]", "Adrenaline  Your next move goes 3 steps further.", "World:");
+			Play.InOrder(output, "> fire", "Adrenaline Ability: Apply Status");
+			Play.InOrder(shows[3], "[End Turn]", "Adrenaline  Your next move goes 3 steps further.", "World:");
 			Assert.DoesNotContain("Your next move", shows[4]);
 		}
 
@@ -81,9 +70,9 @@ namespace Tests
 
 			Assert.Equal(new[] { 1, 25, 35, 24, 42 }, shows.Select(s => Regex.Matches(s, @"Scale \[\d+\]").Count));
 			Assert.All(shows, s => Assert.Single(Regex.Matches(s, "Mesh Preview")));
-			InOrder(shows[0], "Scale [0]  collider 16 points (-252, -252) to (252, 252)", "InnerScale  mesh 8 vertices", "OuterScale  mesh 16 vertices");
-			InOrder(shows[1], "Scale [7] at (183, 183)  collider 9 points (148, 148) to (252, 252)", "InnerScale  mesh 3 vertices");
-			InOrder(shows[4], "Scale [0] at (", "InnerScale  mesh 4 vertices");
+			Play.InOrder(shows[0], "Scale [0]  collider 16 points (-252, -252) to (252, 252)", "InnerScale  mesh 8 vertices", "OuterScale  mesh 16 vertices");
+			Play.InOrder(shows[1], "Scale [7] at (183, 183)  collider 9 points (148, 148) to (252, 252)", "InnerScale  mesh 3 vertices");
+			Play.InOrder(shows[4], "Scale [0] at (", "InnerScale  mesh 4 vertices");
 		}
 
 		[Fact]
@@ -91,7 +80,7 @@ namespace Tests
 		{
 			var output = Play.Fight("--seed 2", "click Sword", "menu Scale 2 / Damage", "menu Organ / Damage", "show", "menu Core / Die");
 
-			InOrder(output, "> show", "Core at (0, 0)  health 3", "Scale 2 at (0, 260)  destroyed", "Organ at (450, 0)  health 1",
+			Play.InOrder(output, "> show", "Core at (0, 0)  health 3", "Scale 2 at (0, 260)  destroyed", "Organ at (450, 0)  health 1",
 				"> menu Core / Die", "Queued End Fight Reaction: BeastDefeated", "Phase: END");
 		}
 
@@ -110,7 +99,7 @@ namespace Tests
 		{
 			var output = Play.Fight("--seed 1", "show Glass Tile", "show Backdrop", "show Grid Pattern");
 
-			InOrder(output, "Glass Tile at (-1000, -3000)  collider 6 points (-100, -87) to (100, 87)",
+			Play.InOrder(output, "Glass Tile at (-1000, -3000)  collider 6 points (-100, -87) to (100, 87)",
 				"Inner  mesh 6 vertices  block SpriteRotation 45, SpriteTiling (-0.5, 0.5, 0, 0), SpriteOffset (0.25, 0, 0, 0), GlossTilt 3, ColorTilt ",
 				"Backdrop at (0, -3000)  mesh 4 vertices  block Sprite Stone, SpriteRotation 0, SpriteTiling (0.5, -0.75, 0, 0), SpriteOffset (0, 0, 0, 0)",
 				"Soft Outline  collider 4 points (-250, -250) to (250, 250)");
@@ -122,9 +111,9 @@ namespace Tests
 			var output = Play.Fight("--seed 1", "show Arm", "move Arm Target 100 100", "move Flipped Arm Target 100 100", "show Arm", "show Flipped Arm");
 			var shows = Shows(output);
 
-			InOrder(shows[0], "Elbow at (100, 0)\n", "Hand at (200, 0)\n", "Arm Target at (200, 0)");
-			InOrder(shows[1], "Shoulder\n", "Elbow at (100, 0)  turned 90°", "Hand at (100, 100)\n", "Arm Target at (100, 100)");
-			InOrder(shows[2], "Shoulder  turned 90°", "Elbow at (0, 100)\n", "Hand at (100, 100)\n", "Flipped Arm Target at (100, 100)");
+			Play.InOrder(shows[0], "Elbow at (100, 0)\n", "Hand at (200, 0)\n", "Arm Target at (200, 0)");
+			Play.InOrder(shows[1], "Shoulder\n", "Elbow at (100, 0)  turned 90°", "Hand at (100, 100)\n", "Arm Target at (100, 100)");
+			Play.InOrder(shows[2], "Shoulder  turned 90°", "Elbow at (0, 100)\n", "Hand at (100, 100)\n", "Flipped Arm Target at (100, 100)");
 		}
 
 		[Fact]
@@ -132,7 +121,7 @@ namespace Tests
 		{
 			var output = Play.Fight("--seed 1", "aim 100 100", "connect Pad", "action 0 Pad", "disconnect Pad", "aim 0 0");
 
-			InOrder(output, "> aim 100 100", "New active controller: Mouse", "Cursor shown", "> action 0 Pad", "New active controller: Pad [", "Cursor hidden",
+			Play.InOrder(output, "> aim 100 100", "New active controller: Mouse", "Cursor shown", "> action 0 Pad", "New active controller: Pad [", "Cursor hidden",
 				"> disconnect Pad", "Controller disconnected.", "> aim 0 0", "New active controller: Mouse", "Cursor shown");
 		}
 
@@ -141,7 +130,7 @@ namespace Tests
 		{
 			var output = Play.Fight("--seed 1", "show");
 
-			InOrder(output, "Screen: 2560 x 1440, full screen", "> show", "  not implemented");
+			Play.InOrder(output, "Screen: 2560 x 1440, full screen", "> show", "  not implemented");
 			Assert.Equal(0, QualitySettings.vSyncCount);
 		}
 

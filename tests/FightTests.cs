@@ -9,24 +9,13 @@ namespace Tests
 {
 	public class FightTests
 	{
-		static void InOrder(string output, params string[] parts)
-		{
-			var at = 0;
-			foreach (var part in parts)
-			{
-				var found = output.IndexOf(part, at);
-				Assert.True(found >= 0, $"\"{part}\" missing after position {at}");
-				at = found + part.Length;
-			}
-		}
-
 		[Fact]
 		public void WeaponChoiceOffersFiveWeaponsAndStartsTheFight()
 		{
 			var output = Play.Fight("--seed 1", "show", "click Sword", "show");
 
-			InOrder(output, "Choose Your Weapon", "[Sword]", "[Bow]", "[Daggers]", "[Warhammer]", "[Spellbook]");
-			InOrder(output, "> click Sword", "Phase: BEGIN", "Phase: Resolve Avatar Turn", "Rigged Boar", "Level:  7", "Turns Until Flee:  6",
+			Play.InOrder(output, "Choose Your Weapon", "[Sword]", "[Bow]", "[Daggers]", "[Warhammer]", "[Spellbook]");
+			Play.InOrder(output, "> click Sword", "Phase: BEGIN", "Phase: Resolve Avatar Turn", "Rigged Boar", "Level:  7", "Turns Until Flee:  6",
 				"Health  3/3", "Charge  0/50", "[Basic Strike | 5 steps]", "Avatar at", "Core at (0, 0)  health 3");
 		}
 
@@ -35,7 +24,7 @@ namespace Tests
 		{
 			var output = Play.Fight("--seed 2", "click Sword", "click End Turn", "show");
 
-			InOrder(output, "> click End Turn", "Phase: Resolve Beast Attack", "Received Beast Trigger Attack Signal", "Avatar: Take Damage",
+			Play.InOrder(output, "> click End Turn", "Phase: Resolve Beast Attack", "Received Beast Trigger Attack Signal", "Avatar: Take Damage",
 				"Received Beast Turn Resolved Signal", "Phase: Plan Beast Turn", "Phase: Resolve Beast Movement", "Received Beast Turn Set Up Signal",
 				"Phase: Resolve Avatar Turn", "Turns Until Flee:  5", "Health  2/3");
 		}
@@ -45,7 +34,7 @@ namespace Tests
 		{
 			var output = Play.Fight("--seed 2", "click Sword", "click Basic Strike", "aim 0 0", "fire", "show");
 
-			InOrder(output, "> fire", "Avatar(Clone) step 1 at (0, -500)", "bounces off Scale 5", "BasicStrike: Gain Charge", "step 5 at", "Phase: Resolve Beast Attack",
+			Play.InOrder(output, "> fire", "Avatar(Clone) step 1 at (0, -500)", "bounces off Scale 5", "BasicStrike: Gain Charge", "step 5 at", "Phase: Resolve Beast Attack",
 				"Charge  1/50");
 		}
 
@@ -54,7 +43,7 @@ namespace Tests
 		{
 			var output = Play.Fight("--seed 2", "click Sword", "click Super Strike", "show", "aim 0 0", "fire");
 
-			InOrder(output, "> show", "[Super Strike | Cost 3 | 7 steps | dimmed]", "[End Turn]", "> fire");
+			Play.InOrder(output, "> show", "[Super Strike | Cost 3 | 7 steps | dimmed]", "[End Turn]", "> fire");
 			Assert.DoesNotContain("step 1", output);
 		}
 
@@ -63,7 +52,7 @@ namespace Tests
 		{
 			var output = Play.Fight("--seed 2", "click Bow", "action 10", "aim 0 0", "fire", "show", "action 14", "show");
 
-			InOrder(output, "> fire", "Arrow(Clone) step 1", "Arrow(Clone) bounces off Scale 5", "Ammo  2/3", "> action 14", "Phase: Resolve Beast Attack",
+			Play.InOrder(output, "> fire", "Arrow(Clone) step 1", "Arrow(Clone) bounces off Scale 5", "Ammo  2/3", "> action 14", "Phase: Resolve Beast Attack",
 				"Phase: Resolve Avatar Turn", "Ammo  3/3");
 		}
 
@@ -74,7 +63,7 @@ namespace Tests
 			var blocked = Play.Fight("--seed 1", "click Sword", "click Cautious Strike", "aim 0 0", "fire");
 
 			Assert.Contains("Stamp: +1 Action!", gold);
-			InOrder(blocked, "BeastAttackZone: Dealing Damage", "Avatar: Take Damage", "Stamp: Blocked!");
+			Play.InOrder(blocked, "BeastAttackZone: Dealing Damage", "Avatar: Take Damage", "Stamp: Blocked!");
 		}
 
 		[Fact]
@@ -86,9 +75,9 @@ namespace Tests
 			var fled = Play.Fight("--seed 4 --beast RiggedFrog", "click Sword", "click End Turn", "click End Turn", "click End Turn", "click End Turn",
 				"click End Turn", "click End Turn", "show");
 
-			InOrder(win, "Queued End Fight Reaction: BeastDefeated", "Phase: END", "You win!", "> click Restart", "Choose Your Weapon");
-			InOrder(knockedOut, "Queued End Fight Reaction: AvatarDied", "You've been knocked out. You lose.");
-			InOrder(fled, "Queued End Fight Reaction: BeastFlee", "Turns Until Flee:  0", "The beast has fled. You lose.");
+			Play.InOrder(win, "Queued End Fight Reaction: BeastDefeated", "Phase: END", "You win!", "> click Restart", "Choose Your Weapon");
+			Play.InOrder(knockedOut, "Queued End Fight Reaction: AvatarDied", "You've been knocked out. You lose.");
+			Play.InOrder(fled, "Queued End Fight Reaction: BeastFlee", "Turns Until Flee:  0", "The beast has fled. You lose.");
 		}
 
 		[Fact]

@@ -30,6 +30,29 @@ namespace Tests
 			return output.ToString();
 		}
 
+		/// <summary>
+		/// Asserts that the parts stand in the output in this order.
+		/// </summary>
+		public static void InOrder(string output, params string[] parts)
+		{
+			var at = 0;
+			foreach (var part in parts)
+			{
+				var found = output.IndexOf(part, at);
+				Assert.True(found >= 0, $"\"{part}\" missing after position {at}");
+				at = found + part.Length;
+			}
+		}
+
+		/// <summary>
+		/// The output from the first place of one part up to the next place of another.
+		/// </summary>
+		public static string Between(string output, string from, string to)
+		{
+			var start = output.IndexOf(from);
+			return output.Substring(start, output.IndexOf(to, start) - start);
+		}
+
 		public static string Expedition(int seed, params string[] lines)
 		{
 			return Run(new[] { "expedition", "--seed", seed.ToString() }, new StringReader(string.Join("\n", lines)));

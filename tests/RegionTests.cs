@@ -33,24 +33,13 @@ namespace Tests
 			return def;
 		}
 
-		static void InOrder(string output, params string[] parts)
-		{
-			var at = 0;
-			foreach (var part in parts)
-			{
-				var found = output.IndexOf(part, at);
-				Assert.True(found >= 0, $"\"{part}\" missing after position {at}");
-				at = found + part.Length;
-			}
-		}
-
 		[Fact]
 		public void TheMapIsGeneratedUnderFogAndTheKeysResizeAndRegenerateIt()
 		{
 			var output = Start(1, "show", "key UpArrow", "show", "click Heavy damage equipment", "click Skip", "key DownArrow", "click Heavy damage equipment",
 				"click Skip", "key Space", "show");
 
-			InOrder(output, "> show", "Recon:  0/3", "Crystals Eaten:  0/4", "Rigged Boar", "Level:  ?", "1: ???  2: ???  3: ???  4: ???",
+			Play.InOrder(output, "> show", "Recon:  0/3", "Crystals Eaten:  0/4", "Rigged Boar", "Level:  ?", "1: ???  2: ???  3: ???  4: ???",
 				"x:   -250", "250\n", "  -173                     ~.      ~.       1      @S       .      ~.      ~.",
 				"> key UpArrow", "Start: Pick Equipment", "x:   -300", "300\n",
 				"> key DownArrow", "Start: Pick Equipment", "> key Space", "Start: Pick Equipment", "x:   -250", "250\n");
@@ -62,7 +51,7 @@ namespace Tests
 			var output = Start(1, "key DownArrow", "click Heavy damage equipment", "click Skip", "key DownArrow", "click Heavy damage equipment", "click Skip",
 				"key DownArrow", "show", "click Try Again", "click Increase Grid Size", "show");
 
-			InOrder(output, "Couldn't spawn Beast!", "Generation Failure.", "Map Generation Failed", "[Try Again]", "[Increase Grid Size]",
+			Play.InOrder(output, "Couldn't spawn Beast!", "Generation Failure.", "Map Generation Failed", "[Try Again]", "[Increase Grid Size]",
 				"> click Try Again", "Generation Failure.", "> click Increase Grid Size", "Start: Pick Equipment", "x:   -150");
 		}
 
@@ -71,7 +60,7 @@ namespace Tests
 		{
 			var output = Region(1, "show", "click Status effect equipment", "click Scout", "show", "click Random", "click Skip", "show");
 
-			InOrder(output, "What kind of equipment do you bring with you?", "[Heavy damage equipment]", "[Status effect equipment]",
+			Play.InOrder(output, "What kind of equipment do you bring with you?", "[Heavy damage equipment]", "[Status effect equipment]",
 				"> click Status effect", "Start: Pick Companions", "> show", "Base: Scar", "Which companion will you bring along (2/3)", "[Random]", "[Climber]",
 				"[Researcher]", "[Skip]", "Companions:", "[Scout]", "> click Random", "> click Skip", "GotoCoords: Enter Hex", "> show", "Companions:", "[Scout]", "[Courier]");
 			var second = output.Substring(output.IndexOf("(2/3)"));
@@ -83,7 +72,7 @@ namespace Tests
 		{
 			var output = Start(1, "tap -50 -173", "tap -100 87", "show");
 
-			InOrder(output, "> tap -50 -173", "GotoCoords: Leave Hex", "GotoCoords: Enter Hex", "Stamp: +1 materials!", "GotoCoords: Move Beast",
+			Play.InOrder(output, "> tap -50 -173", "GotoCoords: Leave Hex", "GotoCoords: Enter Hex", "Stamp: +1 materials!", "GotoCoords: Move Beast",
 				"> tap -100 87\n> show", "Turns:  2", "Materials:  1",
 				"  -130                 ~.      ~.       .       .      ~.      ~.      ~.      ~.",
 				"  -173                     ~.       .      @.       S      ~.      ~.      ~.");
@@ -94,7 +83,7 @@ namespace Tests
 		{
 			var output = Start(1, "tap -25 43", "show", "tap -50 -173", "show");
 
-			InOrder(output, "> tap -25 43", "Stamp: Learned Bonus!", "> show", "3: Increased Defense",
+			Play.InOrder(output, "> tap -25 43", "Stamp: Learned Bonus!", "> show", "3: Increased Defense",
 				"   217                         ~.      ~.       #      ~.       .      ~.",
 				"    43          3       .       .       .      @T       .       .       2       .       :",
 				"  -173                      C      ~.      ~1       S      ~.       .      ~.",
@@ -107,7 +96,7 @@ namespace Tests
 			var output = Start(1, "tap -50 87", "tap 0 87", "tap 0 -173", "show", "click Craft Essence", "click Acid (2", "click Craft Items", "click Damage Item",
 				"click Craft Essence", "show", "click Strong Poison", "show", "click OK", "click Close", "show");
 
-			InOrder(output, "Stamp: +3 materials!", "Stamp: +2 materials!", "> show", "Materials:  5", "Settlement", "[Craft Essence]", "[Craft Items]", "[Close]",
+			Play.InOrder(output, "Stamp: +3 materials!", "Stamp: +2 materials!", "> show", "Materials:  5", "Settlement", "[Craft Essence]", "[Craft Items]", "[Close]",
 				"> show", "Essence: Acid  Item 1: Damage", "Materials:  2", "Craft Essence", "[Explosive (2 materials)]", "[Poison (2 materials)]",
 				"[Acid (2 materials)]", "[Strong Explosive (5 materials)]", "[Strong Poison (5 materials)]", "[Strong Acid (5 materials)]", "[Back]",
 				"> show", "You can't afford to craft that!", "[OK]", "> click Close", "GotoCoords: Move Beast", "> show", "Essence: Acid", "Materials:  2");
@@ -118,7 +107,7 @@ namespace Tests
 		{
 			var output = Start(1, "tap 200 0", "show");
 
-			InOrder(output, "> tap 200 0", "GotoCoords: Gain Recon", "Stamp: Learned Weakness!", "> show", "Recon:  1/3", "Rigged Boar", "Unknown", "Level:  3", "Aggro:  6",
+			Play.InOrder(output, "> tap 200 0", "GotoCoords: Gain Recon", "Stamp: Learned Weakness!", "> show", "Recon:  1/3", "Rigged Boar", "Unknown", "Level:  3", "Aggro:  6",
 				"Strength:  0", "Defense:  0", "Weak vs Burn", "???");
 		}
 
@@ -128,7 +117,7 @@ namespace Tests
 			var output = Region(1, "click Heavy damage equipment", "click Scout", "click Climber", "click Forager", "click Scout", "tap -100 87", "show", "tap 50 0",
 				"click Climber", "tap -50 -173", "show", "click OK", "click Climber", "tap -100 87", "click Forager", "tap -100 87", "tap 0 87", "show");
 
-			InOrder(output, "> click Scout\n> tap -100 87\n> show", "Scout  Send the scout to look around a cell.", "[Cancel]",
+			Play.InOrder(output, "> click Scout\n> tap -100 87\n> show", "Scout  Send the scout to look around a cell.", "[Cancel]",
 				"> tap 50 0", "Stamp: Learned Bonus!", "> tap -50 -173", "Companion: Error", "Climber must be sent to a high up location!", "[OK]",
 				"> tap -100 87", "Stamp: Learned Bonus!", "> tap -100 87\n> tap 0 87", "Stamp: +5 materials!", "> show", "Materials:  5",
 				"2: Increased Strength  3: ???  4: Increased Speed", "[Scout] (disabled)", "[Climber] (disabled)", "[Forager] (disabled)",
@@ -143,7 +132,7 @@ namespace Tests
 				"click OK", "click Courier", "tap 0 -173", "show", "click Close", "click Mail Carrier", "show", "click Burn Equipment", "click Perfumer", "tap 150 0",
 				"show", "click OK", "click Perfumer", "tap 50 -173", "show");
 
-			InOrder(output, "Courier must be sent to the settlement!", "> click OK", "> tap 0 -173", "Courier: Open shop", "> show", "Settlement", "[Craft Essence]",
+			Play.InOrder(output, "Courier must be sent to the settlement!", "> click OK", "> tap 0 -173", "Courier: Open shop", "> show", "Settlement", "[Craft Essence]",
 				"[Courier] (disabled)", "> click Mail Carrier", "Mail Carrier: Shop", "> show", "Replace base equipment", "[Damage Equipment]", "[Burn Equipment]",
 				"[Anger Equipment]", "[Cancel]", "> tap 150 0", "> show", "Base: Burn", "Perfumer must be sent to a visible location!", "[Mail Carrier] (disabled)",
 				"> tap 50 -173\n> show", "[Perfumer] (disabled)", "  -173                     ~.      ~.       1      @S       L      ~.      ~.");
@@ -156,7 +145,7 @@ namespace Tests
 				"tap -50 -173", "click Miner", "tap 50 0", "show", "click OK", "click Scout", "tap 50 0", "click Miner", "tap 50 0", "click Researcher",
 				"tap -50 -173", "show", "click OK", "tap 200 0", "click Researcher", "tap 225 43", "show");
 
-			InOrder(output, "> click Cancel\n> show", "Companions:\n        [Scout]\n", "> tap -50 -173", "Stamp: +1 materials!",
+			Play.InOrder(output, "> click Cancel\n> show", "Companions:\n        [Scout]\n", "> tap -50 -173", "Stamp: +1 materials!",
 				"> tap 50 0", "Companion: Error", "Miner must be sent to a known crystal location!", "> tap 50 0", "Stamp: Learned Bonus!",
 				"> tap 50 0", "Stamp: Crystal destroyed!", "> tap -50 -173", "> show", "2: Destroyed!", "Researcher must be sent to something to research!",
 				"> tap 225 43", "Stamp: Learned Weakness!", "> show", "Weak vs Burn", "[Scout] (disabled)", "[Miner] (disabled)", "[Researcher] (disabled)");
@@ -167,7 +156,7 @@ namespace Tests
 		{
 			var output = Start(1, "tap 200 0", "show", "tap 200 0", "show");
 
-			InOrder(output, "> show", "Crystals Eaten:  0/4", "Strength:  0", "> tap 200 0", "BeastDefinition: Move to crystal", "Shake: Crystal Shake", "> show",
+			Play.InOrder(output, "> show", "Crystals Eaten:  0/4", "Strength:  0", "> tap 200 0", "BeastDefinition: Move to crystal", "Shake: Crystal Shake", "> show",
 				"Crystals Eaten:  1/4", "Strength:  3", "1: ???*", "    43         ~.      ~.      ~.      ~.       T      ~.      ~.      ~.       .       :");
 		}
 
@@ -176,7 +165,7 @@ namespace Tests
 		{
 			var output = Start(5, "tap 150 -173", "show", "tap 150 -173", "tap 150 -173", "tap 150 -173", "show");
 
-			InOrder(output, "> show", "  -130                 ~.      ~.      ~.      ~.       #      ~.       L       .",
+			Play.InOrder(output, "> show", "  -130                 ~.      ~.      ~.      ~.       #      ~.       L       .",
 				"> show", "Crystals Eaten:  0/3", "   -87             ~.      ~.      ~.      ~.      ~.       #       :      ~.       .",
 				"  -130                 ~.      ~.      ~.      ~.       #      ~.       B       .");
 		}
@@ -187,9 +176,9 @@ namespace Tests
 			var avoided = Start(1, "tap 200 87", "show", "click Avoid");
 			var fought = Start(1, "tap 225 43", "show", "click Fight", "show");
 
-			InOrder(avoided, "GotoCoords: Move Beast", "BeastDefinition: Stepping on Avatar", "> show", "The Beast is distracted and does not see you.", "[Fight]",
+			Play.InOrder(avoided, "GotoCoords: Move Beast", "BeastDefinition: Stepping on Avatar", "> show", "The Beast is distracted and does not see you.", "[Fight]",
 				"[Avoid]", "> click Avoid", "BeastDefinition: Move to crystal", "Shake: Beast Step Shake");
-			InOrder(fought, "GotoCoords: Activate Object", "> show", "You sneak up on the beast.", "[Fight]", "[Avoid]", "> click Fight", "> show",
+			Play.InOrder(fought, "GotoCoords: Activate Object", "> show", "You sneak up on the beast.", "[Fight]", "[Avoid]", "> click Fight", "> show",
 				"You fight the beast! You take the initiative! +2 You do damage with your damage items! +4 FINAL SCORE: 6", "[Restart]");
 		}
 
@@ -198,7 +187,7 @@ namespace Tests
 		{
 			var output = Start(1, Enumerable.Repeat("tap 50 -173", 14).Concat(new[] { "show", "click Restart", "show" }).ToArray());
 
-			InOrder(output, "BeastDefinition: Move to settlement", "> show", "Crystals Eaten:  4/4",
+			Play.InOrder(output, "BeastDefinition: Move to settlement", "> show", "Crystals Eaten:  4/4",
 				"The beast has destroyed the settlement. You lose.", "[Restart]", "> click Restart", "Start: Pick Equipment", "> show", "Crystals Eaten:  0/4",
 				"[Heavy damage equipment]");
 		}
@@ -280,7 +269,7 @@ namespace Tests
 
 			Assert.Equal(new[] { "3 Acid1 None,None,None", "3 Acid1 None,None,None", "0 Poison2 None,None,None", "1 Poison2 None,None,None", "0 Poison2 Damage,None,None",
 				"0 Poison2 Damage,Anger,Weaken" }, paid);
-			InOrder(output, "> click Weaken Item", "> click Craft Items", "You cannot carry more items!");
+			Play.InOrder(output, "> click Weaken Item", "> click Craft Items", "You cannot carry more items!");
 		}
 
 		[Fact]

@@ -10,29 +10,12 @@ namespace Tests
 {
 	public class SwordControllerTests
 	{
-		static void InOrder(string output, params string[] parts)
-		{
-			var at = 0;
-			foreach (var part in parts)
-			{
-				var found = output.IndexOf(part, at);
-				Assert.True(found >= 0, $"\"{part}\" missing after position {at}");
-				at = found + part.Length;
-			}
-		}
-
-		static string Between(string output, string from, string to)
-		{
-			var start = output.IndexOf(from);
-			return output.Substring(start, output.IndexOf(to, start) - start);
-		}
-
 		[Fact]
 		public void Sword2KeysWAndSMoveTheSelectionAndAShotEndsTheTurnAndDrawsAFreshAbility()
 		{
 			var output = Play.Fight("--seed 2 --sword 2", "click Sword", "show", "key S", "key S", "key W", "aim 0 0", "fire", "show");
 
-			InOrder(output, "[Basic Pierce | Cost 1 | 6 steps]", "[Shield Bash | 5 steps]", "> fire", "pierces Scale 5", "bounces off Core",
+			Play.InOrder(output, "[Basic Pierce | Cost 1 | 6 steps]", "[Shield Bash | 5 steps]", "> fire", "pierces Scale 5", "bounces off Core",
 				"Phase: Resolve Beast Attack", "Phase: Resolve Avatar Turn", "> show", "[Shield Bash | 5 steps]", "[Side Step | 2 steps]", "Core at (0, 0)  health 2");
 			Assert.DoesNotContain("Basic Pierce", output.Substring(output.LastIndexOf("> show")));
 		}
@@ -42,10 +25,10 @@ namespace Tests
 		{
 			var output = Play.Fight("--seed 2 --sword 3", "click Sword", "action 10", "action 6", "aim 0 0", "fire", "action 9", "aim 0 0", "fire", "show");
 
-			InOrder(output, "> action 10", "ButtonList: Abilities Gains Focus", "> fire", "Phase: Resolve Beast Attack", "Phase: Resolve Avatar Turn",
+			Play.InOrder(output, "> action 10", "ButtonList: Abilities Gains Focus", "> fire", "Phase: Resolve Beast Attack", "Phase: Resolve Avatar Turn",
 				"> action 9", "> fire", "bounces off Scale 5", "ClassicStrike: Gain Charge", "Shake: Sword Hit Shake", "> show", "Actions  1/2", "Charge  1/50",
 				"[Classic Strike | 5 steps]", "[Classic Pierce | Cost 1 | 6 steps]", "[End Turn]", "Scale 5 at (0, -260)  destroyed");
-			Assert.DoesNotContain("step 1", Between(output, "> action 6", "> action 9"));
+			Assert.DoesNotContain("step 1", Play.Between(output, "> action 6", "> action 9"));
 		}
 
 		[Fact]
@@ -53,10 +36,10 @@ namespace Tests
 		{
 			var output = Play.Fight("--seed 2 --sword 4", "click Sword", "show", "action 10", "aim 0 0", "fire", "show", "action 14");
 
-			InOrder(output, "Actions  2/2", "[Classic Strike | Q | 5 steps]", "[Classic Short Strike | W | 3 steps]", "[Classic Super Strike | E | Cost 3 | 7 steps | dimmed]",
+			Play.InOrder(output, "Actions  2/2", "[Classic Strike | Q | 5 steps]", "[Classic Short Strike | W | 3 steps]", "[Classic Super Strike | E | Cost 3 | 7 steps | dimmed]",
 				"[Classic Pierce | R | Cost 1 | 6 steps | dimmed]", "[End Turn]", "> fire", "bounces off Scale 5", "Shake: Sword Hit Shake", "> show",
 				"Actions  1/2", "Charge  1/50", "Scale 5 at (0, -260)  destroyed", "> action 14", "Phase: Resolve Beast Attack", "Phase: Resolve Avatar Turn");
-			Assert.DoesNotContain("Beast Attack", Between(output, "> fire", "> action 14"));
+			Assert.DoesNotContain("Beast Attack", Play.Between(output, "> fire", "> action 14"));
 		}
 
 		static List<Button> Buttons(GameObject root, List<string> clicks, params string[] names)

@@ -8,23 +8,6 @@ namespace Tests
 {
 	public class WeaponTests
 	{
-		static void InOrder(string output, params string[] parts)
-		{
-			var at = 0;
-			foreach (var part in parts)
-			{
-				var found = output.IndexOf(part, at);
-				Assert.True(found >= 0, $"\"{part}\" missing after position {at}");
-				at = found + part.Length;
-			}
-		}
-
-		static string Between(string output, string from, string to)
-		{
-			var start = output.IndexOf(from);
-			return output.Substring(start, output.IndexOf(to, start) - start);
-		}
-
 		[Fact]
 		public void DaggersAreThrownStickInTheBeastAndComeBackOnTheAvatarsPath()
 		{
@@ -32,13 +15,13 @@ namespace Tests
 				"click Charge Throw", "aim 0 0", "fire", "click Shuriken", "aim 0 0", "fire", "show", "click Shiv", "aim 900 500", "fire", "show",
 				"click End Turn", "click Super Throw", "aim 0 0", "fire", "show", "action 14");
 
-			InOrder(output, "Charge  20/50", "[Dagger Super Throw | R | Cost 25 | 10 steps | dimmed | x1]", "> click Charge Throw",
+			Play.InOrder(output, "Charge  20/50", "[Dagger Super Throw | R | Cost 25 | 10 steps | dimmed | x1]", "> click Charge Throw",
 				"BasicStrike: Gain Charge", "Dagger(Clone) bounces off Organ", "> click Shuriken", "Dagger(Clone) step 1 at (1000, 0)", "Hit entity",
 				"Charge  11/50", "[Dagger Charge Throw | W | 6 steps | x2]", "[Dagger Shuriken | E | Cost 10 | 3 steps | dimmed | x0]", "Organ at (450, 0)  destroyed",
 				"> click Shiv", "Charge  50/50", "[Dagger Charge Throw | W | 6 steps | x3]", "[Dagger Shuriken | E | Cost 10 | 3 steps | x4]",
 				"> click End Turn", "Phase: Resolve Beast Attack", "Phase: Resolve Avatar Turn", "> fire", "Dagger(Clone) bounces off Scale 1",
 				"Charge  25/50", "x0]", "Scale 1 at (225, 130)  destroyed", "> action 14", "Phase: Resolve Beast Attack", "Phase: Resolve Avatar Turn");
-			Assert.DoesNotContain("(Clone) step", Between(output, "> click Super Throw", "> click Charge Throw"));
+			Assert.DoesNotContain("(Clone) step", Play.Between(output, "> click Super Throw", "> click Charge Throw"));
 		}
 
 		[Fact]
@@ -48,7 +31,7 @@ namespace Tests
 				"click Bounce", "aim 0 -300", "fire", "click End Turn", "click Slam", "aim 0 0", "fire", "aim 0 0", "fire", "show", "action 14",
 				"click Launch", "aim 0 200", "fire", "click Shatter", "aim 0 0", "fire", "show", "click Spin Move", "aim 0 0", "fire", "show");
 
-			InOrder(output, "> click Basic Charge", "Avatar(Clone) step 1 at (800, 0)", "BasicStrike: Gain Charge", "Avatar(Clone) bounces off Organ",
+			Play.InOrder(output, "> click Basic Charge", "Avatar(Clone) step 1 at (800, 0)", "BasicStrike: Gain Charge", "Avatar(Clone) bounces off Organ",
 				"Charge  4/50", "Actions  2", "Combo 1]", "Organ at (450, 0)  health 1", "> click Bounce", "Avatar(Clone) bounces off Organ",
 				"> click End Turn", "Phase: Resolve Avatar Turn", "> click Slam", "> fire", "HammerBasicShatterDefinition: Freeze", "> fire",
 				"Avatar(Clone) bounces off Scale 6", "Avatar(Clone) step 5", "HammerBasicShatterDefinition: Damage",
@@ -56,7 +39,7 @@ namespace Tests
 				"> action 14", "Phase: Resolve Avatar Turn", "> click Launch", "bounces off Scale 2", "bounces off Scale 6", "Found adjacentTiles",
 				"> click Shatter", "Avatar(Clone) bounces off Core", "Found adjacentTiles: 6", "HammerBasicShatterDefinition: Damage", "Avatar(Clone) step 1",
 				"Charge  1/50", "Core at (0, 0)  health 1", "> click Spin Move", "Queued End Fight Reaction: BeastDefeated", "You win!");
-			Assert.DoesNotContain("(Clone) step", Between(output, "> click Shatter", "> click Basic Charge"));
+			Assert.DoesNotContain("(Clone) step", Play.Between(output, "> click Shatter", "> click Basic Charge"));
 		}
 
 		[Fact]
@@ -67,7 +50,7 @@ namespace Tests
 				"click Slambolt", "aim 0 0", "fire", "show", "click End Turn", "click Shuffle", "aim 900 300", "fire", "click Sixstrike", "aim 826 133", "fire",
 				"click Shadowstep", "aim 0 0", "fire", "click Run", "aim 0 0", "fire", "action 14");
 
-			InOrder(output, "[Spellbook Run | Q | 5 steps]", "[Spellbook Shuffle | W | Cost 5 | 2 steps]", "[Spellbook Death Tri | E | Cost 15 | 6 steps]",
+			Play.InOrder(output, "[Spellbook Run | Q | 5 steps]", "[Spellbook Shuffle | W | Cost 5 | 2 steps]", "[Spellbook Death Tri | E | Cost 15 | 6 steps]",
 				"[Spellbook Slambolt | R | Cost 10 | 12 steps]", "> click Death Tri", "Arrow(Clone) bounces off Organ at (550, 128)",
 				"Arrow(Clone) bounces off Organ at (550, -128)", "Arrow(Clone) step 6", "Shake: Spell Hit Shake", "> click Slambolt", "Arrow(Clone) step 6",
 				"Arrow(Clone) bounces off Scale 1", "> click Shuffle", "Avatar(Clone) step 2", "> click Fireball", "Shake: Spell Hit Shake", "Arrow(Clone) bounces off Organ",
@@ -76,7 +59,7 @@ namespace Tests
 				"Scale 6 at (225, -130)  destroyed", "Organ at (450, 0)  destroyed", "> click End Turn", "Phase: Resolve Avatar Turn",
 				"> click Sixstrike", "Arrow(Clone) bounces off Scale 1", "> click Shadowstep", "Avatar(Clone) pierces Core", "Avatar(Clone) step 8",
 				"> click Run", "Avatar(Clone) bounces off Core", "> action 14", "Phase: Resolve Beast Attack", "Phase: Resolve Avatar Turn");
-			Assert.DoesNotContain("(Clone) step", Between(output, "> click Slambolt\n> aim 0 0", "> show"));
+			Assert.DoesNotContain("(Clone) step", Play.Between(output, "> click Slambolt\n> aim 0 0", "> show"));
 		}
 
 		[Fact]
@@ -85,7 +68,7 @@ namespace Tests
 			var output = Play.Fight("--seed 1", "click Warhammer", "click Basic Charge", "aim 900 -1000", "fire", "click Spin Move", "aim 900 1000", "fire", "show",
 				"aim 1500 0", "fire", "show", "click Bounce", "aim 900 1000", "fire", "show");
 
-			InOrder(output, "Charge  11/50", "[Hammer Basic Charge | W | 6 steps | Combo 0]", "[Hammer Spin Move | Cost 1 | 14 steps | Combo 1]",
+			Play.InOrder(output, "Charge  11/50", "[Hammer Basic Charge | W | 6 steps | Combo 0]", "[Hammer Spin Move | Cost 1 | 14 steps | Combo 1]",
 				"bounces off a wall", "BasicStrike: Lose Charge", "Avatar(Clone) step 14", "Phase: Resolve Avatar Turn", "Charge  5/50",
 				"[Hammer Spin Move | Cost 1 | 24 steps | Combo 2]", "> click Bounce", "[Hammer Basic Bounce | E | 7 steps | Combo 1]",
 				"[Hammer Spin Move | Cost 1 | 14 steps | Combo 1]");
@@ -97,7 +80,7 @@ namespace Tests
 			var output = Play.Fight("--seed 1", "click Daggers", "click Charge Throw", "aim 900 1000", "fire", "click Shiv", "aim 900 -1000", "fire",
 				"aim 900 1000", "fire", "show", "aim 900 1000", "fire", "show", "aim 900 -1000", "fire", "show");
 
-			InOrder(output, "Dagger(Clone) step 6 at (900, 600)", "Avatar(Clone) step 4 at (900, -400)", "Avatar(Clone) step 4 at (900, -1)",
+			Play.InOrder(output, "Dagger(Clone) step 6 at (900, 600)", "Avatar(Clone) step 4 at (900, -400)", "Avatar(Clone) step 4 at (900, -1)",
 				"Charge  20/50", "[Dagger Charge Throw | W | 6 steps | x2]", "Avatar(Clone) step 4 at (900, 400)",
 				"Charge  30/50", "[Dagger Charge Throw | W | 6 steps | x3]", "Avatar(Clone) step 4 at (900, 1)", "Charge  30/50", "x3]");
 		}
