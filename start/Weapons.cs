@@ -415,8 +415,13 @@ namespace Start
 
 		static PlayerAbilityView AbilityView(GameObject parent, string name, Transform prefabs, bool keyHint)
 		{
+			return AbilityView<PlayerAbilityView>(parent, name, prefabs, keyHint);
+		}
+
+		static T AbilityView<T>(GameObject parent, string name, Transform prefabs, bool keyHint) where T : PlayerAbilityView
+		{
 			var obj = RectObj(name, parent);
-			var view = obj.AddComponent<PlayerAbilityView>();
+			var view = obj.AddComponent<T>();
 			view.background = obj.AddComponent<Image>();
 			view.animator = obj.AddComponent<Animator>();
 			view.icon = RectObj("Icon", obj).AddComponent<Image>();

@@ -29,7 +29,7 @@ namespace Start
 			daggers.abilityViews = new List<DaggerAbilityView>();
 			for (var i = 0; i < 4; i++)
 			{
-				var view = AbilityView<DaggerAbilityView>(abilities, "Ability " + (i + 1), prefabs);
+				var view = AbilityView<DaggerAbilityView>(abilities, "Ability " + (i + 1), prefabs, true);
 				view.countContainer = RectObj("Count", view.gameObject);
 				view.countView = ValueLabel(view.countContainer, "Value", "x{value}");
 				daggers.abilityViews.Add(view);
@@ -82,7 +82,7 @@ namespace Start
 			hammer.abilityViews = new List<HammerAbilityView>();
 			for (var i = 0; i < 6; i++)
 			{
-				var view = AbilityView<HammerAbilityView>(abilities, "Ability " + (i + 1), prefabs);
+				var view = AbilityView<HammerAbilityView>(abilities, "Ability " + (i + 1), prefabs, true);
 				view.comboView = ValueLabel(RectObj("Combo", view.gameObject), "Value", "Combo {value}");
 				hammer.abilityViews.Add(view);
 			}
@@ -137,7 +137,7 @@ namespace Start
 			book.abilityViews = new List<PlayerAbilityView>();
 			for (var i = 0; i < 4; i++)
 			{
-				book.abilityViews.Add(AbilityView<PlayerAbilityView>(abilities, "Ability " + (i + 1), prefabs));
+				book.abilityViews.Add(AbilityView(abilities, "Ability " + (i + 1), prefabs, true));
 			}
 			book.endTurnButton = Kit.Button(obj, "EndTurn", "End Turn");
 
@@ -230,28 +230,6 @@ namespace Start
 			tri.polyCollider = collider;
 			tri.meshGenerator = obj.AddComponent<MeshGenerator>();
 			return aoe;
-		}
-
-		static T AbilityView<T>(GameObject parent, string name, Transform prefabs) where T : PlayerAbilityView
-		{
-			var obj = RectObj(name, parent);
-			var view = obj.AddComponent<T>();
-			view.background = obj.AddComponent<Image>();
-			view.animator = obj.AddComponent<Animator>();
-			view.icon = RectObj("Icon", obj).AddComponent<Image>();
-			view.nameField = Kit.Text(obj, "Name");
-			view.keyHint = Kit.Text(obj, "KeyHint");
-			view.costContainer = RectObj("Cost", obj);
-			view.costView = ValueLabel(view.costContainer, "Value", "Cost {value}");
-			view.stepCountField = Kit.Text(obj, "Steps");
-			view.textOverlay = Kit.Text(obj, "Overlay");
-			view.darkOverlay = RectObj("Dark", obj, false);
-			view.darkOverlay.AddComponent<Image>();
-			Kit.Text(view.darkOverlay, "Label", "dimmed");
-			view.hoverAttachPoint = RectObj("HoverAttach", obj).transform;
-			view.popupPrefab = AbilityPopup(prefabs);
-			view.button = obj.AddComponent<Button>();
-			return view;
 		}
 	}
 }
