@@ -509,7 +509,7 @@ namespace Start
 			attack.attackShake = shake;
 		}
 
-		static MeshGenerator Mesh(GameObject go, List<Vector2> outline)
+		internal static MeshGenerator Mesh(GameObject go, List<Vector2> outline)
 		{
 			go.AddComponent<MeshFilter>();
 			go.AddComponent<MeshRenderer>();

@@ -35,7 +35,7 @@ namespace Start
 			shape.radius = 100f;
 			shape.mortarSize = 4f;
 			var tile = tileObj.AddComponent<Tile>();
-			tile.innerTile = Mesh(Kit.Obj("Inner", tileObj), shape.GetInnerOutline());
+			tile.innerTile = BeastPrefabs.Mesh(Kit.Obj("Inner", tileObj), shape.GetInnerOutline());
 			tileObj.AddComponent<PolygonCollider2D>().points = shape.GetLocalPath().ToArray();
 			tile.orderInLayer = 3;
 			tileObj.AddComponent<TileSetup>();
@@ -49,7 +49,7 @@ namespace Start
 
 			var backdrop = Kit.Obj("Backdrop", root);
 			backdrop.transform.position = new Vector3(0f, -3000f, 0f);
-			Mesh(backdrop, Square(200f));
+			BeastPrefabs.Mesh(backdrop, Square(200f));
 			var uv = backdrop.AddComponent<UVMaterial>();
 			uv.uniformScale = false;
 			uv.tiling = new Vector2(0.5f, -0.75f);
@@ -57,7 +57,7 @@ namespace Start
 
 			var panel = Kit.Obj("Color Panel", root);
 			panel.transform.position = new Vector3(1000f, -3000f, 0f);
-			Mesh(panel, Square(100f));
+			BeastPrefabs.Mesh(panel, Square(100f));
 			var colors = panel.AddComponent<ColorMesh>();
 			colors.tlColor = Color.red;
 			colors.trColor = Color.green;
@@ -126,16 +126,6 @@ namespace Start
 		static List<Vector2> Square(float half)
 		{
 			return new List<Vector2> { new Vector2(-half, -half), new Vector2(half, -half), new Vector2(half, half), new Vector2(-half, half) };
-		}
-
-		static MeshGenerator Mesh(GameObject go, List<Vector2> outline)
-		{
-			go.AddComponent<MeshFilter>();
-			go.AddComponent<MeshRenderer>();
-			var mesh = go.AddComponent<MeshGenerator>();
-			mesh.outline = outline;
-			mesh.Generate();
-			return mesh;
 		}
 	}
 }

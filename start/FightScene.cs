@@ -80,16 +80,7 @@ namespace Start
 			fightOver.restartButton = Kit.Button(fightOverObj, "Restart", "Restart");
 			fightViewController.fightOver = fightOver;
 
-			var choiceObj = Kit.Obj("Choice", canvas, false);
-			var choiceView = choiceObj.AddComponent<RegionChoiceView>();
-			choiceView.headerField = Kit.Text(choiceObj, "Header");
-			var option = Kit.Obj("Option", prefabs);
-			var optionView = option.AddComponent<RegionChoiceOptionView>();
-			optionView.textField = Kit.Text(option, "Text");
-			optionView.button = option.AddComponent<Button>();
-			choiceView.optionPool = Kit.Pool(choiceObj, "Options", option);
-			var choice = choiceObj.AddComponent<RegionChoiceViewController>();
-			choice.view = choiceView;
+			var choice = Choice(canvas, prefabs);
 
 			var weapons = Kit.Obj("Weapons", canvas);
 			var setup = Kit.Obj("Setup", root).AddComponent<TestSetup>();
@@ -190,6 +181,21 @@ namespace Start
 			settings.hoverColor = Color.yellow;
 			settings.genericStamp = new StampInfo();
 			return settings;
+		}
+
+		internal static RegionChoiceViewController Choice(GameObject canvas, GameObject prefabs)
+		{
+			var choiceObj = Kit.Obj("Choice", canvas, false);
+			var choiceView = choiceObj.AddComponent<RegionChoiceView>();
+			choiceView.headerField = Kit.Text(choiceObj, "Header");
+			var option = Kit.Obj("Option", prefabs);
+			var optionView = option.AddComponent<RegionChoiceOptionView>();
+			optionView.textField = Kit.Text(option, "Text");
+			optionView.button = option.AddComponent<Button>();
+			choiceView.optionPool = Kit.Pool(choiceObj, "Options", option);
+			var choice = choiceObj.AddComponent<RegionChoiceViewController>();
+			choice.view = choiceView;
+			return choice;
 		}
 
 		internal static BeastElement Element(string name, RegionStats.EssenceType essence)

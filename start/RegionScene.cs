@@ -52,16 +52,7 @@ namespace Start
 			var bonusText = Kit.Obj("Bonus", prefabs).AddComponent<TextMeshProUGUI>();
 			bonusView.textPool = Kit.Pool(bonusObj, "Bonuses", bonusText.gameObject);
 
-			var choiceObj = Kit.Obj("Choice", canvas, false);
-			var choiceView = choiceObj.AddComponent<RegionChoiceView>();
-			choiceView.headerField = Kit.Text(choiceObj, "Header");
-			var option = Kit.Obj("Option", prefabs);
-			var optionView = option.AddComponent<RegionChoiceOptionView>();
-			optionView.textField = Kit.Text(option, "Text");
-			optionView.button = option.AddComponent<Button>();
-			choiceView.optionPool = Kit.Pool(choiceObj, "Options", option);
-			var choice = choiceObj.AddComponent<RegionChoiceViewController>();
-			choice.view = choiceView;
+			var choice = FightScene.Choice(canvas, prefabs);
 
 			var companionObj = Kit.Obj("Companions", canvas);
 			var companionView = companionObj.AddComponent<CompanionView>();
@@ -146,7 +137,7 @@ namespace Start
 			companions.region = controller;
 
 			host.showWorld = () => ShowMap(controller, defs.Values);
-			host.waiting = () => choiceObj.activeSelf || !VoSingleton<ReactionTree>.I.isResolving;
+			host.waiting = () => choice.gameObject.activeSelf || !VoSingleton<ReactionTree>.I.isResolving;
 			root.SetActive(true);
 		}
 
