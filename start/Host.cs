@@ -128,15 +128,13 @@ namespace Start
 					Click(rest);
 					break;
 				case "aim":
-					var point = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(float.Parse).ToArray();
-					UnityEngine.Input.SetMousePosition(Camera.main.WorldToScreenPoint(new Vector3(point[0], point[1], 0f)));
+					UnityEngine.Input.SetMousePosition(ScreenPoint(rest));
 					break;
 				case "fire":
 					UnityEngine.Input.PressMouse(0);
 					break;
 				case "tap":
-					var at = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(float.Parse).ToArray();
-					Vo.VoInput.Tap(Camera.main.WorldToScreenPoint(new Vector3(at[0], at[1], 0f)));
+					Vo.VoInput.Tap(ScreenPoint(rest));
 					break;
 				case "key":
 					UnityEngine.Input.PressKey(Enum.Parse<KeyCode>(rest, true));
@@ -178,6 +176,12 @@ namespace Start
 					Console.WriteLine("Verbs: show [object] | click <label> [#n] | aim <x> <y> | fire | tap <x> <y> | key <KeyCode> | action <id> [controller] | hover <label> | unhover | link <id> | menu <object> / <item> | move <object> <x> <y> | connect <controller> | disconnect <controller> | wait <seconds> | quit");
 					break;
 			}
+		}
+
+		static Vector3 ScreenPoint(string worldPoint)
+		{
+			var p = worldPoint.Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(float.Parse).ToArray();
+			return Camera.main.WorldToScreenPoint(new Vector3(p[0], p[1], 0f));
 		}
 
 		void Settle()
