@@ -37,14 +37,8 @@ namespace Start
 			Kit.Obj("World", root).AddComponent<World>();
 			Kit.Obj("DeviceManager", root).AddComponent<DeviceManager>();
 
-			var cameraObj = Kit.Obj("WorldCamera", root);
-			cameraObj.tag = "MainCamera";
-			cameraObj.transform.position = new Vector3(0f, 0f, -5000f);
-			var camera = cameraObj.AddComponent<Camera>();
-			var worldCamera = cameraObj.AddComponent<WorldCamera>();
-			worldCamera.camera = camera;
-			worldCamera.shaker = cameraObj.AddComponent<VoShake>();
-			gameManager.worldCamera = camera;
+			var worldCamera = WorldCamera(root, "WorldCamera", -5000f);
+			gameManager.worldCamera = worldCamera.camera;
 
 			var fightManager = Kit.Obj("FightManager", root).AddComponent<FightManager>();
 			var arena = Kit.Obj("Arena", root).AddComponent<Arena>();
@@ -181,6 +175,18 @@ namespace Start
 			settings.hoverColor = Color.yellow;
 			settings.genericStamp = new StampInfo();
 			return settings;
+		}
+
+		internal static WorldCamera WorldCamera(GameObject root, string name, float z)
+		{
+			var cameraObj = Kit.Obj(name, root);
+			cameraObj.tag = "MainCamera";
+			cameraObj.transform.position = new Vector3(0f, 0f, z);
+			var camera = cameraObj.AddComponent<Camera>();
+			var worldCamera = cameraObj.AddComponent<WorldCamera>();
+			worldCamera.camera = camera;
+			worldCamera.shaker = cameraObj.AddComponent<VoShake>();
+			return worldCamera;
 		}
 
 		internal static RegionChoiceViewController Choice(GameObject canvas, GameObject prefabs)

@@ -32,13 +32,7 @@ namespace Start
 
 			Kit.Obj("ReactionTree", root).AddComponent<ReactionTree>();
 
-			var cameraObj = Kit.Obj("RegionCamera", root);
-			cameraObj.tag = "MainCamera";
-			cameraObj.transform.position = new Vector3(0f, 0f, -1000f);
-			var camera = cameraObj.AddComponent<Camera>();
-			var worldCamera = cameraObj.AddComponent<WorldCamera>();
-			worldCamera.camera = camera;
-			worldCamera.shaker = cameraObj.AddComponent<VoShake>();
+			var camera = FightScene.WorldCamera(root, "RegionCamera", -1000f).camera;
 
 			var canvas = new GameObject("Canvas", typeof(RectTransform), typeof(Canvas));
 			canvas.transform.SetParent(root.transform, false);
