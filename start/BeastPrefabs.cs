@@ -28,7 +28,8 @@ namespace Start
 		/// <summary>
 		/// One animator state: the trigger that starts it (null for the default state and the states
 		/// it leads to), the attack it raises with the zone as corners given in half-arena units, the
-		/// custom events it raises while the turn resolves and the state that follows it.
+		/// custom events it raises while the turn resolves, the state that follows it and the bool
+		/// that must be set for the trigger to start it.
 		/// </summary>
 		class Move
 		{
@@ -38,6 +39,7 @@ namespace Start
 			public Vector2[] zone;
 			public string[] events = new string[0];
 			public string next;
+			public string whenBool;
 		}
 
 		class Kind
@@ -79,8 +81,10 @@ namespace Start
 					moves = new[]
 					{
 						Attack("Impale Center", "Impale Center", center),
-						Attack("Swipe Side", "Swipe Side", Vector2.zero, new Vector2(1, 1), new Vector2(1, -1), Vector2.zero, new Vector2(-1, -1), new Vector2(-1, 1)),
-						Attack("Lunge Top", "Lunge Top", Vector2.zero, new Vector2(-1, 1), new Vector2(1, 1), Vector2.zero, new Vector2(1, -1), new Vector2(-1, -1)),
+						Attack("Swipe Side", "Swipe Side", Vector2.zero, new Vector2(-1, -1), new Vector2(-1, 1)),
+						TurnedAround(Attack("Swipe Side", "Swipe Side Turned Around", Vector2.zero, new Vector2(1, 1), new Vector2(1, -1))),
+						Attack("Lunge Top", "Lunge Top", Vector2.zero, new Vector2(-1, 1), new Vector2(1, 1)),
+						TurnedAround(Attack("Lunge Top", "Lunge Top Turned Around", Vector2.zero, new Vector2(1, -1), new Vector2(-1, -1))),
 					},
 				}
 			},
@@ -131,6 +135,13 @@ namespace Start
 			return new Move { trigger = trigger, name = trigger ?? "Turn", attack = attack, zone = zone };
 		}
 
+		static Move TurnedAround(Move move)
+		{
+			move.name = move.attack;
+			move.whenBool = "Turned Around";
+			return move;
+		}
+
 		public static Beast Build(string brain, Transform prefabs)
 		{
 			var brainType = typeof(BeastBrain).Assembly.GetType("BeastBreaker.Beasts.Brains." + brain + "Brain");
@@ -155,7 +166,7 @@ namespace Start
 			go.AddComponent<Animator>().defaultClip = new AnimationClipData { name = "Idle", length = 1f };
 			go.AddComponent<Spawnable>();
 			var appearance = go.AddComponent<BeastAppearance>();
-			appearance.scaleMaterials = new BeastTileMaterials();
+			appearance.scaleMaterials = new BeastTileMaterials { innerMaterial = new Material { name = "Scale" } };
 			appearance.barrierMaterials = new BeastTileMaterials();
 			appearance.coreMaterials = new BeastTileMaterials();
 			appearance.goldScaleMaterial = new Material { name = "Gold Scale" };
@@ -238,7 +249,7 @@ namespace Start
 			var first = true;
 			foreach (var move in moves)
 			{
-				var clip = new AnimationClipData { name = move.name, length = 0.6f, next = move.next };
+				var clip = new AnimationClipData { name = move.name, length = 0.6f, next = move.next, shows = move.attack == null ? new string[0] : new[] { "Attacks/" + move.attack } };
 				clip.events.Add((0.2f, "Signal_TurnSetUp", null));
 				if (move.attack != null)
 				{
@@ -253,7 +264,8 @@ namespace Start
 					clip.events.Add((0.4f + 0.02f * i, "Signal_CustomEvent", move.events[i]));
 				}
 				clip.events.Add((0.5f, "Signal_TurnResolved", null));
-				if (move.trigger != null) animator.SetTriggerClip(move.trigger, clip);
+				if (move.whenBool != null) animator.SetTriggerClip(move.trigger, move.whenBool, clip);
+				else if (move.trigger != null) animator.SetTriggerClip(move.trigger, clip);
 				else if (first) animator.defaultClip = clip;
 				else animator.AddClip(clip);
 				if (move.trigger == null) first = false;
@@ -501,7 +513,7 @@ namespace Start
 			shape.mortarSize = 0f;
 			shape.pathPoints = corners.Select(p => (Vector3)p).ToList();
 			go.AddComponent<PolygonCollider2D>().points = corners.ToArray();
-			Mesh(go, corners);
+			Mesh(go, corners).meshRenderer.enabled = false;
 			var attack = go.AddComponent<BeastAttack>();
 			attack.attackingEntities = new List<Entity> { attacker };
 			attack.numAttackingEntitiesNecessary = 1;

@@ -260,7 +260,7 @@ namespace Start
 			view.nameField = Kit.Text(full, "Name");
 			view.detailField = Kit.Text(full, "Detail");
 			if (priced) view.priceField = Kit.Text(obj, "Price");
-			view.button = obj.AddComponent<Button>();
+			view.button = (priced ? obj : full).AddComponent<Button>();
 			return view;
 		}
 	}

@@ -4,6 +4,7 @@ using System.Linq;
 using BeastBreaker;
 using BeastBreaker.Arenas;
 using BeastBreaker.Beasts;
+using BeastBreaker.Beasts.Tiles;
 using BeastBreaker.Effects;
 using BeastBreaker.Player;
 using BeastBreaker.Player.Weapons;
@@ -109,7 +110,7 @@ namespace Start
 			host.showWorld = () => ShowWorld(fightManager);
 			host.waiting = () => choice.gameObject.activeSelf || fightOver.gameObject.activeSelf || AwaitsShot(fightManager);
 			root.SetActive(true);
-			UnityEngine.Random.InitState(int.Parse(host.Option("seed", "1")));
+			if (host.fightsBuilt++ == 0) UnityEngine.Random.InitState(int.Parse(host.Option("seed", "1")));
 		}
 
 		static string Names(List<Entity> entities)
@@ -125,7 +126,14 @@ namespace Start
 			Console.WriteLine($"    Avatar at {Host.Point(avatar.transform.position)}  health {avatar.entity.health.amount}/{avatar.entity.health.max}");
 			foreach (var part in fightManager.beast.GetComponentsInChildren<Entity>(true))
 			{
-				Console.WriteLine($"    {part.name} at {Host.Point(part.transform.position)}  " + State(part));
+				var tile = part.GetComponent<Tile>()?.innerTile;
+				var shown = tile?.meshRenderer.sharedMaterial;
+				Console.WriteLine($"    {part.name} at {Host.Point(part.transform.position)}  " + State(part) + (shown != null && shown != tile.material ? "  " + shown.name : ""));
+			}
+			foreach (var attack in fightManager.beast.GetComponentsInChildren<BeastAttack>().Where(a => a.meshGenerator.meshRenderer.enabled))
+			{
+				var corners = attack.GetComponent<PolygonCollider2D>().points.Select(p => Host.Point(attack.transform.TransformPoint(p)));
+				Console.WriteLine($"    {attack.name} attack over " + string.Join(" ", corners));
 			}
 			foreach (var spawned in Spawnable.allSpawnables.Where(s => s != fightManager.beast.spawnable && s.activeEffect != null)
 				.OrderBy(s => s.transform.position.x).ThenBy(s => s.transform.position.y).ThenBy(s => s.transform.localScale.x).ToList())

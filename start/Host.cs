@@ -30,6 +30,7 @@ namespace Start
 		public Func<bool> waiting;
 		public Action afterFrame;
 		public Action showWorld;
+		public int fightsBuilt;
 		int logPrinted;
 		readonly Dictionary<string, string> options = new Dictionary<string, string>();
 
@@ -75,7 +76,7 @@ namespace Start
 			{
 				line = line.Trim();
 				if (line.Length == 0) continue;
-				if (Console.IsInputRedirected) Console.WriteLine("> " + line);
+				if (input != Console.In || Console.IsInputRedirected) Console.WriteLine("> " + line);
 				if (line == "quit") break;
 				try
 				{
@@ -128,6 +129,7 @@ namespace Start
 					Click(rest);
 					break;
 				case "aim":
+					UnityEngine.EventSystems.EventSystem.Hover(null);
 					UnityEngine.Input.SetMousePosition(ScreenPoint(rest));
 					break;
 				case "fire":
@@ -307,7 +309,8 @@ namespace Start
 
 		static GameObject Named(string name)
 		{
-			return Engine.SceneObjects(false).Concat(Engine.SceneObjects(true)).FirstOrDefault(go => go.name.Equals(name, StringComparison.OrdinalIgnoreCase));
+			bool Is(GameObject go) => go.name.Equals(name, StringComparison.OrdinalIgnoreCase) || go.name.Equals(name + "(Clone)", StringComparison.OrdinalIgnoreCase);
+			return Engine.SceneObjects(false).FirstOrDefault(Is) ?? Engine.SceneObjects(true).FirstOrDefault(Is);
 		}
 
 		void Move(string rest)

@@ -105,7 +105,7 @@ namespace Start
 			scalestorm.scaleMask = Mask(GameLayer.BeastScale);
 			scalestorm.effectPerScale = new StatusEffectValue { effectDef = strength, magnitude = 1 };
 
-			var sideStep = Ability<SideStepDefinition>("Side Step", 0, 2, "", "A short move.");
+			var sideStep = Ability<SideStepDefinition>("Side Step", 0, 2, "", "A short move that deals no damage, unlike |P:Basic Strike|.");
 			sideStep.baseDamage = 0;
 
 			var slide = Ability<SlideDefinition>("Slide", 1, 6, "", "Deal [damage] damage on each hit.");
@@ -188,6 +188,7 @@ namespace Start
 			def.baseSteps = steps;
 			def.effectDescription = effect;
 			def.impactDescription = impact;
+			UnityEngine.Resources.Register("PlayerAbilities/" + name, def);
 			return def;
 		}
 
@@ -199,6 +200,7 @@ namespace Start
 			def.type = type;
 			def.displayDesc = desc;
 			def.hasMagnitude = true;
+			UnityEngine.Resources.Register("StatusEffects/" + name, def);
 			return def;
 		}
 

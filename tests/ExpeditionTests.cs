@@ -21,7 +21,8 @@ namespace Tests
 			Assert.Contains("Shards  20", output);
 			Assert.Contains("[Rusty Blade | Blade | Damage]", output);
 			Assert.Contains("[Padded Vest | Armor | Block | Parry]", output);
-			Assert.Contains("[Potion Slot 3]", output);
+			Assert.Contains("Potion Slot 3", output);
+			Assert.DoesNotContain("[Potion Slot", output);
 			Assert.Contains("You spot two beasts in the distance.", output);
 			Assert.Equal(2, Count(output, "[Fight "));
 		}
@@ -130,7 +131,7 @@ namespace Tests
 					case 3: return "click Moth Dust";
 					case 4: return "click Tower Shield";
 					case 5: return "click Tower Shield";
-					case 6: return "click Potion Slot 1";
+					case 6: return "click Healing Draught";
 					default: return null;
 				}
 			});

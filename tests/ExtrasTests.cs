@@ -49,17 +49,19 @@ namespace Tests
 		public void HoverOpensAbilityAndStatusDetailsALinkOpensItsPopupAndLeavingClosesThem()
 		{
 			var output = Play.Fight("--seed 2", "click Sword", "hover Basic Strike", "show", "hover Adrenaline", "hover Gain 3 Adrenaline.",
-				"link StatusEffects/Adrenaline", "show", "link", "unhover", "show", "click Basic Strike", "aim 0 0", "fire", "click Adrenaline", "fire",
+				"link StatusEffects/Adrenaline", "show", "link", "unhover", "show", "hover Side Step", "hover A short move", "link PlayerAbilities/Basic Strike", "show",
+				"unhover", "click Basic Strike", "aim 0 0", "fire", "click Adrenaline", "fire",
 				"hover Adrenaline", "show", "unhover", "show");
 			var shows = Shows(output);
 
 			Play.InOrder(shows[0], "[End Turn]", "Basic Strike", "Gain 1 charge for each object hit.", "Move  Deal 1 damage on each hit.", "World:");
-			Play.InOrder(shows[1], "[End Turn]", "Adrenaline", "Gain 3 Adrenaline.", "Status Effect", "World:");
+			Play.InOrder(shows[1], "[End Turn]", "Adrenaline", "Gain 3 Adrenaline.", "Adrenaline  Your next move goes", "World:");
 			Assert.DoesNotContain("Gain 3 Adrenaline.", shows[2]);
-			Assert.DoesNotContain("Status Effect", shows[2]);
+			Assert.DoesNotContain("Your next move", shows[2]);
+			Play.InOrder(shows[3], "[End Turn]", "Side Step", "unlike Basic Strike.", "Basic Strike", "Gain 1 charge for each object hit.", "World:");
 			Play.InOrder(output, "> fire", "Adrenaline Ability: Apply Status");
-			Play.InOrder(shows[3], "[End Turn]", "Adrenaline  Your next move goes 3 steps further.", "World:");
-			Assert.DoesNotContain("Your next move", shows[4]);
+			Play.InOrder(shows[4], "[End Turn]", "Adrenaline  Your next move goes 3 steps further.", "World:");
+			Assert.DoesNotContain("Your next move", shows[5]);
 		}
 
 		[Fact]

@@ -1,6 +1,4 @@
 // Stand-in written for this project: the maker's framework touch input (VoInput with its taps and slides), reading what the host sets.
-using System.Collections.Generic;
-using System.Linq;
 using UnityEngine;
 
 namespace Vo
@@ -35,8 +33,6 @@ namespace Vo
 		static int tapFrame = -1;
 		static Slide slide;
 		static int slideFrame = -1;
-
-		public static readonly List<Rect> canvasRects = new List<Rect>();
 
 		public static VoInput I => SingletonManager<VoInput>.I;
 
@@ -75,7 +71,8 @@ namespace Vo
 
 		public static bool IsOverlappingCanvas(Vector2 screenPos)
 		{
-			return canvasRects.Any(r => r.Contains(screenPos));
+			var hovered = UnityEngine.EventSystems.EventSystem.hovered;
+			return hovered != null && hovered.GetComponentInParent<Canvas>() != null;
 		}
 
 		public static Vector3 WorldPos(Vector2 screenPos, Vector3 planeNormal, Vector3 planePoint, Camera camera)

@@ -38,7 +38,7 @@ namespace UnityEngine.EventSystems
 	public class EventSystem : MonoBehaviour
 	{
 		static readonly List<EventSystem> systems = new List<EventSystem>();
-		static GameObject hovered;
+		internal static GameObject hovered;
 
 		public static EventSystem current => systems.LastOrDefault(s => s);
 

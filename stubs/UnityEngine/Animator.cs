@@ -12,6 +12,10 @@ namespace UnityEngine
 		public List<(float time, string function, string stringParameter)> events = new List<(float time, string function, string stringParameter)>();
 		public StateMachineBehaviour[] behaviours = new StateMachineBehaviour[0];
 		public string next;
+		/// <summary>
+		/// Paths of the renderers that the clip turns on; the other states turn them off, as write defaults do.
+		/// </summary>
+		public string[] shows = new string[0];
 		internal AnimationClip clip;
 	}
 
@@ -49,10 +53,11 @@ namespace UnityEngine
 		internal Animator owner;
 		internal AnimationClipData defaultClip;
 		internal readonly Dictionary<string, AnimationClipData> byTrigger = new Dictionary<string, AnimationClipData>();
+		internal readonly Dictionary<string, (string parameter, AnimationClipData clip)> byTriggerWhen = new Dictionary<string, (string parameter, AnimationClipData clip)>();
 		internal readonly Dictionary<(string, bool), AnimationClipData> byBool = new Dictionary<(string, bool), AnimationClipData>();
 		internal readonly List<AnimationClipData> others = new List<AnimationClipData>();
 
-		internal IEnumerable<AnimationClipData> all => new[] { defaultClip }.Concat(byTrigger.Values).Concat(byBool.Values).Concat(others).Where(c => c != null);
+		internal IEnumerable<AnimationClipData> all => new[] { defaultClip }.Concat(byTrigger.Values).Concat(byTriggerWhen.Values.Select(w => w.clip)).Concat(byBool.Values).Concat(others).Where(c => c != null);
 	}
 
 	public class Animator : Behaviour
@@ -96,6 +101,14 @@ namespace UnityEngine
 			Clips().byTrigger[trigger] = clip;
 		}
 
+		/// <summary>
+		/// The clip the trigger starts while the bool parameter is true.
+		/// </summary>
+		public void SetTriggerClip(string trigger, string whenBool, AnimationClipData clip)
+		{
+			Clips().byTriggerWhen[trigger] = (whenBool, clip);
+		}
+
 		public void SetBoolClip(string parameter, bool value, AnimationClipData clip)
 		{
 			Clips().byBool[(parameter, value)] = clip;
@@ -114,6 +127,7 @@ namespace UnityEngine
 			{
 				copy.defaultClip = clips.defaultClip;
 				foreach (var pair in clips.byTrigger) copy.byTrigger[pair.Key] = pair.Value;
+				foreach (var pair in clips.byTriggerWhen) copy.byTriggerWhen[pair.Key] = pair.Value;
 				foreach (var pair in clips.byBool) copy.byBool[pair.Key] = pair.Value;
 				copy.others.AddRange(clips.others);
 			}
@@ -196,7 +210,7 @@ namespace UnityEngine
 			if (trigger != null)
 			{
 				triggers.Remove(trigger);
-				found = clips.byTrigger[trigger];
+				found = clips.byTriggerWhen.TryGetValue(trigger, out var when) && bools.TryGetValue(when.parameter, out var on) && on ? when.clip : clips.byTrigger[trigger];
 			}
 			foreach (var name in changedBools)
 			{
@@ -215,6 +229,11 @@ namespace UnityEngine
 		{
 			if (current != null) Callback(current, (b, info) => b.OnStateExit(this, info, 0));
 			current = clip;
+			foreach (var path in clips.all.SelectMany(c => c.shows).Distinct())
+			{
+				var renderer = transform.Find(path)?.GetComponent<Renderer>();
+				if (renderer != null) renderer.enabled = clip != null && clip.shows.Contains(path);
+			}
 			time = 0f;
 			cycles = 0;
 			fresh = true;

@@ -181,11 +181,13 @@ namespace BeastBreaker.Player.Ability
             if (linkId.Contains("StatusEffects"))
             {
                 var statusInstance = Instantiate(statusPopupPrefab);
+                statusInstance.SetEffect(UnityEngine.Resources.Load<StatusEffectDefinition>(linkId).GetNewInstance());
                 activePopup = statusInstance.hoverPopup;
             }
             else if (linkId.Contains("PlayerAbilities"))
             {
                 var abilityInstance = Instantiate(abilityPopupPrefab);
+                abilityInstance.SetAbility(UnityEngine.Resources.Load<PlayerAbilityDefinition>(linkId).GetNewInstance(ability.target.gameObject));
                 activePopup = abilityInstance.hoverPopup;
             }
             else
