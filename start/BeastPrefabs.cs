@@ -149,10 +149,7 @@ namespace Start
 			{
 				throw new ArgumentException("No beast brain named " + brain);
 			}
-			if (!kinds.TryGetValue(brain, out var kind))
-			{
-				kind = new Kind { displayName = brain, moves = new[] { new Move() } };
-			}
+			var kind = kinds[brain];
 			var small = brain == "MiniBeast";
 			var body = Beast(brain, brainType, kind, prefabs, small ? U / 2f : U, small);
 			Turns(body, kind.moves);
@@ -243,8 +240,7 @@ namespace Start
 		{
 			var animator = body.go.GetComponent<Animator>();
 			var attacks = body.go.transform.Find("Attacks");
-			var shake = ScriptableObject.CreateInstance<ShakeDefinition>();
-			shake.name = "Beast Attack Shake";
+			var shake = Kit.Shake("Beast Attack Shake");
 			var half = Arena.GetArenaDimensions(ArenaSize) / 2f;
 			var first = true;
 			foreach (var move in moves)

@@ -85,7 +85,7 @@ namespace Start
 			setup.choiceController = choice;
 			setup.sword = host.Option("sword", "1") switch
 			{
-				"2" => Weapons.Sword2(weapons, prefabs.transform),
+				"2" => Weapons.Sword(weapons, prefabs.transform, true),
 				"3" => Weapons.Sword3(weapons, prefabs.transform),
 				"4" => Weapons.Sword4(weapons, prefabs.transform),
 				_ => Weapons.Sword(weapons, prefabs.transform),
@@ -251,18 +251,9 @@ namespace Start
 
 		static Avatar AvatarPrefab(GameObject prefabs)
 		{
-			var aimObj = Kit.Obj("AimView", prefabs);
-			var aimView = aimObj.AddComponent<AimView>();
-			aimView.remainderLine = Kit.Obj("Remainder", aimObj).AddComponent<LineRenderer>();
-			aimView.arrow = Kit.Obj("Arrow", aimObj);
-			aimView.noMoveDisplay = Kit.Obj("NoMove", aimObj, false);
+			var aimView = Kit.AimView(prefabs.transform, "AimView", "Arrow", true, "AimLine");
 			aimView.solidMaterial = new Material { name = "Solid" };
 			aimView.dottedMaterial = new Material { name = "Dotted" };
-			aimView.remainingField = Kit.Text(aimObj, "Remaining");
-			var line = Kit.Obj("AimLine", prefabs);
-			line.AddComponent<LineRenderer>();
-			line.AddComponent<AimLine>();
-			aimView.linePool = Kit.Pool(aimObj, "Lines", line);
 
 			var step = Kit.Obj("Step", prefabs);
 			var stepEffect = step.AddComponent<StepEffect>();
@@ -272,8 +263,8 @@ namespace Start
 			obj.AddComponent<Entity>().team = EntityTeam.PLAYERS;
 			obj.AddComponent<Projectile>().aimViewPrefab = aimView;
 			var avatar = obj.AddComponent<Avatar>();
-			avatar.damageShake = Shake("Damage Shake");
-			avatar.blockedShake = Shake("Blocked Shake");
+			avatar.damageShake = Kit.Shake("Damage Shake");
+			avatar.blockedShake = Kit.Shake("Blocked Shake");
 			obj.AddComponent<Animator>();
 			var avatarView = obj.AddComponent<AvatarView>();
 			var root1 = Kit.Obj("Root1", obj);
@@ -287,13 +278,6 @@ namespace Start
 			avatarView.stepPlacement2 = Kit.Obj("Step2", obj).transform;
 			avatarView.stepEffectPrefab = stepEffect;
 			return avatar;
-		}
-
-		static ShakeDefinition Shake(string name)
-		{
-			var shake = ScriptableObject.CreateInstance<ShakeDefinition>();
-			shake.name = name;
-			return shake;
 		}
 	}
 }

@@ -219,16 +219,6 @@ namespace Start
 			return Regex.Replace(text ?? "", "<[^>]*>", "").Replace("\n", " ").Trim();
 		}
 
-		static string Label(Button button)
-		{
-			return string.Join(" | ", button.GetComponentsInChildren<TMP_Text>().Select(t => Plain(t.text)).Where(t => t != ""));
-		}
-
-		static IEnumerable<GameObject> Screen()
-		{
-			return Engine.SceneObjects(false);
-		}
-
 		void Show()
 		{
 			Console.WriteLine("-- screen --");
@@ -246,7 +236,7 @@ namespace Start
 			var button = go.GetComponent<Button>();
 			if (button != null)
 			{
-				Console.WriteLine(indent + "[" + Label(button) + "]" + (button.IsInteractable() ? "" : " (disabled)"));
+				Console.WriteLine(indent + "[" + Texts(button.gameObject) + "]" + (button.IsInteractable() ? "" : " (disabled)"));
 				return;
 			}
 			var leaves = Children(go)
@@ -276,7 +266,7 @@ namespace Start
 
 		static GameObject Find(string label, Func<GameObject, bool> accepts)
 		{
-			var candidates = Screen().Where(accepts).ToList();
+			var candidates = Engine.SceneObjects(false).Where(accepts).ToList();
 			var found = candidates.FirstOrDefault(go => go.name.Equals(label, StringComparison.OrdinalIgnoreCase))
 				?? candidates.LastOrDefault(go => Texts(go).Split(" | ").Any(t => t.Equals(label, StringComparison.OrdinalIgnoreCase)))
 				?? candidates.LastOrDefault(go => Texts(go).IndexOf(label, StringComparison.OrdinalIgnoreCase) >= 0);
@@ -398,10 +388,10 @@ namespace Start
 				index = int.Parse(hash.Groups[1].Value);
 				rest = rest.Substring(0, hash.Index);
 			}
-			var buttons = Screen().Select(go => go.GetComponent<Button>()).Where(b => b != null && b.enabled).ToList();
-			var matches = buttons.Where(b => Label(b).Equals(rest, StringComparison.OrdinalIgnoreCase)).ToList();
-			if (matches.Count == 0) matches = buttons.Where(b => Label(b).Split(" | ").Any(s => s.Equals(rest, StringComparison.OrdinalIgnoreCase))).ToList();
-			if (matches.Count == 0) matches = buttons.Where(b => Label(b).IndexOf(rest, StringComparison.OrdinalIgnoreCase) >= 0).ToList();
+			var buttons = Engine.SceneObjects(false).Select(go => go.GetComponent<Button>()).Where(b => b != null && b.enabled).ToList();
+			var matches = buttons.Where(b => Texts(b.gameObject).Equals(rest, StringComparison.OrdinalIgnoreCase)).ToList();
+			if (matches.Count == 0) matches = buttons.Where(b => Texts(b.gameObject).Split(" | ").Any(s => s.Equals(rest, StringComparison.OrdinalIgnoreCase))).ToList();
+			if (matches.Count == 0) matches = buttons.Where(b => Texts(b.gameObject).IndexOf(rest, StringComparison.OrdinalIgnoreCase) >= 0).ToList();
 			if (matches.Count < index)
 			{
 				Console.WriteLine("No button labelled \"" + rest + "\" on screen.");
@@ -410,7 +400,7 @@ namespace Start
 			var button = matches[index - 1];
 			if (!button.IsInteractable())
 			{
-				Console.WriteLine("[" + Label(button) + "] is not interactable.");
+				Console.WriteLine("[" + Texts(button.gameObject) + "] is not interactable.");
 				return;
 			}
 			button.onClick.Invoke();

@@ -1,4 +1,5 @@
 using System.IO;
+using BeastBreaker.Player;
 using BeastBreaker.Resources;
 using TMPro;
 using UnityEngine;
@@ -46,11 +47,16 @@ namespace Start
 			return go.AddComponent<Button>();
 		}
 
-		public static ResourceLabelView Label(GameObject parent, string name, string format)
+		public static ResourceLabelView Label(GameObject parent, string name, string format, bool colon = true)
 		{
 			var row = Obj(name, parent);
-			Text(row, "Name", name + ":");
-			var value = Text(row, "Value");
+			Text(row, "Name", colon ? name + ":" : name);
+			return ValueLabel(row, "Value", format);
+		}
+
+		public static ResourceLabelView ValueLabel(GameObject parent, string name, string format)
+		{
+			var value = Text(parent, name);
 			var label = value.gameObject.AddComponent<ResourceLabelView>();
 			label.label = value;
 			label.format = format;
@@ -62,6 +68,28 @@ namespace Start
 			var pool = Obj(name, parent).AddComponent<PrefabPool>();
 			pool.prefab = prefab;
 			return pool;
+		}
+
+		public static ShakeDefinition Shake(string name)
+		{
+			var shake = ScriptableObject.CreateInstance<ShakeDefinition>();
+			shake.name = name;
+			return shake;
+		}
+
+		public static AimView AimView(Transform prefabs, string name, string arrow, bool arrowShown, string line)
+		{
+			var obj = Obj(name, prefabs);
+			var view = obj.AddComponent<AimView>();
+			view.remainderLine = Obj("Remainder", obj).AddComponent<LineRenderer>();
+			view.arrow = Obj(arrow, obj, arrowShown);
+			view.noMoveDisplay = Obj("NoMove", obj, false);
+			view.remainingField = Text(obj, "Remaining");
+			var lineObj = Obj(line, prefabs);
+			lineObj.AddComponent<LineRenderer>();
+			lineObj.AddComponent<AimLine>();
+			view.linePool = Pool(obj, "Lines", lineObj);
+			return view;
 		}
 
 		public static TextAsset Data(string file)

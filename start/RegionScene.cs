@@ -179,8 +179,8 @@ namespace Start
 			beast.lureDef = lure;
 			beast.settlementDef = settlement;
 			beast.tracksDef = tracks;
-			beast.crystalShake = Shake("Crystal Shake");
-			beast.stepShake = Shake("Beast Step Shake");
+			beast.crystalShake = Kit.Shake("Crystal Shake");
+			beast.stepShake = Kit.Shake("Beast Step Shake");
 			Near(beast, settlement, 5);
 			Near(crystal, settlement, 2);
 			Near(crystal, beast, 2);
@@ -254,13 +254,6 @@ namespace Start
 			def.displayName = name;
 			def.placementHint = hint;
 			return def;
-		}
-
-		static ShakeDefinition Shake(string name)
-		{
-			var shake = ScriptableObject.CreateInstance<ShakeDefinition>();
-			shake.name = name;
-			return shake;
 		}
 
 		static RegionStatsView Stats(GameObject parent)

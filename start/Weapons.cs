@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using BeastBreaker;
 using BeastBreaker.Beasts.Tiles;
 using BeastBreaker.Player;
@@ -21,29 +22,31 @@ namespace Start
 	/// </summary>
 	public static partial class Weapons
 	{
-		public static WeaponViewController Sword(GameObject canvas, Transform prefabs)
+		public static WeaponViewController Sword(GameObject canvas, Transform prefabs, bool deck = false)
 		{
 			var obj = Kit.Obj("Sword", canvas, false);
-			var sword = obj.AddComponent<SwordViewController>();
+			dynamic sword = obj.AddComponent(deck ? typeof(SwordViewController2) : typeof(SwordViewController));
 			sword.canvasGroup = obj.AddComponent<CanvasGroup>();
 			sword.healthDisplay = Bar(obj, "Health");
-			sword.blockDisplay = Label(obj, "Block", "{value}");
+			sword.blockDisplay = Kit.Label(obj, "Block", "{value}", false);
 			sword.chargeDisplay = Bar(obj, "Charge");
-			sword.speedDisplay = Label(obj, "Speed", "{value}");
+			sword.speedDisplay = Kit.Label(obj, "Speed", "{value}", false);
 			sword.statusEffectsView = StatusEffects(obj, prefabs);
 			sword.abilityButtonPool = Kit.Pool(obj, "Abilities", AbilityView(prefabs.gameObject, "AbilityButton", prefabs, false).gameObject);
 			var endTurn = Kit.Obj("EndTurn", obj);
 			sword.endTurnGroup = endTurn.AddComponent<CanvasGroup>();
 			sword.endTurnButton = Kit.Button(endTurn, "Button", "End Turn");
 
-			sword.playerAbilityDefs = SwordAbilities(prefabs);
+			var abilities = SwordAbilities(prefabs);
+			var drawn = new[] { "Basic Strike", "Short Strike", "Basic Pierce", "Cautious Strike", "Ricochet", "Shield Bash", "Side Step" };
+			sword.playerAbilityDefs = deck ? abilities.Where(d => drawn.Contains(d.name)).ToList() : abilities;
 			obj.SetActive(true);
 			return sword;
 		}
 
 		static List<PlayerAbilityDefinition> SwordAbilities(Transform prefabs)
 		{
-			var shake = Shake("Sword Hit Shake");
+			var shake = Kit.Shake("Sword Hit Shake");
 			var hit = HitEffect(prefabs);
 			var trail = TrailEffect(prefabs);
 			var strength = Status<StrengthDefinition>("Strength", StatusEffectType.Positive, "Deal [magnitude] more damage. Loses 1 at the start of each turn.");
@@ -129,9 +132,9 @@ namespace Start
 			var bow = obj.AddComponent<BowViewController>();
 			bow.canvasGroup = obj.AddComponent<CanvasGroup>();
 			bow.healthDisplay = Bar(obj, "Health");
-			bow.blockDisplay = Label(obj, "Block", "{value}");
+			bow.blockDisplay = Kit.Label(obj, "Block", "{value}", false);
 			bow.chargeDisplay = Bar(obj, "Charge");
-			bow.ammoDisplay = Label(obj, "Ammo");
+			bow.ammoDisplay = Kit.Label(obj, "Ammo", "{value}/{max}", false);
 			bow.statusEffectsView = StatusEffects(obj, prefabs);
 			var abilities = Kit.Obj("Abilities", obj);
 			bow.abilityViews = new List<PlayerAbilityView>();
@@ -141,7 +144,7 @@ namespace Start
 			}
 			bow.endTurnButton = Kit.Button(obj, "EndTurn", "End Turn");
 
-			var shake = Shake("Bow Hit Shake");
+			var shake = Kit.Shake("Bow Hit Shake");
 			var hit = HitEffect(prefabs);
 			var arrow = Arrow(prefabs);
 
@@ -202,13 +205,6 @@ namespace Start
 			def.hasMagnitude = true;
 			UnityEngine.Resources.Register("StatusEffects/" + name, def);
 			return def;
-		}
-
-		static ShakeDefinition Shake(string name)
-		{
-			var shake = ScriptableObject.CreateInstance<ShakeDefinition>();
-			shake.name = name;
-			return shake;
 		}
 
 		static LayerMask Mask(params GameLayer[] layers)
@@ -292,40 +288,9 @@ namespace Start
 			projectile.startRadius = 20;
 			projectile.postMovePause = 0.1f;
 			projectile.shootModifications = new Projectile.ShootModifications();
-			projectile.aimViewPrefab = AimView(prefabs);
+			projectile.aimViewPrefab = Kit.AimView(prefabs, "ArrowAim", "BounceArrow", false, "ArrowAimLine");
 			obj.AddComponent<Arrow>();
 			return projectile;
-		}
-
-		static AimView AimView(Transform prefabs)
-		{
-			var obj = Kit.Obj("ArrowAim", prefabs);
-			var view = obj.AddComponent<AimView>();
-			view.remainderLine = Kit.Obj("Remainder", obj).AddComponent<LineRenderer>();
-			view.arrow = Kit.Obj("BounceArrow", obj, false);
-			view.noMoveDisplay = Kit.Obj("NoMove", obj, false);
-			view.remainingField = Kit.Text(obj, "Remaining");
-			var line = Kit.Obj("ArrowAimLine", prefabs);
-			line.AddComponent<LineRenderer>();
-			line.AddComponent<AimLine>();
-			view.linePool = Kit.Pool(obj, "Lines", line);
-			return view;
-		}
-
-		static ResourceLabelView Label(GameObject parent, string name, string format = "{value}/{max}")
-		{
-			var row = Kit.Obj(name, parent);
-			Kit.Text(row, "Name", name);
-			return ValueLabel(row, "Value", format);
-		}
-
-		static ResourceLabelView ValueLabel(GameObject parent, string name, string format)
-		{
-			var value = Kit.Text(parent, name);
-			var label = value.gameObject.AddComponent<ResourceLabelView>();
-			label.label = value;
-			label.format = format;
-			return label;
 		}
 
 		static ResourceBarView Bar(GameObject parent, string name)
@@ -338,7 +303,7 @@ namespace Start
 			bar.percentBar.anchorMin = Vector2.zero;
 			bar.percentBar.anchorMax = Vector2.one;
 			bar.colorTargets = new[] { fill.AddComponent<Image>() };
-			bar.label = ValueLabel(row, "Value", "{value}/{max}");
+			bar.label = Kit.ValueLabel(row, "Value", "{value}/{max}");
 			bar.gainAnimation = Change(0.3f);
 			bar.loseAnimation = Change(0.3f);
 			bar.flashAnimation = Change(0.5f);
@@ -362,7 +327,7 @@ namespace Start
 				var magnitude = RectObj("Magnitude", prefab);
 				effectView.magnitudeContainer = magnitude;
 				effectView.magnitudeBG = magnitude.AddComponent<Image>();
-				effectView.magnitudeView = ValueLabel(magnitude, "Value", "{value}");
+				effectView.magnitudeView = Kit.ValueLabel(magnitude, "Value", "{value}");
 				effectView.hoverAttachPoint = RectObj("HoverAttach", prefab).transform;
 				effectView.hoverAttachDirection = HoverPopup.AttachDirection.TopSide;
 				effectView.positiveColor = new Color(0.2f, 0.7f, 0.3f);
@@ -430,7 +395,7 @@ namespace Start
 			view.nameField = Kit.Text(obj, "Name");
 			if (keyHint) view.keyHint = Kit.Text(obj, "KeyHint");
 			view.costContainer = RectObj("Cost", obj);
-			view.costView = ValueLabel(view.costContainer, "Value", "Cost {value}");
+			view.costView = Kit.ValueLabel(view.costContainer, "Value", "Cost {value}");
 			view.stepCountField = Kit.Text(obj, "Steps");
 			view.textOverlay = Kit.Text(obj, "Overlay");
 			view.darkOverlay = RectObj("Dark", obj, false);

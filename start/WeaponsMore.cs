@@ -21,9 +21,9 @@ namespace Start
 			var daggers = obj.AddComponent<DaggersViewController>();
 			daggers.canvasGroup = obj.AddComponent<CanvasGroup>();
 			daggers.healthDisplay = Bar(obj, "Health");
-			daggers.blockDisplay = Label(obj, "Block", "{value}");
+			daggers.blockDisplay = Kit.Label(obj, "Block", "{value}", false);
 			daggers.chargeDisplay = Bar(obj, "Charge");
-			daggers.chargePerTurnDisplay = Label(obj, "Charge Per Turn", "+{value}");
+			daggers.chargePerTurnDisplay = Kit.Label(obj, "Charge Per Turn", "+{value}", false);
 			daggers.statusEffectsView = StatusEffects(obj, prefabs);
 			var abilities = Kit.Obj("Abilities", obj);
 			daggers.abilityViews = new List<DaggerAbilityView>();
@@ -31,12 +31,12 @@ namespace Start
 			{
 				var view = AbilityView<DaggerAbilityView>(abilities, "Ability " + (i + 1), prefabs, true);
 				view.countContainer = RectObj("Count", view.gameObject);
-				view.countView = ValueLabel(view.countContainer, "Value", "x{value}");
+				view.countView = Kit.ValueLabel(view.countContainer, "Value", "x{value}");
 				daggers.abilityViews.Add(view);
 			}
 			daggers.endTurnButton = Kit.Button(obj, "EndTurn", "End Turn");
 
-			var shake = Shake("Dagger Hit Shake");
+			var shake = Kit.Shake("Dagger Hit Shake");
 			var hit = HitEffect(prefabs);
 			var dagger = Dagger(prefabs);
 
@@ -74,21 +74,21 @@ namespace Start
 			var hammer = obj.AddComponent<HammerViewController>();
 			hammer.canvasGroup = obj.AddComponent<CanvasGroup>();
 			hammer.healthDisplay = Bar(obj, "Health");
-			hammer.blockDisplay = Label(obj, "Block", "{value}");
+			hammer.blockDisplay = Kit.Label(obj, "Block", "{value}", false);
 			hammer.chargeDisplay = Bar(obj, "Charge");
-			hammer.actionsDisplay = Label(obj, "Actions", "{value}");
+			hammer.actionsDisplay = Kit.Label(obj, "Actions", "{value}", false);
 			hammer.statusEffectsView = StatusEffects(obj, prefabs);
 			var abilities = Kit.Obj("Abilities", obj);
 			hammer.abilityViews = new List<HammerAbilityView>();
 			for (var i = 0; i < 6; i++)
 			{
 				var view = AbilityView<HammerAbilityView>(abilities, "Ability " + (i + 1), prefabs, true);
-				view.comboView = ValueLabel(RectObj("Combo", view.gameObject), "Value", "Combo {value}");
+				view.comboView = Kit.ValueLabel(RectObj("Combo", view.gameObject), "Value", "Combo {value}");
 				hammer.abilityViews.Add(view);
 			}
 			hammer.endTurnButton = Kit.Button(obj, "EndTurn", "End Turn");
 
-			var shake = Shake("Hammer Hit Shake");
+			var shake = Kit.Shake("Hammer Hit Shake");
 			var hit = HitEffect(prefabs);
 
 			var slam = Ability<HammerBasicSlamDefinition>("Hammer Basic Slam", 0, 5, "Where it stops, the slam strikes again once for each combo.", "Its first hit strikes an area: [damage] damage to each part inside.");
@@ -129,9 +129,9 @@ namespace Start
 			book.fillChargeEachTurn = true;
 			book.canvasGroup = obj.AddComponent<CanvasGroup>();
 			book.healthDisplay = Bar(obj, "Health");
-			book.blockDisplay = Label(obj, "Block", "{value}");
+			book.blockDisplay = Kit.Label(obj, "Block", "{value}", false);
 			book.chargeDisplay = Bar(obj, "Charge");
-			book.actionsDisplay = ValueLabel(Kit.Obj("Actions", obj, false), "Value", "{value}");
+			book.actionsDisplay = Kit.ValueLabel(Kit.Obj("Actions", obj, false), "Value", "{value}");
 			book.statusEffectsView = StatusEffects(obj, prefabs);
 			var abilities = Kit.Obj("Abilities", obj);
 			book.abilityViews = new List<PlayerAbilityView>();
@@ -141,7 +141,7 @@ namespace Start
 			}
 			book.endTurnButton = Kit.Button(obj, "EndTurn", "End Turn");
 
-			var shake = Shake("Spell Hit Shake");
+			var shake = Kit.Shake("Spell Hit Shake");
 			var hit = HitEffect(prefabs);
 			var arrow = Arrow(prefabs);
 
@@ -195,7 +195,7 @@ namespace Start
 			projectile.startRadius = 20;
 			projectile.postMovePause = 0.1f;
 			projectile.shootModifications = new Projectile.ShootModifications();
-			projectile.aimViewPrefab = AimView(prefabs);
+			projectile.aimViewPrefab = Kit.AimView(prefabs, "ArrowAim", "BounceArrow", false, "ArrowAimLine");
 			var glow = obj.AddComponent<DaggerGlowEffect>();
 			glow.glowObjects = new[] { Kit.Obj("Glow", obj, false) };
 			glow.enabled = false;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Linq;
 using BeastBreaker;
 using BeastBreaker.Player.Ability;
 using BeastBreaker.Player.Weapons;
@@ -10,43 +9,22 @@ using UnityEngine;
 namespace Start
 {
 	/// <summary>
-	/// The panels of the other sword controllers (2, 3 and 4) as their prefabs and ability assets
+	/// The panels of the other sword controllers (3 and 4) as their prefabs and ability assets
 	/// would lay them out.
 	/// </summary>
 	public static partial class Weapons
 	{
-		public static WeaponViewController Sword2(GameObject canvas, Transform prefabs)
-		{
-			var obj = Kit.Obj("Sword", canvas, false);
-			var sword = obj.AddComponent<SwordViewController2>();
-			sword.canvasGroup = obj.AddComponent<CanvasGroup>();
-			sword.healthDisplay = Bar(obj, "Health");
-			sword.blockDisplay = Label(obj, "Block", "{value}");
-			sword.chargeDisplay = Bar(obj, "Charge");
-			sword.speedDisplay = Label(obj, "Speed", "{value}");
-			sword.statusEffectsView = StatusEffects(obj, prefabs);
-			sword.abilityButtonPool = Kit.Pool(obj, "Abilities", AbilityView(prefabs.gameObject, "AbilityButton", prefabs, false).gameObject);
-			var endTurn = Kit.Obj("EndTurn", obj);
-			sword.endTurnGroup = endTurn.AddComponent<CanvasGroup>();
-			sword.endTurnButton = Kit.Button(endTurn, "Button", "End Turn");
-
-			var names = new[] { "Basic Strike", "Short Strike", "Basic Pierce", "Cautious Strike", "Ricochet", "Shield Bash", "Side Step" };
-			sword.playerAbilityDefs = SwordAbilities(prefabs).Where(d => names.Contains(d.name)).ToList();
-			obj.SetActive(true);
-			return sword;
-		}
-
 		public static WeaponViewController Sword3(GameObject canvas, Transform prefabs)
 		{
 			var obj = Kit.Obj("Sword", canvas, false);
 			var sword = obj.AddComponent<SwordViewController3>();
 			sword.hasActions = true;
 			sword.canvasGroup = obj.AddComponent<CanvasGroup>();
-			sword.actionsDisplay = Label(obj, "Actions");
+			sword.actionsDisplay = Kit.Label(obj, "Actions", "{value}/{max}", false);
 			sword.healthDisplay = Bar(obj, "Health");
-			sword.blockDisplay = Label(obj, "Block", "{value}");
+			sword.blockDisplay = Kit.Label(obj, "Block", "{value}", false);
 			sword.chargeDisplay = Bar(obj, "Charge");
-			sword.speedDisplay = Label(obj, "Speed", "{value}");
+			sword.speedDisplay = Kit.Label(obj, "Speed", "{value}", false);
 			sword.statusEffectsView = StatusEffects(obj, prefabs);
 			sword.abilityButtonPool = Kit.Pool(obj, "Abilities", AbilityView(prefabs.gameObject, "AbilityButton", prefabs, false).gameObject);
 			sword.abilityList = sword.abilityButtonPool.gameObject.AddComponent<ButtonList>();
@@ -64,9 +42,9 @@ namespace Start
 			var sword = obj.AddComponent<SwordViewController4>();
 			sword.hasActions = true;
 			sword.canvasGroup = obj.AddComponent<CanvasGroup>();
-			sword.actionsDisplay = Label(obj, "Actions");
+			sword.actionsDisplay = Kit.Label(obj, "Actions", "{value}/{max}", false);
 			sword.healthDisplay = Bar(obj, "Health");
-			sword.blockDisplay = Label(obj, "Block", "{value}");
+			sword.blockDisplay = Kit.Label(obj, "Block", "{value}", false);
 			sword.chargeDisplay = Bar(obj, "Charge");
 			sword.statusEffectsView = StatusEffects(obj, prefabs);
 			var abilities = Kit.Obj("Abilities", obj);
@@ -83,7 +61,7 @@ namespace Start
 
 		static List<PlayerAbilityDefinition> ClassicAbilities(Transform prefabs)
 		{
-			var shake = Shake("Sword Hit Shake");
+			var shake = Kit.Shake("Sword Hit Shake");
 			var hit = HitEffect(prefabs);
 			var trail = TrailEffect(prefabs);
 
