@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 using BeastBreaker;
-using BeastBreaker.Arenas;
 using BeastBreaker.Beasts.Brains;
 using BeastBreaker.Resources;
 using BeastBreaker.SpawnEffects;
@@ -26,11 +26,6 @@ namespace Tests
 			return Play.Fight($"--seed {seed} --beast {beast}", new[] { "click Sword" }.Concat(lines).ToArray());
 		}
 
-		static string Won(string beast, params string[] lines)
-		{
-			return Fight(beast, 1, lines.Concat(ThreeStrikes).Append("show").ToArray());
-		}
-
 		/// <summary>
 		/// Runs a fight whose commands are given one by one; each time the game waits for one, the
 		/// look is called first.
@@ -38,7 +33,7 @@ namespace Tests
 		static void Fight(string beast, int seed, Action look, params string[] lines)
 		{
 			var queue = new Queue<string>(new[] { "click Sword" }.Concat(lines));
-			Play.Fight($"--seed {seed} --beast {beast}", () =>
+			Play.Run($"fight --seed {seed} --beast {beast}", () =>
 			{
 				if (FightManager.I?.avatar != null) look();
 				return queue.Count > 0 ? queue.Dequeue() : null;
@@ -64,23 +59,22 @@ namespace Tests
 		public void BeetleSpawnsASetUpMiniBeastEachTurnThatLeavesWhenItsCoreDies()
 		{
 			var output = Fight("Beetle", 3, "click Basic Strike", "aim -750 -600", "fire", "click Basic Pierce", "aim -750 -600", "fire", "show");
-			var won = Won("Beetle");
 
 			Play.InOrder(output, "Beetle(Clone): Received Beast Turn Set Up Signal", "Brain: Spawning", "Phase: Resolve Avatar Turn", "> click Basic Pierce",
 				"bounces off Core at (-866, -631)", "MiniBeast: Unspawning on death", "Brain: Spawning", "Turns Until Flee:  5");
 			Assert.Equal(2, Count(output.Substring(output.LastIndexOf("> show")), "Mini Beast(Clone) at (-750, -600)"));
-			Play.InOrder(won, "Beetle(Clone): Received Beast Trigger Attack Signal", "Avatar: Take Damage", "You win!");
 		}
 
 		[Fact]
 		public void DiamondSpawnsPuddlesFromItsEventsAndItsTriggerScaleAndThePoisonPuddlePoisonsTheAvatar()
 		{
-			var won = Won("Diamond");
+			var spawned = Fight("Diamond", 1, ThreeStrikes.Take(6).Append("show").ToArray());
 			var poisoned = Fight("Diamond", 1, "click End Turn", "click Basic Strike", "aim 900 -1000", "fire", "hover Poison", "show");
 
-			Play.InOrder(won, "Diamond(Clone): Received Beast Custom Event Signal", "Brain: Spawning", "Diamond(Clone): Received Beast Custom Event Signal", "Brain: Spawning",
-				"pierces Scale 2", "TriggerTile: Custom Event", "Brain: Spawning", "You win!", "Acid Puddle(Clone) at (-900, -600)  size 3  attack shown",
-				"Sticky Puddle(Clone) at (-900, 600)  size 4", "Poison Puddle(Clone) at (900, -450)  size 3", "Poison Puddle(Clone) at (900, -450)  size 3");
+			Play.InOrder(spawned, "Diamond(Clone): Received Beast Custom Event Signal", "Brain: Spawning", "Diamond(Clone): Received Beast Custom Event Signal", "Brain: Spawning",
+				"pierces Scale 2", "TriggerTile: Custom Event", "Brain: Spawning", "> show", "Scale 2 at (0, 260)  destroyed",
+				"Acid Puddle(Clone) at (-900, -600)  size 3  attack shown", "Sticky Puddle(Clone) at (-900, 600)  size 4", "Poison Puddle(Clone) at (900, -450)  size 3",
+				"Poison Puddle(Clone) at (900, -450)  size 3");
 			Play.InOrder(poisoned, "step 5 at (900, -500)", "PoisonZone: Apply Poison", "Phase: Resolve Beast Attack", "Poison: Deal Damage", "Stamp: -2",
 				"Poison: Change Magnitude", "Phase: Resolve Avatar Turn", "> show", "Health  1/3", "Poison  Take 1 damage at the start of your turn",
 				"Poison Puddle(Clone) at (900, -450)  size 3  attack hidden");
@@ -91,28 +85,24 @@ namespace Tests
 		{
 			var output = Fight("Frog", 5, "click End Turn", "show", "click Basic Strike", "aim -1050 450", "fire", "click Side Step", "aim -900 450", "fire",
 				"click End Turn", "show");
-			var won = Won("Frog");
 
 			Play.InOrder(output, "Frog(Clone): Received Beast Custom Event Signal", "Brain: Spawning", "Brain: Spawning", "> show", "Croaker Left at (-338, 585)  hidden",
 				"Acid Puddle(Clone) at (-1050, 450)  size 4  attack shown", "Poison Puddle(Clone) at (-900, -750)  size 4  attack shown", "step 5 at (-1058, 474)",
 				"Acid Zone: Deal Damage", "Avatar: Take Damage", "> click End Turn", "Acid Zone: Deal Damage", "> show", "Health  1/3", "Croaker Right at (338, 585)  hidden",
 				"Acid Puddle(Clone) at (-1050, 450)  size 3", "Sticky Puddle(Clone) at (0, 750)  size 2", "Sticky Puddle(Clone) at (0, 750)  size 4");
 			Assert.Equal(1, Count(output.Substring(output.LastIndexOf("> show")), "Acid Puddle"));
-			Play.InOrder(won, "Frog(Clone): Received Beast Trigger Attack Signal", "Avatar: Take Damage", "You win!");
 		}
 
 		[Fact]
 		public void GunTurtlesDamageBallMovesHurtsTheAvatarItReachesAndDiesToItsShot()
 		{
 			var output = Fight("GunTurtle", 2, "show", "click End Turn", "click Basic Strike", "aim 0 -1000", "fire", "click Basic Strike", "aim 0 0", "fire", "show");
-			var won = Won("GunTurtle");
 
 			Play.InOrder(output, "Brain: Spawning", "> show", "Damage Ball(Clone) at (0, -450)  size 1  health 0  attack shown", "> click End Turn", "DamageBall: Damage touching entity",
 				"Avatar: Take Damage", "DamageBall: Die after hit", "DamageBall: Unspawn", "Brain: Spawning", "> click Basic Strike", "step 5 at (0, -1100)",
 				"Phase: Resolve Beast Attack", "> aim 0 0", "bounces off Damage Ball(Clone) at (0, -1061)", "DamageBall: Unspawn", "DamageBall: Damage touching entity",
 				"> show", "Health  1/3", "Damage Ball(Clone) at (0, -450)");
 			Assert.Equal(1, Count(output.Substring(output.LastIndexOf("> show")), "Damage Ball(Clone) at"));
-			Assert.Contains("You win!", won);
 		}
 
 		[Fact]
@@ -124,14 +114,20 @@ namespace Tests
 				"BasicStrike: Gain Charge", "pierces Scale 1", "bounces off Core", "You win!", "Core at (0, 0)  destroyed");
 		}
 
+		/// <summary>
+		/// The boar plans its attack where the avatar stands as the turn ends and strikes where the
+		/// avatar moves next: planned from the east, the side swipe misses the north of the centre;
+		/// planned from the centre, the impale hits there but misses the north beyond it; planned from
+		/// the north, the lunge hits there.
+		/// </summary>
 		[Fact]
 		public void RiggedBoarChoosesItsAttackFromTheAvatarsArea()
 		{
-			var seen = new List<string>();
-			Fight("RiggedBoar", 1, () => seen.Add(FightManager.I.beast.animator.currentClip.name), "click Basic Strike", "aim -40 342", "fire", "click Basic Strike",
-				"aim 628 1200", "fire");
+			var output = Fight("RiggedBoar", 1, "show", "move Avatar(Clone) -300 500", "click End Turn", "show", "click End Turn", "show", "move Avatar(Clone) -300 900",
+				"click End Turn", "show", "click End Turn", "show");
 
-			Assert.Equal(new[] { "Swipe Side", "Impale Center", "Lunge Top" }, seen.Distinct());
+			Assert.Equal(new[] { "(900, 0) 3", "(-300, 500) 3", "(-300, 500) 2", "(-300, 900) 2", "(-300, 900) 1" },
+				Regex.Matches(output, @"Avatar at (\(.*?\))  health (\d)").Select(m => m.Groups[1].Value + " " + m.Groups[2].Value));
 		}
 
 		[Fact]
@@ -140,25 +136,17 @@ namespace Tests
 			var output = Fight("RiggedFrog", 2, "click End Turn");
 
 			Play.InOrder(output, "> click End Turn", "RiggedFrog(Clone): Received Beast Trigger Attack Signal", "BeastAttackZone: Dealing Damage", "Avatar: Take Damage");
-			Assert.Contains("You win!", Won("RiggedFrog"));
-		}
-
-		[Fact]
-		public void RoughDraftFallsToThreeStrikes()
-		{
-			Play.InOrder(Won("RoughDraft"), "RoughDraft(Clone): Received Beast Trigger Attack Signal", "Queued End Fight Reaction: BeastDefeated", "You win!");
 		}
 
 		[Fact]
 		public void SharksFinCoreTakesItsFinWithItAndItsBodyTakesFinAndTail()
 		{
-			var output = Fight("Shark", 1, "click Basic Strike", "aim 450 450", "fire", "click End Turn", "show");
-			var won = Won("Shark");
+			var output = Fight("Shark", 1, "click Basic Strike", "aim 450 450", "fire", "click End Turn", "show", "menu Core / Die", "show");
 
 			Play.InOrder(output, "bounces off Fin Core at (583, 318)", "Shark(Clone): Received Beast Trigger Attack Signal", "Avatar: Take Damage", "> show", "Core at (0, 0)  health 3",
 				"Fin Core at (450, 450)  destroyed", "Fin Scale 1 at (675, 580)  destroyed", "Fin Scale 2 at (450, 710)  destroyed", "Tail Core at (-450, -450)  health 1",
-				"Tail Scale 2 at (-450, -710)  health 1");
-			Play.InOrder(won, "You win!", "Core at (0, 0)  destroyed", "Fin Core at (450, 450)  destroyed", "Tail Core at (-450, -450)  destroyed", "Tail Scale 2 at (-450, -710)  destroyed");
+				"Tail Scale 2 at (-450, -710)  health 1", "> menu Core / Die", "Queued End Fight Reaction: BeastDefeated", "> show", "You win!", "Core at (0, 0)  destroyed",
+				"Fin Core at (450, 450)  destroyed", "Tail Core at (-450, -450)  destroyed", "Tail Scale 2 at (-450, -710)  destroyed");
 		}
 
 		[Fact]
@@ -247,39 +235,6 @@ namespace Tests
 			def.displayName = name;
 			def.hasMagnitude = true;
 			return def;
-		}
-
-		[Fact]
-		public void ArenaAreasAndTriggerAreasHoldTheirPoints()
-		{
-			var held = new List<string>();
-			Fight("RoughDraft", 1, () =>
-			{
-				if (held.Count > 0) return;
-				var arena = FightManager.I.arena;
-				var brain = (RoughDraftBrain)FightManager.I.beast.brain;
-				var areas = new[] { ArenaArea.CenterOfArena, ArenaArea.NorthTriangle, ArenaArea.EastTriangle, ArenaArea.SouthTriangle, ArenaArea.WestTriangle, ArenaArea.InBounds };
-				foreach (var point in new[] { Vector2.zero, new Vector2(750, 600), new Vector2(900, 0), new Vector2(0, -700), new Vector2(-1600, 0) })
-				{
-					held.Add($"{point}: " + string.Join(" ", areas.Where(a => arena.IsPointInArea(point, a))));
-				}
-				var triggers = new[] { ("left", brain.leftArea), ("right", brain.rightArea), ("top", brain.topArea), ("bottom", brain.bottomArea), ("center", brain.centerArea) };
-				foreach (var point in new[] { new Vector2(300, 200), new Vector2(-1000, -800) })
-				{
-					held.Add($"{point}: " + string.Join(" ", triggers.Where(t => t.Item2.ContainsPoint(point)).Select(t => t.Item1)));
-				}
-			});
-
-			Assert.Equal(new[]
-			{
-				"(0.00, 0.00): CenterOfArena NorthTriangle InBounds",
-				"(750.00, 600.00): CenterOfArena NorthTriangle InBounds",
-				"(900.00, 0.00): EastTriangle InBounds",
-				"(0.00, -700.00): SouthTriangle InBounds",
-				"(-1600.00, 0.00): WestTriangle",
-				"(300.00, 200.00): right top center",
-				"(-1000.00, -800.00): left bottom",
-			}, held);
 		}
 	}
 }

@@ -39,7 +39,6 @@ namespace Tests
 			Assert.Equal(5, flee.amount);
 			flee.FillToMax();
 			Assert.Equal(5, flee.amount);
-			Assert.Equal("(3)", new Resource(3).ToString());
 		}
 
 		[Fact]

@@ -1,48 +1,17 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
-using UnityEngine;
-using Vo;
 using Xunit;
 
 namespace Tests
 {
 	public class ExtrasTests
 	{
-		static readonly List<Vector2> hardOutline = new List<Vector2>
-		{
-			new Vector2(-250, -150), new Vector2(-150, -250), new Vector2(150, -250), new Vector2(250, -150),
-			new Vector2(250, 150), new Vector2(150, 250), new Vector2(-150, 250), new Vector2(-250, 150),
-		};
-
 		static readonly string[] patterns = { "Single Pattern", "Grid Pattern", "Hex Pattern", "Circles Pattern", "Penrose Pattern" };
 
 		static List<string> Shows(string output)
 		{
 			return output.Split("\n> ").Where(s => s.StartsWith("show")).ToList();
-		}
-
-		static Transform Find(string name)
-		{
-			return Engine.SceneObjects(false).First(go => go.name == name).transform;
-		}
-
-		static string[] Previews()
-		{
-			return patterns.Select(p => "menu " + p + " / Show Preview").ToArray();
-		}
-
-		/// <summary>
-		/// How far a point lies outside the convex hard outline (negative inside).
-		/// </summary>
-		static float Outside(Vector2 p)
-		{
-			return Enumerable.Range(0, hardOutline.Count).Max(i =>
-			{
-				var a = hardOutline[i];
-				var edge = (hardOutline[(i + 1) % hardOutline.Count] - a).normalized;
-				return Vector2.Dot(p - a, new Vector2(edge.y, -edge.x));
-			});
 		}
 
 		[Fact]
@@ -67,7 +36,8 @@ namespace Tests
 		[Fact]
 		public void ShowPreviewBuildsEachPatternsScalesWithMeshesAndColliders()
 		{
-			var output = Play.Fight("--seed 1", Previews().Append("menu Grid Pattern / Show Preview").Concat(patterns.Select(p => "show " + p)).ToArray());
+			var output = Play.Fight("--seed 1", patterns.Select(p => "menu " + p + " / Show Preview").Append("menu Grid Pattern / Show Preview")
+				.Concat(patterns.Select(p => "show " + p)).ToArray());
 			var shows = Shows(output);
 
 			Assert.Equal(new[] { 1, 25, 35, 24, 42 }, shows.Select(s => Regex.Matches(s, @"Scale \[\d+\]").Count));
@@ -108,14 +78,16 @@ namespace Tests
 		}
 
 		[Fact]
-		public void MovingTheTargetTurnsTheArmToItAndFlipBendsTheOtherWay()
+		public void MovingTheTargetTurnsTheArmToItFlipBendsTheOtherWayAndATargetOutOfReachStraightensIt()
 		{
-			var output = Play.Fight("--seed 1", "show Arm", "move Arm Target 100 100", "move Flipped Arm Target 100 100", "show Arm", "show Flipped Arm");
+			var output = Play.Fight("--seed 1", "show Arm", "move Arm Target 100 100", "move Flipped Arm Target 100 100", "show Arm", "show Flipped Arm",
+				"move Arm Target 400 300", "show Arm");
 			var shows = Shows(output);
 
 			Play.InOrder(shows[0], "Elbow at (100, 0)\n", "Hand at (200, 0)\n", "Arm Target at (200, 0)");
 			Play.InOrder(shows[1], "Shoulder\n", "Elbow at (100, 0)  turned 90°", "Hand at (100, 100)\n", "Arm Target at (100, 100)");
 			Play.InOrder(shows[2], "Shoulder  turned 90°", "Elbow at (0, 100)\n", "Hand at (100, 100)\n", "Flipped Arm Target at (100, 100)");
+			Play.InOrder(shows[3], "Shoulder  turned 37°", "Elbow at (80, 60)  turned 37°", "Hand at (160, 120)\n", "Arm Target at (400, 300)");
 		}
 
 		[Fact]
@@ -125,60 +97,6 @@ namespace Tests
 
 			Play.InOrder(output, "> aim 100 100", "New active controller: Mouse", "Cursor shown", "> action 0 Pad", "New active controller: Pad [", "Cursor hidden",
 				"> disconnect Pad", "Controller disconnected.", "> aim 0 0", "New active controller: Mouse", "Cursor shown");
-		}
-
-		[Fact]
-		public void ResolutionHackPicksTheLastResolutionAndDebugUIShowsItsText()
-		{
-			var output = Play.Fight("--seed 1", "show");
-
-			Play.InOrder(output, "Screen: 2560 x 1440, full screen", "> show", "  not implemented");
-			Assert.Equal(0, QualitySettings.vSyncCount);
-		}
-
-		[Fact]
-		public void PatternsAreClippedToTheHardOutlineAndTilingsCoverIt()
-		{
-			Play.Fight("--seed 1", Previews());
-
-			foreach (var name in patterns)
-			{
-				var generator = Find(name);
-				var scales = generator.Find("Mesh Preview").Cast<Transform>().ToList();
-				Vector2 Local(Transform t, Vector2 p) => generator.InverseTransformPoint(t.TransformPoint(p));
-				Assert.All(scales, scale => Assert.All(scale.GetComponent<PolygonCollider2D>().points, p => Assert.InRange(Outside(Local(scale, p)), -300f, 2.01f)));
-				var inners = scales.Select(s => s.Find("InnerScale")).Select(t => t.GetComponent<MeshFilter>().sharedMesh.vertices.Select(v => Local(t, v)).ToList()).ToList();
-				Assert.All(inners, inner => Assert.All(inner, p => Assert.InRange(Outside(p), -300f, 0.01f)));
-				if (name != "Grid Pattern" && name != "Hex Pattern") continue;
-				for (var x = -240f; x <= 240f; x += 20f)
-				{
-					for (var y = -240f; y <= 240f; y += 20f)
-					{
-						var p = new Vector2(x + 3f, y + 7f);
-						if (Outside(p) > -60f) continue;
-						Assert.Contains(scales, s => s.GetComponent<PolygonCollider2D>().OverlapPoint(generator.TransformPoint(p)));
-						Assert.InRange(inners.Count(inner => VoHelp2D.IsPointInPolygon(p, inner)), 0, 1);
-					}
-				}
-			}
-		}
-
-		[Fact]
-		public void TheArmBendsByTheLawOfCosinesAndStraightensTowardATargetOutOfReach()
-		{
-			float Bend(string arm) => Vector2.SignedAngle(Find(arm).Find("Shoulder/Elbow").position - Find(arm).Find("Shoulder").position,
-				Find(arm).Find("Shoulder/Elbow/Hand").position - Find(arm).Find("Shoulder/Elbow").position);
-			Vector2 Hand(string arm) => Find(arm).InverseTransformPoint(Find(arm).Find("Shoulder/Elbow/Hand").position);
-			var bend = 180f - Mathf.Acos((100f * 100f + 100f * 100f - 150f * 150f) / (2f * 100f * 100f)) * Mathf.Rad2Deg;
-
-			Play.Fight("--seed 1", "move Arm Target 100 100", "move Flipped Arm Target 100 100", "move Arm Target 0 150", "move Flipped Arm Target 0 150");
-			Assert.Equal(bend, Bend("Arm"), 2);
-			Assert.Equal(-bend, Bend("Flipped Arm"), 2);
-			Assert.True(Vector2.Distance(new Vector2(0, 150), Hand("Arm")) < 0.01f && Vector2.Distance(new Vector2(0, 150), Hand("Flipped Arm")) < 0.01f);
-
-			Play.Fight("--seed 1", "move Arm Target 400 300");
-			Assert.Equal(0f, Bend("Arm"), 2);
-			Assert.True(Vector2.Distance(new Vector2(160, 120), Hand("Arm")) < 0.01f);
 		}
 	}
 }

@@ -32,7 +32,7 @@ namespace Tests
 		{
 			var seen = new List<string>();
 			var step = 0;
-			Play.Fight("--seed 2", () =>
+			Play.Run("fight --seed 2", () =>
 			{
 				var avatar = FightManager.I?.avatar;
 				switch (step++)

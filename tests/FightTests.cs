@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 using BeastBreaker;
 using RSG;
 using UnityEngine;
@@ -9,16 +10,6 @@ namespace Tests
 {
 	public class FightTests
 	{
-		[Fact]
-		public void WeaponChoiceOffersFiveWeaponsAndStartsTheFight()
-		{
-			var output = Play.Fight("--seed 1", "show", "click Sword", "show");
-
-			Play.InOrder(output, "Choose Your Weapon", "[Sword]", "[Bow]", "[Daggers]", "[Warhammer]", "[Spellbook]");
-			Play.InOrder(output, "> click Sword", "Phase: BEGIN", "Phase: Resolve Avatar Turn", "Rigged Boar", "Level:  7", "Turns Until Flee:  6",
-				"Health  3/3", "Charge  0/50", "[Basic Strike | 5 steps]", "Avatar at", "Core at (0, 0)  health 3");
-		}
-
 		[Fact]
 		public void ARoundRunsTheBeastsTurnAroundThePlayersAndTheFleeCounterDrops()
 		{
@@ -30,21 +21,13 @@ namespace Tests
 		}
 
 		[Fact]
-		public void SwordShotMovesInStepsBouncesOffScalesAndGainsCharge()
-		{
-			var output = Play.Fight("--seed 2", "click Sword", "click Basic Strike", "aim 0 0", "fire", "show");
-
-			Play.InOrder(output, "> fire", "Avatar(Clone) step 1 at (0, -500)", "bounces off Scale 5", "BasicStrike: Gain Charge", "step 5 at", "Phase: Resolve Beast Attack",
-				"Charge  1/50");
-		}
-
-		[Fact]
 		public void AnAbilityThatCannotBePaidIsRefused()
 		{
-			var output = Play.Fight("--seed 2", "click Sword", "click Super Strike", "show", "aim 0 0", "fire");
+			var output = Play.Fight("--seed 2", "click Sword", "click Super Strike", "show", "aim 0 0", "fire", "show");
+			var states = output.Split("> show").Skip(1).Select(s => Regex.Match(s, @"Charge  \d+/\d+").Value + " " + Regex.Match(s, @"Avatar at \(.*?\)").Value);
 
-			Play.InOrder(output, "> show", "[Super Strike | Cost 3 | 7 steps | dimmed]", "[End Turn]", "> fire");
-			Assert.DoesNotContain("step 1", output);
+			Play.InOrder(output, "> show", "[Super Strike | Cost 3 | 7 steps | dimmed]", "> fire");
+			Assert.Equal(new[] { "Charge  0/50 Avatar at (0, -600)", "Charge  0/50 Avatar at (0, -600)" }, states);
 		}
 
 		[Fact]

@@ -60,7 +60,7 @@ namespace Tests
 
 		public static string Expedition(int seed, Func<ExpeditionProto, string> policy)
 		{
-			return Run(new[] { "expedition", "--seed", seed.ToString() }, new Policy(() => ExpeditionProto.I == null ? null : policy(ExpeditionProto.I)));
+			return Run("expedition --seed " + seed, () => ExpeditionProto.I == null ? null : policy(ExpeditionProto.I));
 		}
 
 		public static string Fight(string options, params string[] lines)
@@ -68,12 +68,18 @@ namespace Tests
 			return Run(("fight " + options).Split(' ', StringSplitOptions.RemoveEmptyEntries), new StringReader(string.Join("\n", lines)));
 		}
 
-		/// <summary>
-		/// Runs the fight scene; each command is asked for when the previous one has settled.
-		/// </summary>
-		public static string Fight(string options, Func<string> next)
+		public static string Region(int seed, params string[] lines)
 		{
-			return Run(("fight " + options).Split(' ', StringSplitOptions.RemoveEmptyEntries), new Policy(next));
+			return Run(new[] { "region", "--seed", seed.ToString() }, new StringReader(string.Join("\n", lines)));
+		}
+
+		/// <summary>
+		/// Runs a scene from its arguments, e.g. "fight --seed 2"; each command is asked for when the
+		/// previous one has settled.
+		/// </summary>
+		public static string Run(string command, Func<string> next)
+		{
+			return Run(command.Split(' ', StringSplitOptions.RemoveEmptyEntries), new Policy(next));
 		}
 
 		/// <summary>

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using BeastBreaker;
 using BeastBreaker.RegionObjects;
@@ -14,14 +13,9 @@ namespace Tests
 	{
 		static readonly string[] Opening = { "click Heavy damage equipment", "click Skip" };
 
-		static string Region(int seed, params string[] lines)
-		{
-			return Play.Run(new[] { "region", "--seed", seed.ToString() }, new StringReader(string.Join("\n", lines)));
-		}
-
 		static string Start(int seed, params string[] lines)
 		{
-			return Region(seed, Opening.Concat(lines).ToArray());
+			return Play.Region(seed, Opening.Concat(lines).ToArray());
 		}
 
 		static T Definition<T>(string name, bool blocksPath) where T : RegionObjectDefinition
@@ -58,7 +52,7 @@ namespace Tests
 		[Fact]
 		public void TheOpeningAsksForEquipmentThenUpToThreeCompanions()
 		{
-			var output = Region(1, "show", "click Status effect equipment", "click Scout", "show", "click Random", "click Skip", "show");
+			var output = Play.Region(1, "show", "click Status effect equipment", "click Scout", "show", "click Random", "click Skip", "show");
 
 			Play.InOrder(output, "What kind of equipment do you bring with you?", "[Heavy damage equipment]", "[Status effect equipment]",
 				"> click Status effect", "Start: Pick Companions", "> show", "Base: Scar", "Which companion will you bring along (2/3)", "[Random]", "[Climber]",
@@ -114,7 +108,7 @@ namespace Tests
 		[Fact]
 		public void ScoutClimberAndForagerDoTheirWorkOrRefuseAWrongCell()
 		{
-			var output = Region(1, "click Heavy damage equipment", "click Scout", "click Climber", "click Forager", "click Scout", "tap -100 87", "show", "tap 50 0",
+			var output = Play.Region(1, "click Heavy damage equipment", "click Scout", "click Climber", "click Forager", "click Scout", "tap -100 87", "show", "tap 50 0",
 				"click Climber", "tap -50 -173", "show", "click OK", "click Climber", "tap -100 87", "click Forager", "tap -100 87", "tap 0 87", "show");
 
 			Play.InOrder(output, "> click Scout\n> tap -100 87\n> show", "Scout  Send the scout to look around a cell.", "[Cancel]",
@@ -128,7 +122,7 @@ namespace Tests
 		[Fact]
 		public void CourierMailCarrierAndPerfumerDoTheirWorkOrRefuseAWrongCell()
 		{
-			var output = Region(1, "click Heavy damage equipment", "click Courier", "click Mail Carrier", "click Perfumer", "click Courier", "tap 50 -173", "show",
+			var output = Play.Region(1, "click Heavy damage equipment", "click Courier", "click Mail Carrier", "click Perfumer", "click Courier", "tap 50 -173", "show",
 				"click OK", "click Courier", "tap 0 -173", "show", "click Close", "click Mail Carrier", "show", "click Burn Equipment", "click Perfumer", "tap 150 0",
 				"show", "click OK", "click Perfumer", "tap 50 -173", "show");
 
@@ -141,7 +135,7 @@ namespace Tests
 		[Fact]
 		public void CancelKeepsACompanionAndMinerAndResearcherWorkOnlyOnWhatWasSeen()
 		{
-			var output = Region(1, "click Heavy damage equipment", "click Scout", "click Miner", "click Researcher", "click Scout", "click Cancel", "show",
+			var output = Play.Region(1, "click Heavy damage equipment", "click Scout", "click Miner", "click Researcher", "click Scout", "click Cancel", "show",
 				"tap -50 -173", "click Miner", "tap 50 0", "show", "click OK", "click Scout", "tap 50 0", "click Miner", "tap 50 0", "click Researcher",
 				"tap -50 -173", "show", "click OK", "tap 200 0", "click Researcher", "tap 225 43", "show");
 
@@ -195,7 +189,7 @@ namespace Tests
 		[Fact]
 		public void GeneratedRegionsKeepCountsAndDistancesAndLetTheSettlementReachEveryOpenCell()
 		{
-			Region(1);
+			Play.Region(1);
 			var generator = RegionViewController.I.generator;
 			for (var seed = 1; seed <= 20; seed++)
 			{
@@ -262,10 +256,19 @@ namespace Tests
 			RegionStats Stats() => RegionViewController.I.region.stats;
 			Action Give(int materials) => () => Stats().food.SetAmount(materials);
 			Action note = () => paid.Add($"{Stats().food.amount} {Stats().essence}{Stats().essenceStrength} {string.Join(",", Stats().items)}");
-			var output = Play.Run(new[] { "region", "--seed", "1" }, new Script(Opening[0], Opening[1], "tap 50 -173", Give(5), "tap 0 -173",
+			var script = new Queue<object>(new object[] { Opening[0], Opening[1], "tap 50 -173", Give(5), "tap 0 -173",
 				"click Craft Essence", "click Acid (2", note, "click Craft Essence", "click Strong Poison", "click OK", note, Give(5), "click Craft Essence",
 				"click Strong Poison", note, Give(1), "click Craft Items", "click Stun Item", "click OK", note, "click Craft Items", "click Damage Item", note, Give(4),
-				"click Craft Items", "click Anger Item", "click Craft Items", "click Weaken Item", "click Craft Items", "show", "click Back", note, "click Close"));
+				"click Craft Items", "click Anger Item", "click Craft Items", "click Weaken Item", "click Craft Items", "show", "click Back", note, "click Close" });
+			var output = Play.Run("region --seed 1", () =>
+			{
+				while (script.Count > 0 && script.Peek() is Action action)
+				{
+					script.Dequeue();
+					action();
+				}
+				return script.Count > 0 ? (string)script.Dequeue() : null;
+			});
 
 			Assert.Equal(new[] { "3 Acid1 None,None,None", "3 Acid1 None,None,None", "0 Poison2 None,None,None", "1 Poison2 None,None,None", "0 Poison2 Damage,None,None",
 				"0 Poison2 Damage,Anger,Weaken" }, paid);
@@ -275,7 +278,7 @@ namespace Tests
 		[Fact]
 		public void TheBeastStepsTowardTheNearestCrystalOrLureAroundTheSettlementElseTowardTheSettlement()
 		{
-			Region(1, Opening);
+			Play.Region(1, Opening);
 			var beastDef = (BeastDefinition)RegionViewController.I.beastDef;
 			Beast Step(params (RegionObjectDefinition def, Vector3 at)[] objects)
 			{
@@ -305,29 +308,6 @@ namespace Tests
 			Assert.Equal(1, grid.GetDistance(around.coords, Vector3.zero));
 			Assert.Equal(2, grid.GetDistance(around.coords, new Vector3(2, -2, 0)));
 			Assert.Equal(new Vector3(1, 0, -1), toCrystal.coords);
-		}
-
-		/// <summary>
-		/// Typed lines, with actions run between them as the game waits.
-		/// </summary>
-		class Script : TextReader
-		{
-			readonly Queue<object> steps;
-
-			public Script(params object[] steps)
-			{
-				this.steps = new Queue<object>(steps);
-			}
-
-			public override string ReadLine()
-			{
-				while (steps.Count > 0 && steps.Peek() is Action action)
-				{
-					steps.Dequeue();
-					action();
-				}
-				return steps.Count > 0 ? (string)steps.Dequeue() : null;
-			}
 		}
 	}
 }

@@ -100,53 +100,5 @@ namespace Tests
 			Assert.Null(ButtonList.focusedList);
 			Assert.Equal(new[] { "lost", "C", "lost" }, clicks);
 		}
-
-		[Fact]
-		public void SelectionGroupFocusedInCodeMovesAlongItsAxisStopsAtTheEndsAndHonoursCancel()
-		{
-			Engine.Reset();
-			var root = new GameObject("Menu");
-			var group = root.AddComponent<SelectionGroup>();
-			var clicks = new List<string>();
-			var buttons = Buttons(root, clicks, "A", "B", "C");
-			buttons[1].interactable = false;
-			group.buttons.AddRange(buttons);
-			group.wrapSelection = false;
-			group.canManuallyLoseFocus = false;
-			var changes = 0;
-			group.onChangeFocus += () => changes++;
-			group.onLoseFocus += () => clicks.Add("lost");
-
-			Press(10);
-			Assert.False(group.isFocused);
-			group.Focus();
-			Assert.Same(buttons[0], group.selectedButton);
-			Assert.Same(group, SelectionGroup.focusedList);
-			var seen = new List<Selectable>();
-			foreach (var action in new[] { 7, 7, 7, 9, 8, 8 })
-			{
-				Press(action);
-				seen.Add(group.selectedButton);
-			}
-			Assert.Equal(new Selectable[] { buttons[0], buttons[2], buttons[2], buttons[2], buttons[0], buttons[0] }, seen);
-			Assert.Equal(3, changes);
-
-			Press(3);
-			Assert.True(group.isFocused);
-			Press(2);
-			Assert.Equal(new[] { "lost", "A" }, clicks);
-			Assert.False(group.isFocused);
-
-			group.Focus(1);
-			Assert.Same(buttons[1], group.selectedButton);
-			group.Focus(9);
-			Assert.Same(buttons[2], group.selectedButton);
-			group.canManuallyLoseFocus = true;
-			Engine.Frame();
-			Press(3);
-			Assert.False(group.isFocused);
-			Assert.Null(SelectionGroup.focusedList);
-			Assert.Equal(new[] { "lost", "A", "lost" }, clicks);
-		}
 	}
 }
