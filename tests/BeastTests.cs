@@ -115,19 +115,25 @@ namespace Tests
 		}
 
 		/// <summary>
-		/// The boar plans its attack where the avatar stands as the turn ends and strikes where the
-		/// avatar moves next: planned from the east, the side swipe misses the north of the centre;
-		/// planned from the centre, the impale hits there but misses the north beyond it; planned from
-		/// the north, the lunge hits there.
+		/// The boar plans its attack where the avatar stands as the turn ends, turned around when
+		/// that is east or south, and shows the zone; the avatar dodges by stepping out of it. The
+		/// centre is tested before the triangles.
 		/// </summary>
 		[Fact]
-		public void RiggedBoarChoosesItsAttackFromTheAvatarsArea()
+		public void RiggedBoarShowsTheAttackItPlansFromTheAvatarsAreaAndFacing()
 		{
-			var output = Fight("RiggedBoar", 1, "show", "move Avatar(Clone) -300 500", "click End Turn", "show", "click End Turn", "show", "move Avatar(Clone) -300 900",
-				"click End Turn", "show", "click End Turn", "show");
+			var output = Fight("RiggedBoar", 1, "show", "move Avatar -900 0", "click End Turn", "show", "click End Turn", "show", "move Avatar -300 -900",
+				"click End Turn", "show", "move Avatar 0 -450", "click End Turn", "show");
+			var shows = Regex.Matches(output, @"Avatar at (\(.*?\))  health (\d)[\s\S]*?(\w[\w ]*) attack over (.*)").Select(m => $"{m.Groups[1]} {m.Groups[2]} {m.Groups[3]} {m.Groups[4]}");
 
-			Assert.Equal(new[] { "(900, 0) 3", "(-300, 500) 3", "(-300, 500) 2", "(-300, 900) 2", "(-300, 900) 1" },
-				Regex.Matches(output, @"Avatar at (\(.*?\))  health (\d)").Select(m => m.Groups[1].Value + " " + m.Groups[2].Value));
+			Assert.Equal(new[]
+			{
+				"(900, 0) 3 Swipe Side Turned Around (0, 0) (1500, 1200) (1500, -1200)",
+				"(-900, 0) 3 Swipe Side (0, 0) (-1500, -1200) (-1500, 1200)",
+				"(-900, 0) 2 Swipe Side (0, 0) (-1500, -1200) (-1500, 1200)",
+				"(-300, -900) 2 Lunge Top Turned Around (0, 0) (1500, -1200) (-1500, -1200)",
+				"(0, -450) 1 Impale Center (-750, -600) (750, -600) (750, 600) (-750, 600)",
+			}, shows);
 		}
 
 		[Fact]

@@ -31,6 +31,15 @@ namespace Tests
 		}
 
 		[Fact]
+		public void APointerOverTheUiStopsTheAimSoAShotWaitsUntilItLeaves()
+		{
+			var output = Play.Fight("--seed 2", "click Sword", "click Basic Strike", "aim 0 0", "hover Basic Strike", "fire", "show", "unhover", "fire");
+
+			Assert.DoesNotContain("step 1", Play.Between(output, "> hover", "> unhover"));
+			Play.InOrder(output, "Avatar at (0, -600)", "> unhover", "> fire", "Avatar(Clone) step 1");
+		}
+
+		[Fact]
 		public void BowShotSpendsAmmoAndRewiredEndActionEndsTheTurn()
 		{
 			var output = Play.Fight("--seed 2", "click Bow", "action 10", "aim 0 0", "fire", "show", "action 14", "show");
@@ -42,23 +51,25 @@ namespace Tests
 		[Fact]
 		public void GoldScaleGivesAnActionAndBlockTurnsAnAttackAside()
 		{
-			var gold = Play.Fight("--seed 2", "click Bow", "action 12", "aim 0 0", "fire");
+			var gold = Play.Fight("--seed 2", "click Bow", "show", "action 12", "aim 0 0", "fire");
 			var blocked = Play.Fight("--seed 1", "click Sword", "click Cautious Strike", "aim 0 0", "fire");
 
-			Assert.Contains("Stamp: +1 Action!", gold);
+			Play.InOrder(gold, "Scale 5 at (0, -260)  health 1\n", "Scale 6 at (225, -130)  health 1  Gold Scale", "> fire", "Stamp: +1 Action!");
 			Play.InOrder(blocked, "BeastAttackZone: Dealing Damage", "Avatar: Take Damage", "Stamp: Blocked!");
 		}
 
 		[Fact]
 		public void EachEndOfTheFightShowsItsTextAndRestartReloads()
 		{
-			var win = Play.Fight("--seed 1", "click Sword", "click Basic Strike", "aim -40 342", "fire", "click Basic Pierce", "aim -356 110", "fire",
-				"click Short Strike", "aim -456 -585", "fire", "show", "click Restart", "show");
+			var win = Play.Fight("--seed 1", "click Sword", "show", "click Basic Strike", "aim -40 342", "fire", "click Basic Pierce", "aim -356 110", "fire",
+				"click Short Strike", "aim -456 -585", "fire", "show", "click Restart", "show", "click Sword", "show");
+			var worlds = win.Split("World:").Skip(1).Select(w => w.Split(">")[0]).ToList();
 			var knockedOut = Play.Fight("--seed 2", "click Sword", "click End Turn", "click End Turn", "click End Turn", "show");
 			var fled = Play.Fight("--seed 4 --beast RiggedFrog", "click Sword", "click End Turn", "click End Turn", "click End Turn", "click End Turn",
 				"click End Turn", "click End Turn", "show");
 
 			Play.InOrder(win, "Queued End Fight Reaction: BeastDefeated", "Phase: END", "You win!", "> click Restart", "Choose Your Weapon");
+			Assert.NotEqual(worlds.First(), worlds.Last());
 			Play.InOrder(knockedOut, "Queued End Fight Reaction: AvatarDied", "You've been knocked out. You lose.");
 			Play.InOrder(fled, "Queued End Fight Reaction: BeastFlee", "Turns Until Flee:  0", "The beast has fled. You lose.");
 		}
