@@ -8,22 +8,18 @@ namespace TMPro
 	public struct TMP_LinkInfo
 	{
 		internal string id;
-		internal string linkText;
 
 		public string GetLinkID() => id;
-		public string GetLinkText() => linkText;
 	}
 
 	public class TMP_TextInfo
 	{
 		static readonly Regex linkTag = new Regex("<link=(?:\"([^\"]*)\"|'([^']*)'|([^>]*))>(.*?)</link>", RegexOptions.Singleline);
-		static readonly Regex anyTag = new Regex("<[^>]*>");
 		static readonly ConditionalWeakTable<TMP_Text, TMP_TextInfo> cache = new ConditionalWeakTable<TMP_Text, TMP_TextInfo>();
 
 		string source;
 
 		public TMP_LinkInfo[] linkInfo { get; private set; } = new TMP_LinkInfo[0];
-		public int linkCount => linkInfo.Length;
 
 		public static TMP_TextInfo Of(TMP_Text text)
 		{
@@ -41,7 +37,7 @@ namespace TMPro
 			{
 				var m = matches[i];
 				var id = m.Groups[1].Success ? m.Groups[1].Value : m.Groups[2].Success ? m.Groups[2].Value : m.Groups[3].Value;
-				linkInfo[i] = new TMP_LinkInfo { id = id, linkText = anyTag.Replace(m.Groups[4].Value, "") };
+				linkInfo[i] = new TMP_LinkInfo { id = id };
 			}
 		}
 	}

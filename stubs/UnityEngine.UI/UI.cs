@@ -16,7 +16,6 @@ namespace UnityEngine
 	{
 		public float alpha = 1f;
 		public bool interactable = true;
-		public bool blocksRaycasts = true;
 		public bool ignoreParentGroups;
 	}
 }
@@ -29,15 +28,12 @@ namespace UnityEngine.UI
 		Color m_Color = Color.white;
 
 		public Material material;
-		public bool raycastTarget = true;
 
 		public virtual Color color
 		{
 			get { return m_Color; }
 			set { m_Color = value; }
 		}
-
-		public RectTransform rectTransform => transform as RectTransform;
 	}
 
 	public class MaskableGraphic : Graphic
@@ -47,7 +43,6 @@ namespace UnityEngine.UI
 	public class Image : MaskableGraphic
 	{
 		public Sprite sprite;
-		public float fillAmount = 1f;
 		public float pixelsPerUnitMultiplier = 1f;
 	}
 
@@ -95,7 +90,6 @@ namespace UnityEngine.UI
 
 	public class ScrollRect : MonoBehaviour
 	{
-		public RectTransform content;
 		public Vector2 normalizedPosition;
 	}
 

@@ -1,16 +1,10 @@
-// Stand-in written for this project: the engine's Camera, projecting between the fixed screen and the world for a perspective or orthographic camera placed by its transform.
+// Stand-in written for this project: the engine's Camera, projecting between the fixed screen and the world for a perspective camera placed by its transform.
 using System.Linq;
 
 namespace UnityEngine
 {
 	public class Camera : Behaviour
 	{
-		[SerializeField]
-		bool m_Orthographic;
-
-		[SerializeField]
-		float m_OrthographicSize = 5f;
-
 		[SerializeField]
 		float m_FieldOfView = 60f;
 
@@ -20,18 +14,6 @@ namespace UnityEngine
 		float m_Aspect = -1f;
 
 		public static Camera main => Object.FindObjectsOfType<Camera>().FirstOrDefault(c => c.isActiveAndEnabled && c.CompareTag("MainCamera"));
-
-		public bool orthographic
-		{
-			get { return m_Orthographic; }
-			set { m_Orthographic = value; }
-		}
-
-		public float orthographicSize
-		{
-			get { return m_OrthographicSize; }
-			set { m_OrthographicSize = value; }
-		}
 
 		public float fieldOfView
 		{
@@ -53,7 +35,7 @@ namespace UnityEngine
 
 		Vector2 HalfExtents(float depth)
 		{
-			var halfHeight = orthographic ? orthographicSize : depth * Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
+			var halfHeight = depth * Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
 			return new Vector2(halfHeight * aspect, halfHeight);
 		}
 

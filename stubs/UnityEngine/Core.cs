@@ -8,7 +8,6 @@ namespace UnityEngine
 	{
 		public static float deltaTime => unscaledDeltaTime * timeScale;
 		public static float unscaledDeltaTime => 1f / 60f;
-		public static float fixedDeltaTime { get; set; } = 1f / 60f;
 		public static float time { get; internal set; }
 		public static float unscaledTime { get; internal set; }
 		public static float timeScale { get; set; } = 1f;
@@ -34,15 +33,6 @@ namespace UnityEngine
 		public static int Range(int min, int max)
 		{
 			return max <= min ? min : random.Next(min, max);
-		}
-
-		public static Vector2 insideUnitCircle
-		{
-			get
-			{
-				var angle = Range(0f, 2f * Mathf.PI);
-				return new Vector2(Mathf.Cos(angle), Mathf.Sin(angle)) * Mathf.Sqrt(value);
-			}
 		}
 	}
 
@@ -72,11 +62,6 @@ namespace UnityEngine
 		public static void DrawLine(Vector3 start, Vector3 end, Color color = default, float duration = 0f)
 		{
 		}
-
-		public static void LogFormat(string format, params object[] args)
-		{
-			Log(string.Format(format, args));
-		}
 	}
 
 	public static class Resources
@@ -97,7 +82,6 @@ namespace UnityEngine
 	public static class Application
 	{
 		public static bool isPlaying => true;
-		public static bool isEditor => false;
 		public static int targetFrameRate { get; set; } = -1;
 	}
 
@@ -221,8 +205,6 @@ namespace UnityEngine.SceneManagement
 namespace UnityEngine.Events
 {
 	public delegate void UnityAction();
-
-	public delegate void UnityAction<T>(T arg);
 
 	[Serializable]
 	public class UnityEvent

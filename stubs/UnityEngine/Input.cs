@@ -17,7 +17,6 @@ namespace UnityEngine
 	{
 		static readonly Dictionary<int, int> mousePresses = new Dictionary<int, int>();
 		static readonly Dictionary<KeyCode, int> keyPresses = new Dictionary<KeyCode, int>();
-		static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
 		static Vector3 mouseDelta;
 		static int movedAt = -1;
 
@@ -41,7 +40,7 @@ namespace UnityEngine
 				if (axisName == "Mouse X") return mouseDelta.x;
 				if (axisName == "Mouse Y") return mouseDelta.y;
 			}
-			return axes.TryGetValue(axisName, out var value) ? value : 0f;
+			return 0f;
 		}
 
 		public static void SetMousePosition(Vector3 position)
@@ -64,16 +63,10 @@ namespace UnityEngine
 			Rewired.ReInput.Use(Rewired.ControllerType.Keyboard);
 		}
 
-		public static void SetAxis(string axisName, float value)
-		{
-			axes[axisName] = value;
-		}
-
 		public static void Reset()
 		{
 			mousePresses.Clear();
 			keyPresses.Clear();
-			axes.Clear();
 			mousePosition = new Vector3(960f, 540f, 0f);
 			movedAt = -1;
 		}

@@ -38,11 +38,6 @@ namespace UnityEngine
 			set { if (index == 0) x = value; else y = value; }
 		}
 
-		public void Normalize()
-		{
-			this = normalized;
-		}
-
 		public static float Dot(Vector2 a, Vector2 b) => a.x * b.x + a.y * b.y;
 		public static float Distance(Vector2 a, Vector2 b) => (a - b).magnitude;
 		public static Vector2 Lerp(Vector2 a, Vector2 b, float t) => LerpUnclamped(a, b, Mathf.Clamp01(t));
@@ -52,14 +47,6 @@ namespace UnityEngine
 		public static Vector2 Reflect(Vector2 direction, Vector2 normal) => direction - 2f * Dot(direction, normal) * normal;
 		public static Vector2 Min(Vector2 a, Vector2 b) => new Vector2(Math.Min(a.x, b.x), Math.Min(a.y, b.y));
 		public static Vector2 Max(Vector2 a, Vector2 b) => new Vector2(Math.Max(a.x, b.x), Math.Max(a.y, b.y));
-		public static Vector2 ClampMagnitude(Vector2 v, float max) => v.sqrMagnitude > max * max ? v.normalized * max : v;
-
-		public static Vector2 MoveTowards(Vector2 current, Vector2 target, float maxDelta)
-		{
-			var d = target - current;
-			var m = d.magnitude;
-			return m <= maxDelta || m == 0f ? target : current + d / m * maxDelta;
-		}
 
 		public static float Angle(Vector2 from, Vector2 to)
 		{
@@ -88,28 +75,6 @@ namespace UnityEngine
 		public override bool Equals(object other) => other is Vector2 v && x == v.x && y == v.y;
 		public override int GetHashCode() => HashCode.Combine(x, y);
 		public override string ToString() => $"({x:F2}, {y:F2})";
-	}
-
-	public struct Vector2Int
-	{
-		public int x;
-		public int y;
-
-		public Vector2Int(int x, int y)
-		{
-			this.x = x;
-			this.y = y;
-		}
-
-		public static Vector2Int zero => new Vector2Int(0, 0);
-		public static Vector2Int operator +(Vector2Int a, Vector2Int b) => new Vector2Int(a.x + b.x, a.y + b.y);
-		public static Vector2Int operator -(Vector2Int a, Vector2Int b) => new Vector2Int(a.x - b.x, a.y - b.y);
-		public static bool operator ==(Vector2Int a, Vector2Int b) => a.x == b.x && a.y == b.y;
-		public static bool operator !=(Vector2Int a, Vector2Int b) => !(a == b);
-		public static implicit operator Vector2(Vector2Int v) => new Vector2(v.x, v.y);
-		public override bool Equals(object other) => other is Vector2Int v && this == v;
-		public override int GetHashCode() => HashCode.Combine(x, y);
-		public override string ToString() => $"({x}, {y})";
 	}
 
 	public struct Vector3
@@ -151,29 +116,15 @@ namespace UnityEngine
 			set { if (index == 0) x = value; else if (index == 1) y = value; else z = value; }
 		}
 
-		public void Normalize()
-		{
-			this = normalized;
-		}
-
 		public static float Dot(Vector3 a, Vector3 b) => a.x * b.x + a.y * b.y + a.z * b.z;
 		public static Vector3 Cross(Vector3 a, Vector3 b) => new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);
 		public static float Distance(Vector3 a, Vector3 b) => (a - b).magnitude;
 		public static Vector3 Lerp(Vector3 a, Vector3 b, float t) => LerpUnclamped(a, b, Mathf.Clamp01(t));
 		public static Vector3 LerpUnclamped(Vector3 a, Vector3 b, float t) => a + (b - a) * t;
 		public static Vector3 Scale(Vector3 a, Vector3 b) => new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
-		public static Vector3 Project(Vector3 v, Vector3 normal) => normal.sqrMagnitude < 1e-15f ? zero : normal * (Dot(v, normal) / normal.sqrMagnitude);
 		public static Vector3 Reflect(Vector3 direction, Vector3 normal) => direction - 2f * Dot(direction, normal) * normal;
 		public static Vector3 Min(Vector3 a, Vector3 b) => new Vector3(Math.Min(a.x, b.x), Math.Min(a.y, b.y), Math.Min(a.z, b.z));
 		public static Vector3 Max(Vector3 a, Vector3 b) => new Vector3(Math.Max(a.x, b.x), Math.Max(a.y, b.y), Math.Max(a.z, b.z));
-		public static Vector3 ClampMagnitude(Vector3 v, float max) => v.sqrMagnitude > max * max ? v.normalized * max : v;
-
-		public static Vector3 MoveTowards(Vector3 current, Vector3 target, float maxDelta)
-		{
-			var d = target - current;
-			var m = d.magnitude;
-			return m <= maxDelta || m == 0f ? target : current + d / m * maxDelta;
-		}
 
 		public static float Angle(Vector3 from, Vector3 to)
 		{
@@ -267,34 +218,6 @@ namespace UnityEngine
 			if (axis.sqrMagnitude < 1e-10f) axis = Math.Abs(from.x) < 0.9f ? Vector3.Cross(from, Vector3.right) : Vector3.Cross(from, Vector3.up);
 			return angle < 1e-5f ? identity : AngleAxis(angle, axis);
 		}
-
-		public static Quaternion LookRotation(Vector3 forward, Vector3 up)
-		{
-			var f = forward.normalized;
-			var r = Vector3.Cross(up, f).normalized;
-			var u = Vector3.Cross(f, r);
-			float m00 = r.x, m01 = u.x, m02 = f.x, m10 = r.y, m11 = u.y, m12 = f.y, m20 = r.z, m21 = u.z, m22 = f.z;
-			var trace = m00 + m11 + m22;
-			if (trace > 0f)
-			{
-				var s = (float)Math.Sqrt(trace + 1f) * 2f;
-				return new Quaternion((m21 - m12) / s, (m02 - m20) / s, (m10 - m01) / s, 0.25f * s);
-			}
-			if (m00 > m11 && m00 > m22)
-			{
-				var s = (float)Math.Sqrt(1f + m00 - m11 - m22) * 2f;
-				return new Quaternion(0.25f * s, (m01 + m10) / s, (m02 + m20) / s, (m21 - m12) / s);
-			}
-			if (m11 > m22)
-			{
-				var s = (float)Math.Sqrt(1f + m11 - m00 - m22) * 2f;
-				return new Quaternion((m01 + m10) / s, 0.25f * s, (m12 + m21) / s, (m02 - m20) / s);
-			}
-			var s2 = (float)Math.Sqrt(1f + m22 - m00 - m11) * 2f;
-			return new Quaternion((m02 + m20) / s2, (m12 + m21) / s2, 0.25f * s2, (m10 - m01) / s2);
-		}
-
-		public static Quaternion LookRotation(Vector3 forward) => LookRotation(forward, Vector3.up);
 
 		public static Quaternion Slerp(Quaternion a, Quaternion b, float t)
 		{
@@ -464,9 +387,7 @@ namespace UnityEngine
 		public static float Max(params float[] values) => values.Length == 0 ? 0f : System.Linq.Enumerable.Max(values);
 		public static int Max(params int[] values) => values.Length == 0 ? 0 : System.Linq.Enumerable.Max(values);
 		public static float Floor(float f) => (float)Math.Floor(f);
-		public static float Ceil(float f) => (float)Math.Ceiling(f);
 		public static float Round(float f) => (float)Math.Round(f, MidpointRounding.ToEven);
-		public static int FloorToInt(float f) => (int)Math.Floor(f);
 		public static int CeilToInt(float f) => (int)Math.Ceiling(f);
 		public static int RoundToInt(float f) => (int)Math.Round(f, MidpointRounding.ToEven);
 		public static float Clamp(float value, float min, float max) => value < min ? min : value > max ? max : value;
@@ -474,22 +395,12 @@ namespace UnityEngine
 		public static float Clamp01(float value) => Clamp(value, 0f, 1f);
 		public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
 		public static float LerpUnclamped(float a, float b, float t) => a + (b - a) * t;
-		public static float InverseLerp(float a, float b, float value) => a != b ? Clamp01((value - a) / (b - a)) : 0f;
 		public static float Repeat(float t, float length) => Clamp(t - Floor(t / length) * length, 0f, length);
-		public static float PingPong(float t, float length) => length - Abs(Repeat(t, length * 2f) - length);
-		public static float MoveTowards(float current, float target, float maxDelta) => Abs(target - current) <= maxDelta ? target : current + Sign(target - current) * maxDelta;
 		public static bool Approximately(float a, float b) => Abs(b - a) < Max(1e-6f * Max(Abs(a), Abs(b)), Epsilon * 8f);
 		public static float DeltaAngle(float current, float target)
 		{
 			var delta = Repeat(target - current, 360f);
 			return delta > 180f ? delta - 360f : delta;
-		}
-		public static float LerpAngle(float a, float b, float t) => a + DeltaAngle(a, b) * Clamp01(t);
-		public static float SmoothStep(float from, float to, float t)
-		{
-			t = Clamp01(t);
-			t = -2f * t * t * t + 3f * t * t;
-			return to * t + from * (1f - t);
 		}
 	}
 }

@@ -50,11 +50,6 @@ namespace UnityEngine
 			return name + " (" + GetType().Name + ")";
 		}
 
-		public int GetInstanceID()
-		{
-			return System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this);
-		}
-
 		public static void Destroy(Object obj, float delay = 0f)
 		{
 			Engine.Destroy(obj, delay);
@@ -77,11 +72,6 @@ namespace UnityEngine
 		}
 
 		public static T Instantiate<T>(T original, Transform parent) where T : Object
-		{
-			return Engine.Instantiate(original, parent, null, null);
-		}
-
-		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
 		{
 			return Engine.Instantiate(original, parent, null, null);
 		}
@@ -144,13 +134,8 @@ namespace UnityEngine
 		public bool activeSelf { get; internal set; } = true;
 		public int layer { get; set; }
 		public string tag { get; set; } = "Untagged";
-		public GameObject gameObject => this;
 
 		public bool activeInHierarchy => !destroyed && activeSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
-
-		public GameObject() : this("New Game Object")
-		{
-		}
 
 		public GameObject(string name, params Type[] components) : this(name, typeof(RectTransform).IsAssignableFrom(components.FirstOrDefault() ?? typeof(object)) ? typeof(RectTransform) : typeof(Transform))
 		{
@@ -187,11 +172,6 @@ namespace UnityEngine
 		public T GetComponent<T>()
 		{
 			return components.OfType<T>().FirstOrDefault();
-		}
-
-		public Component GetComponent(Type type)
-		{
-			return components.FirstOrDefault(type.IsInstanceOfType);
 		}
 
 		public T[] GetComponents<T>()
@@ -251,11 +231,6 @@ namespace UnityEngine
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
 			}
 		}
-
-		public void SendMessage(string methodName, SendMessageOptions options)
-		{
-			SendMessage(methodName, null, options);
-		}
 	}
 
 	public enum SendMessageOptions
@@ -278,21 +253,13 @@ namespace UnityEngine
 			set { gameObject.name = value; }
 		}
 
-		public string tag
-		{
-			get { return gameObject.tag; }
-			set { gameObject.tag = value; }
-		}
-
 		public T GetComponent<T>() => gameObject.GetComponent<T>();
-		public Component GetComponent(Type type) => gameObject.GetComponent(type);
 		public T[] GetComponents<T>() => gameObject.GetComponents<T>();
 		public T GetComponentInChildren<T>(bool includeInactive = false) => gameObject.GetComponentInChildren<T>(includeInactive);
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) => gameObject.GetComponentsInChildren<T>(includeInactive);
 		public T GetComponentInParent<T>() => gameObject.GetComponentInParent<T>();
 		public bool TryGetComponent<T>(out T component) => gameObject.TryGetComponent(out component);
 		public bool CompareTag(string tag) => gameObject.CompareTag(tag);
-		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => gameObject.SendMessage(methodName, value, options);
 	}
 
 	public class Behaviour : Component
@@ -328,29 +295,6 @@ namespace UnityEngine
 			}
 			return Engine.StartCoroutine(this, routine);
 		}
-
-		public void StopCoroutine(Coroutine routine)
-		{
-			if (routine != null) routine.done = true;
-		}
-
-		public void StopCoroutine(IEnumerator routine)
-		{
-			foreach (var c in Engine.coroutines.Where(c => c.owner == this && c.stack.Contains(routine)))
-			{
-				c.done = true;
-			}
-		}
-
-		public void StopAllCoroutines()
-		{
-			Engine.StopCoroutines(this);
-		}
-
-		public static void print(object message)
-		{
-			Debug.Log(message);
-		}
 	}
 
 	public sealed class Coroutine : YieldInstruction
@@ -381,10 +325,6 @@ namespace UnityEngine
 	{
 	}
 
-	public sealed class WaitForEndOfFrame : YieldInstruction
-	{
-	}
-
 	public abstract class CustomYieldInstruction : IEnumerator
 	{
 		public abstract bool keepWaiting { get; }
@@ -405,17 +345,5 @@ namespace UnityEngine
 		}
 
 		public override bool keepWaiting => !predicate();
-	}
-
-	public sealed class WaitWhile : CustomYieldInstruction
-	{
-		readonly Func<bool> predicate;
-
-		public WaitWhile(Func<bool> predicate)
-		{
-			this.predicate = predicate;
-		}
-
-		public override bool keepWaiting => predicate();
 	}
 }
