@@ -54,10 +54,9 @@ namespace UnityEngine
 		internal AnimationClipData defaultClip;
 		internal readonly Dictionary<string, AnimationClipData> byTrigger = new Dictionary<string, AnimationClipData>();
 		internal readonly Dictionary<string, (string parameter, AnimationClipData clip)> byTriggerWhen = new Dictionary<string, (string parameter, AnimationClipData clip)>();
-		internal readonly Dictionary<(string, bool), AnimationClipData> byBool = new Dictionary<(string, bool), AnimationClipData>();
 		internal readonly List<AnimationClipData> others = new List<AnimationClipData>();
 
-		internal IEnumerable<AnimationClipData> all => new[] { defaultClip }.Concat(byTrigger.Values).Concat(byTriggerWhen.Values.Select(w => w.clip)).Concat(byBool.Values).Concat(others).Where(c => c != null);
+		internal IEnumerable<AnimationClipData> all => new[] { defaultClip }.Concat(byTrigger.Values).Concat(byTriggerWhen.Values.Select(w => w.clip)).Concat(others).Where(c => c != null);
 	}
 
 	public class Animator : Behaviour
@@ -68,7 +67,6 @@ namespace UnityEngine
 		AnimatorClipSet clips;
 		readonly List<string> triggers = new List<string>();
 		readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
-		readonly List<string> changedBools = new List<string>();
 		readonly Dictionary<AnimationClipData, StateMachineBehaviour[]> behaviourCopies = new Dictionary<AnimationClipData, StateMachineBehaviour[]>();
 		AnimationClipData current;
 		float time;
@@ -93,9 +91,6 @@ namespace UnityEngine
 			set { Clips().defaultClip = value; }
 		}
 
-		public AnimationClipData currentClip => current;
-		public float currentTime => time;
-
 		public void SetTriggerClip(string trigger, AnimationClipData clip)
 		{
 			Clips().byTrigger[trigger] = clip;
@@ -107,11 +102,6 @@ namespace UnityEngine
 		public void SetTriggerClip(string trigger, string whenBool, AnimationClipData clip)
 		{
 			Clips().byTriggerWhen[trigger] = (whenBool, clip);
-		}
-
-		public void SetBoolClip(string parameter, bool value, AnimationClipData clip)
-		{
-			Clips().byBool[(parameter, value)] = clip;
 		}
 
 		public void AddClip(AnimationClipData clip)
@@ -128,7 +118,6 @@ namespace UnityEngine
 				copy.defaultClip = clips.defaultClip;
 				foreach (var pair in clips.byTrigger) copy.byTrigger[pair.Key] = pair.Value;
 				foreach (var pair in clips.byTriggerWhen) copy.byTriggerWhen[pair.Key] = pair.Value;
-				foreach (var pair in clips.byBool) copy.byBool[pair.Key] = pair.Value;
 				copy.others.AddRange(clips.others);
 			}
 			return clips = copy;
@@ -141,11 +130,7 @@ namespace UnityEngine
 
 		public void SetBool(string name, bool value)
 		{
-			bools.TryGetValue(name, out var old);
-			if (old == value) return;
 			bools[name] = value;
-			changedBools.Remove(name);
-			changedBools.Add(name);
 		}
 
 		public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex)
@@ -205,19 +190,10 @@ namespace UnityEngine
 
 		AnimationClipData TakeRequestedClip()
 		{
-			AnimationClipData found = null;
 			var trigger = triggers.FirstOrDefault(t => clips != null && clips.byTrigger.ContainsKey(t));
-			if (trigger != null)
-			{
-				triggers.Remove(trigger);
-				found = clips.byTriggerWhen.TryGetValue(trigger, out var when) && bools.TryGetValue(when.parameter, out var on) && on ? when.clip : clips.byTrigger[trigger];
-			}
-			foreach (var name in changedBools)
-			{
-				if (found == null && clips != null && clips.byBool.TryGetValue((name, bools[name]), out var clip)) found = clip;
-			}
-			changedBools.Clear();
-			return found;
+			if (trigger == null) return null;
+			triggers.Remove(trigger);
+			return clips.byTriggerWhen.TryGetValue(trigger, out var when) && bools.TryGetValue(when.parameter, out var on) && on ? when.clip : clips.byTrigger[trigger];
 		}
 
 		AnimationClipData Find(string clipName)

@@ -9,7 +9,6 @@ namespace UnityEngine
 		float m_FieldOfView = 60f;
 
 		[SerializeField]
-		float m_NearClipPlane = 0.3f;
 
 		float m_Aspect = -1f;
 
@@ -19,12 +18,6 @@ namespace UnityEngine
 		{
 			get { return m_FieldOfView; }
 			set { m_FieldOfView = value; }
-		}
-
-		public float nearClipPlane
-		{
-			get { return m_NearClipPlane; }
-			set { m_NearClipPlane = value; }
 		}
 
 		public float aspect

@@ -130,9 +130,6 @@ namespace UnityEngine
 	[AttributeUsage(AttributeTargets.Field)]
 	public class TextAreaAttribute : Attribute
 	{
-		public TextAreaAttribute(int minLines = 3, int maxLines = 3)
-		{
-		}
 	}
 
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]

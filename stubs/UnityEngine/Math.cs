@@ -55,11 +55,6 @@ namespace UnityEngine
 			return (float)Math.Acos(Mathf.Clamp(Dot(from, to) / denominator, -1f, 1f)) * Mathf.Rad2Deg;
 		}
 
-		public static float SignedAngle(Vector2 from, Vector2 to)
-		{
-			return Angle(from, to) * Math.Sign(from.x * to.y - from.y * to.x);
-		}
-
 		public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
 		public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
 		public static Vector2 operator -(Vector2 a) => new Vector2(-a.x, -a.y);
@@ -131,11 +126,6 @@ namespace UnityEngine
 			var denominator = (float)Math.Sqrt(from.sqrMagnitude * to.sqrMagnitude);
 			if (denominator < 1e-15f) return 0f;
 			return (float)Math.Acos(Mathf.Clamp(Dot(from, to) / denominator, -1f, 1f)) * Mathf.Rad2Deg;
-		}
-
-		public static float SignedAngle(Vector3 from, Vector3 to, Vector3 axis)
-		{
-			return Angle(from, to) * Math.Sign(Dot(axis, Cross(from, to)));
 		}
 
 		public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
@@ -287,10 +277,6 @@ namespace UnityEngine
 		public static Color green => new Color(0f, 1f, 0f);
 		public static Color blue => new Color(0f, 0f, 1f);
 		public static Color yellow => new Color(1f, 0.92f, 0.016f);
-		public static Color cyan => new Color(0f, 1f, 1f);
-		public static Color magenta => new Color(1f, 0f, 1f);
-		public static Color gray => new Color(0.5f, 0.5f, 0.5f);
-		public static Color grey => gray;
 		public static Color clear => new Color(0f, 0f, 0f, 0f);
 
 		public static Color Lerp(Color a, Color b, float t)
@@ -341,16 +327,7 @@ namespace UnityEngine
 			this.height = height;
 		}
 
-		public Vector2 min => new Vector2(x, y);
-		public Vector2 max => new Vector2(x + width, y + height);
 		public Vector2 center => new Vector2(x + width / 2f, y + height / 2f);
-		public Vector2 size => new Vector2(width, height);
-		public float xMin => x;
-		public float yMin => y;
-		public float xMax => x + width;
-		public float yMax => y + height;
-
-		public bool Contains(Vector2 point) => point.x >= x && point.x < x + width && point.y >= y && point.y < y + height;
 	}
 
 	public static class Mathf
@@ -359,13 +336,11 @@ namespace UnityEngine
 		public const float Deg2Rad = PI / 180f;
 		public const float Rad2Deg = 180f / PI;
 		public const float Infinity = float.PositiveInfinity;
-		public const float NegativeInfinity = float.NegativeInfinity;
 		public const float Epsilon = float.Epsilon;
 
 		public static float Sin(float f) => (float)Math.Sin(f);
 		public static float Cos(float f) => (float)Math.Cos(f);
 		public static float Tan(float f) => (float)Math.Tan(f);
-		public static float Asin(float f) => (float)Math.Asin(f);
 		public static float Acos(float f) => (float)Math.Acos(f);
 		public static float Atan(float f) => (float)Math.Atan(f);
 		public static float Atan2(float y, float x) => (float)Math.Atan2(y, x);
@@ -373,10 +348,8 @@ namespace UnityEngine
 		public static float Abs(float f) => Math.Abs(f);
 		public static int Abs(int i) => Math.Abs(i);
 		public static float Pow(float f, float p) => (float)Math.Pow(f, p);
-		public static float Exp(float f) => (float)Math.Exp(f);
 		public static float Log(float f) => (float)Math.Log(f);
 		public static float Log(float f, float b) => (float)Math.Log(f, b);
-		public static float Log10(float f) => (float)Math.Log10(f);
 		public static float Sign(float f) => f >= 0f ? 1f : -1f;
 		public static float Min(float a, float b) => a < b ? a : b;
 		public static int Min(int a, int b) => a < b ? a : b;

@@ -69,14 +69,6 @@ namespace UnityEngine
 		public bool useLayerMask;
 		public LayerMask layerMask;
 
-		public ContactFilter2D NoFilter()
-		{
-			useTriggers = true;
-			useLayerMask = false;
-			layerMask = Physics2D.AllLayers;
-			return this;
-		}
-
 		public void SetLayerMask(LayerMask mask)
 		{
 			layerMask = mask;
@@ -445,7 +437,6 @@ namespace UnityEngine
 
 	public static class Physics2D
 	{
-		public const int AllLayers = -1;
 		public const int DefaultRaycastLayers = -5;
 
 		public static bool autoSimulation { get; set; } = true;

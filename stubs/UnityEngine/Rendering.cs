@@ -148,14 +148,6 @@ namespace UnityEngine
 			colors = new Color[0];
 		}
 
-		public void RecalculateBounds()
-		{
-		}
-
-		public void RecalculateNormals()
-		{
-		}
-
 		public void UploadMeshData(bool markNoLongerReadable)
 		{
 		}
@@ -171,10 +163,7 @@ namespace UnityEngine
 		public void SetVector(string name, Vector2 value) => values[name] = new Vector4(value.x, value.y, 0f, 0f);
 		public void SetTexture(string name, Texture value) => values[name] = value;
 
-		public Color GetColor(string name) => values.TryGetValue(name, out var v) && v is Color c ? c : default;
-		public float GetFloat(string name) => values.TryGetValue(name, out var v) && v is float f ? f : 0f;
 		public Vector4 GetVector(string name) => values.TryGetValue(name, out var v) && v is Vector4 x ? x : default;
-		public Texture GetTexture(string name) => values.TryGetValue(name, out var v) ? v as Texture : null;
 		public bool isEmpty => values.Count == 0;
 
 		public override string ToString() => string.Join(", ", values.Select(pair => pair.Key + " " + pair.Value switch

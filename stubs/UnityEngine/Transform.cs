@@ -37,12 +37,6 @@ namespace UnityEngine
 			set { rotation = Quaternion.Euler(value); }
 		}
 
-		public Vector3 localEulerAngles
-		{
-			get { return localRotation.eulerAngles; }
-			set { localRotation = Quaternion.Euler(value); }
-		}
-
 		public Vector3 right
 		{
 			get { return rotation * Vector3.right; }
@@ -68,16 +62,6 @@ namespace UnityEngine
 			var inParent = parent == null ? point : parent.InverseTransformPoint(point);
 			var unrotated = Quaternion.Inverse(localRotation) * (inParent - localPosition);
 			return new Vector3(Divide(unrotated.x, localScale.x), Divide(unrotated.y, localScale.y), Divide(unrotated.z, localScale.z));
-		}
-
-		public Vector3 TransformDirection(Vector3 direction)
-		{
-			return rotation * direction;
-		}
-
-		public Vector3 InverseTransformDirection(Vector3 direction)
-		{
-			return Quaternion.Inverse(rotation) * direction;
 		}
 
 		static float Divide(float value, float scale)
@@ -128,11 +112,6 @@ namespace UnityEngine
 			return t;
 		}
 
-		public int GetSiblingIndex()
-		{
-			return parent == null ? 0 : parent.children.IndexOf(this);
-		}
-
 		public void SetSiblingIndex(int index)
 		{
 			if (parent == null) return;
@@ -143,11 +122,6 @@ namespace UnityEngine
 		public void SetAsLastSibling()
 		{
 			SetSiblingIndex(int.MaxValue);
-		}
-
-		public void SetAsFirstSibling()
-		{
-			SetSiblingIndex(0);
 		}
 
 		public bool IsChildOf(Transform other)
