@@ -1,4 +1,4 @@
-// Stand-in written for this project: the engine's Input, reading the mouse, keys and axes that the host sets between frames. A press is down during the next frame only.
+// Stand-in written for this project: the engine's Input, reading the mouse and keys that the host sets between frames; the mouse axes follow the mouse. A press is down during the next frame only.
 using System.Collections.Generic;
 
 namespace UnityEngine
