@@ -136,12 +136,7 @@ namespace Start
 			bow.chargeDisplay = Bar(obj, "Charge");
 			bow.ammoDisplay = Kit.Label(obj, "Ammo", "{value}/{max}", false);
 			bow.statusEffectsView = StatusEffects(obj, prefabs);
-			var abilities = Kit.Obj("Abilities", obj);
-			bow.abilityViews = new List<PlayerAbilityView>();
-			for (var i = 0; i < 4; i++)
-			{
-				bow.abilityViews.Add(AbilityView(abilities, "Ability " + (i + 1), prefabs, true));
-			}
+			bow.abilityViews = AbilityViews<PlayerAbilityView>(obj, prefabs, 4);
 			bow.endTurnButton = Kit.Button(obj, "EndTurn", "End Turn");
 
 			var shake = Kit.Shake("Bow Hit Shake");
@@ -378,6 +373,12 @@ namespace Start
 			var hover = text.gameObject.AddComponent<HoverText>();
 			hover.textField = text;
 			return hover;
+		}
+
+		static List<T> AbilityViews<T>(GameObject panel, Transform prefabs, int count) where T : PlayerAbilityView
+		{
+			var abilities = Kit.Obj("Abilities", panel);
+			return Enumerable.Range(1, count).Select(i => AbilityView<T>(abilities, "Ability " + i, prefabs, true)).ToList();
 		}
 
 		static PlayerAbilityView AbilityView(GameObject parent, string name, Transform prefabs, bool keyHint)

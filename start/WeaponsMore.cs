@@ -25,14 +25,11 @@ namespace Start
 			daggers.chargeDisplay = Bar(obj, "Charge");
 			daggers.chargePerTurnDisplay = Kit.Label(obj, "Charge Per Turn", "+{value}", false);
 			daggers.statusEffectsView = StatusEffects(obj, prefabs);
-			var abilities = Kit.Obj("Abilities", obj);
-			daggers.abilityViews = new List<DaggerAbilityView>();
-			for (var i = 0; i < 4; i++)
+			daggers.abilityViews = AbilityViews<DaggerAbilityView>(obj, prefabs, 4);
+			foreach (var view in daggers.abilityViews)
 			{
-				var view = AbilityView<DaggerAbilityView>(abilities, "Ability " + (i + 1), prefabs, true);
 				view.countContainer = RectObj("Count", view.gameObject);
 				view.countView = Kit.ValueLabel(view.countContainer, "Value", "x{value}");
-				daggers.abilityViews.Add(view);
 			}
 			daggers.endTurnButton = Kit.Button(obj, "EndTurn", "End Turn");
 
@@ -78,13 +75,10 @@ namespace Start
 			hammer.chargeDisplay = Bar(obj, "Charge");
 			hammer.actionsDisplay = Kit.Label(obj, "Actions", "{value}", false);
 			hammer.statusEffectsView = StatusEffects(obj, prefabs);
-			var abilities = Kit.Obj("Abilities", obj);
-			hammer.abilityViews = new List<HammerAbilityView>();
-			for (var i = 0; i < 6; i++)
+			hammer.abilityViews = AbilityViews<HammerAbilityView>(obj, prefabs, 6);
+			foreach (var view in hammer.abilityViews)
 			{
-				var view = AbilityView<HammerAbilityView>(abilities, "Ability " + (i + 1), prefabs, true);
 				view.comboView = Kit.ValueLabel(RectObj("Combo", view.gameObject), "Value", "Combo {value}");
-				hammer.abilityViews.Add(view);
 			}
 			hammer.endTurnButton = Kit.Button(obj, "EndTurn", "End Turn");
 
@@ -133,12 +127,7 @@ namespace Start
 			book.chargeDisplay = Bar(obj, "Charge");
 			book.actionsDisplay = Kit.ValueLabel(Kit.Obj("Actions", obj, false), "Value", "{value}");
 			book.statusEffectsView = StatusEffects(obj, prefabs);
-			var abilities = Kit.Obj("Abilities", obj);
-			book.abilityViews = new List<PlayerAbilityView>();
-			for (var i = 0; i < 4; i++)
-			{
-				book.abilityViews.Add(AbilityView(abilities, "Ability " + (i + 1), prefabs, true));
-			}
+			book.abilityViews = AbilityViews<PlayerAbilityView>(obj, prefabs, 4);
 			book.endTurnButton = Kit.Button(obj, "EndTurn", "End Turn");
 
 			var shake = Kit.Shake("Spell Hit Shake");

@@ -47,12 +47,7 @@ namespace Start
 			sword.blockDisplay = Kit.Label(obj, "Block", "{value}", false);
 			sword.chargeDisplay = Bar(obj, "Charge");
 			sword.statusEffectsView = StatusEffects(obj, prefabs);
-			var abilities = Kit.Obj("Abilities", obj);
-			sword.abilityViews = new List<PlayerAbilityView>();
-			for (var i = 0; i < 4; i++)
-			{
-				sword.abilityViews.Add(AbilityView(abilities, "Ability " + (i + 1), prefabs, true));
-			}
+			sword.abilityViews = AbilityViews<PlayerAbilityView>(obj, prefabs, 4);
 			sword.endTurnButton = Kit.Button(obj, "EndTurn", "End Turn");
 			sword.playerAbilityDefs = ClassicAbilities(prefabs);
 			obj.SetActive(true);
