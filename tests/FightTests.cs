@@ -40,6 +40,15 @@ namespace Tests
 		}
 
 		[Fact]
+		public void TheAvatarsSquashAndStretchSettlesAfterAMove()
+		{
+			var output = Play.Fight("--seed 3", "click Sword", "click Basic Strike", "aim 0 0", "fire", "click End Turn", "show Avatar");
+
+			Play.InOrder(output, "> show Avatar", "Avatar(Clone) at (-775, -484)", "\n    Root2  turned 32°\n");
+			Assert.DoesNotContain("NaN", output);
+		}
+
+		[Fact]
 		public void BowShotSpendsAmmoAndRewiredEndActionEndsTheTurn()
 		{
 			var output = Play.Fight("--seed 2", "click Bow", "action 10", "aim 0 0", "fire", "show", "action 14", "show");

@@ -88,9 +88,7 @@ namespace BeastBreaker.Player
             stretchVel += travel * 0.01f * stretchMod;
             stretch += stretchVel * Time.deltaTime;
             stretch = Mathf.Clamp(stretch, -stretchMax, stretchMax);
-            // This subtraction is not scaled by deltaTime, so how soft the spring feels depends on
-            // frame rate.
-            stretchVel -= stretchSpring * stretch + stretchVel * stretchDamp;
+            stretchVel -= (stretchSpring * stretch + stretchVel * stretchDamp) * Time.deltaTime;
             root1.localScale = new Vector3(1 + stretch, 1 - stretch, 1);
             if (avatar.isLeavingOverlap && avatar.leaveOverlapDir != Vector2.zero)
             {
