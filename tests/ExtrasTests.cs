@@ -34,6 +34,21 @@ namespace Tests
 		}
 
 		[Fact]
+		public void AStatusIconLostWhileHoveredAndReusedForAnotherEffectShowsThatEffectOnHover()
+		{
+			var lines = new[] { "click Sword", "click Scalestorm", "aim 0 0", "fire", "hover Strength", "click End Turn", "click End Turn",
+				"click Adrenaline", "aim 0 0", "fire", "hover Adrenaline", "show" };
+			var step = 0;
+			var output = Play.Run("fight --seed 9", () =>
+			{
+				if (step == 1 || step == 7) BeastBreaker.FightManager.I.avatar.charge.SetAmount(10);
+				return step < lines.Length ? lines[step++] : null;
+			});
+
+			Play.InOrder(output, "> click End Turn", "Strength: Lower Magnitude", "> click Adrenaline", "> show", "    Adrenaline  Your next move goes 3 steps further.", "World:");
+		}
+
+		[Fact]
 		public void ShowPreviewBuildsEachPatternsScalesWithMeshesAndColliders()
 		{
 			var output = Play.Fight("--seed 1", patterns.Select(p => "menu " + p + " / Show Preview").Append("menu Grid Pattern / Show Preview")

@@ -88,8 +88,8 @@ namespace BeastBreaker.DamageZones
             {
                 return;
             }
-            // The popup is created and filled on the first hover only, then reused for every later
-            // hover.
+            // A popup still alive from an earlier hover is reused, and it is filled with the
+            // current value on every hover.
             if (this.popup == null)
             {
                 this.popup = UnityEngine.Object.Instantiate<DamageZoneDetailView>(this.popupPrefab);
@@ -97,13 +97,13 @@ namespace BeastBreaker.DamageZones
                 this.popup.transform.localScale = Vector3.one;
                 this.popup.hoverPopup.attachDirection = this.hoverAttachDirection;
                 this.popup.hoverPopup.AttachTo(this.hoverAttachPoint);
-                this.popup.SetValue(this.value);
             }
+            this.popup.SetValue(this.value);
             this.popup.hoverPopup.Summon();
         }
 
         /// <summary>
-        /// Dismisses the popup but keeps it alive for reuse.
+        /// Drops this view's request; the popup destroys itself once none is left.
         /// </summary>
         private void DestroyPopup()
         {

@@ -36,6 +36,15 @@ namespace BeastBreaker.Rendering
         private void OnDisable()
         {
             StopBlink();
+            if (flashing)
+            {
+                flashing = false;
+                tlColor = startTL;
+                trColor = startTR;
+                blColor = startBL;
+                brColor = startBR;
+                RebuildColors();
+            }
         }
         [ContextMenu("Refresh Meshes")]
         public void RefreshMesh()
@@ -106,6 +115,10 @@ namespace BeastBreaker.Rendering
             }
             temp.colors = colors;
             temp.UploadMeshData(true);
+            if (meshRenderer.additionalVertexStreams != null)
+            {
+                DestroyImmediate(meshRenderer.additionalVertexStreams);
+            }
             meshRenderer.additionalVertexStreams = temp;
             if (!Application.isPlaying)
             {

@@ -192,7 +192,7 @@ namespace BeastBreaker.Resources
 			{
 				case ResourceMaxBehaviour.NoChange:
 				{
-					if(amount > max && !canGoPastMax)
+					if(hasMax && amount > max && !canGoPastMax)
 					{
 						SetAmount(max);
 					}
@@ -213,7 +213,7 @@ namespace BeastBreaker.Resources
 					{
 						Gain(maxDiff);
 					}
-					else if(amount > max && !canGoPastMax)
+					else if(hasMax && amount > max && !canGoPastMax)
 					{
 						SetAmount(max);
 					}

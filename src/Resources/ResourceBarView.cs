@@ -126,7 +126,7 @@ namespace BeastBreaker.Resources
 			// driving this bar.
 			if (this.resource != null) StopListening();
 			this.resource = resource;
-			StartListening();
+			if (isActiveAndEnabled) StartListening();
 
 			UpdateInstant();
 

@@ -95,15 +95,15 @@ namespace BeastBreaker.StatusEffects
 
         public void SetEntity (Entity entity)
         {
-            // Unhook from the old entity so it stops driving these views.
+            // Clear the old entity's views and unhook from it, so it stops driving this view.
             if (this.entity != null)
             {
-                StopListening();
+                ClearEntity();
             }
 
             this.entity = entity;
 
-            StartListening();
+            if (isActiveAndEnabled) { StartListening(); }
 
             // Effects already present raise no gain event, so views for them are made here.
             foreach (var se in entity.statusEffects.collection)

@@ -178,7 +178,8 @@ namespace BeastBreaker.StatusEffects
                 return;
             }
 
-            // The popup is created once per view and reused for every later hover.
+            // A popup still alive from an earlier hover is reused, and it is filled with the
+            // current effect on every hover.
             if (popup == null)
             {
                 popup = Instantiate(popupPrefab);
@@ -186,10 +187,9 @@ namespace BeastBreaker.StatusEffects
                 popup.transform.localScale = Vector3.one;
                 popup.hoverPopup.attachDirection = hoverAttachDirection;
                 popup.hoverPopup.AttachTo(hoverAttachPoint);
-
-                popup.SetEffect(effect);
             }
 
+            popup.SetEffect(effect);
             popup.hoverPopup.Summon();
 
         }
@@ -201,7 +201,7 @@ namespace BeastBreaker.StatusEffects
                 return;
             }
 
-            // Dismiss hides the popup without destroying it, whatever the method name suggests.
+            // Dismiss drops this view's request; the popup destroys itself once none is left.
             popup.hoverPopup.Dismiss();
         }
 

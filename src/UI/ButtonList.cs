@@ -174,6 +174,7 @@ namespace BeastBreaker.UI
                 if (selectedIndex < 0)
                 {
                     Debug.LogError($"ButtonList has no valid options!", this);
+                    selectedIndex = 0;
                 }
 
                 // Makes Update skip the next frame, so the press that gave focus does not also
@@ -216,7 +217,8 @@ namespace BeastBreaker.UI
             }
 
             isFocused = false;
-            focusedList = null;
+            if (focusedList == this)
+                focusedList = null;
 
             GameManager.Log($"ButtonList: {name} Lost Focus", LogFilter.Input, this);
 
@@ -354,7 +356,8 @@ namespace BeastBreaker.UI
 
         /// <summary>
         /// Steps by dir past buttons that are inactive in the hierarchy or not interactable.
-        /// Without wrapSelection, going past either end keeps the current index.
+        /// Without wrapSelection, going past either end keeps the current index, and so does
+        /// finding no usable button.
         /// </summary>
         int GetNextButtonIndex(int dir)
         {
@@ -374,18 +377,18 @@ namespace BeastBreaker.UI
             }
             
             int i = startIndex;
-            while (true)
+            for (int tried = 0; tried < buttons.Count; tried++)
             {
                 if (dir < 0 && i < 0)
                 {
                     if (!wrapSelection) return selectedIndex;
-                    return buttons.Count - 1;
+                    i = buttons.Count - 1;
                 }
 
                 if (dir > 0 && i >= buttons.Count)
                 {
                     if (!wrapSelection) return selectedIndex;
-                    return 0;
+                    i = 0;
                 }
                 
                 if (buttons[i].gameObject.activeInHierarchy && buttons[i].interactable)
@@ -396,6 +399,7 @@ namespace BeastBreaker.UI
                 i += dir;
             }
             
+            return selectedIndex;
         }
 
         /// <summary>
@@ -430,12 +434,13 @@ namespace BeastBreaker.UI
                 if (buttons.Count == 0)
                 {
                     LoseFocus();
+                    return;
                 }
 
                 //ensure focus isn't on an empty index
                 selectedIndex = Mathf.Clamp(selectedIndex, 0, buttons.Count - 1);
 
-                SelectButton(selectedIndex);
+                SelectButton(selectedIndex, true);
             }
         }
 

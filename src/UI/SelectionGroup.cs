@@ -106,10 +106,13 @@ namespace BeastBreaker.UI
                 selectedIndex--;
                 selectedIndex = GetNextButtonIndex(1);
 
-                // GetNextButtonIndex never returns a negative value, so this check only catches a
-                // selectedIndex that was already bad.
+                // With no usable button the search keeps the stepped-back index, which is -1 for a
+                // stored index of 0.
                 if (selectedIndex < 0)
+                {
                     Debug.LogError("ButtonList has no valid options!", this);
+                    selectedIndex = 0;
+                }
 
                 firstFrame = true;
 
@@ -136,7 +139,7 @@ namespace BeastBreaker.UI
             if (!isFocused) return;
 
             isFocused = false;
-            focusedList = null;
+            if (focusedList == this) focusedList = null;
             if (fireEvent) onLoseFocus?.Invoke();
         }
 
@@ -258,9 +261,8 @@ namespace BeastBreaker.UI
 
         /// <summary>
         /// Returns the next active and interactable button in direction dir. Past an end it either
-        /// wraps or stays on selectedIndex. When wrapping, the end index is returned without
-        /// checking it. If no button is usable and wrapping is on, the loop only ends at an edge
-        /// and returns that edge.
+        /// wraps and goes on searching from the other end, or stays on selectedIndex. If no button
+        /// is usable it stays on selectedIndex.
         /// </summary>
         int GetNextButtonIndex(int dir)
         {
@@ -281,7 +283,7 @@ namespace BeastBreaker.UI
             }
                     
 
-            while (true)
+            for (var tried = 0; tried < buttons.Count; tried++)
             {
                 if (buttons[checkInd].gameObject.activeInHierarchy &&
                     buttons[checkInd].interactable)
@@ -295,17 +297,18 @@ namespace BeastBreaker.UI
                 {
                     if (!wrapSelection)
                         return selectedIndex;
-                    return buttons.Count - 1;
+                    checkInd = buttons.Count - 1;
                 }
 
                 if (dir > 0 && checkInd >= buttons.Count)
                 {
                     if (!wrapSelection)
                         return selectedIndex;
-                    return 0;
+                    checkInd = 0;
                 }
 
             }
+            return selectedIndex;
         }
 
         /// <summary>
@@ -340,9 +343,8 @@ namespace BeastBreaker.UI
                     return;
                 }
                 selectedIndex = Mathf.Clamp(selectedIndex, 0, buttons.Count - 1);
-                // No force flag is passed, so if the clamped index is unchanged the new button at
-                // that index is not selected.
-                SelectButton(selectedIndex);
+                // Forced, so the new button at an unchanged index is selected too.
+                SelectButton(selectedIndex, true);
             }
         }
 
