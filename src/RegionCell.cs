@@ -45,7 +45,7 @@ public class RegionCell
         }
         // Remembers the object as last seen even when the flag is false.
         lastVisibleObjDef = regionObject != null ? regionObject.definition : null;
-        wasVisible = true;
+        wasVisible = wasVisible || isVisible;
         onChangeVisibility?.Invoke();
     }
 

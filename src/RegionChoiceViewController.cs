@@ -1,4 +1,5 @@
 using RSG;
+using System.Collections.Generic;
 using UnityEngine;
 using BeastBreaker;
 
@@ -9,7 +10,7 @@ public class RegionChoiceViewController : MonoBehaviour
 {
     public RegionChoiceView view;
 
-    Promise choicePromise;
+    Stack<(RegionChoice choice, Promise promise)> openChoices = new Stack<(RegionChoice choice, Promise promise)>();
     int choiceDepth = 0;
 
     private void OnEnable()
@@ -27,10 +28,9 @@ public class RegionChoiceViewController : MonoBehaviour
         choiceDepth++;
         gameObject.SetActive(true);
         view.ShowChoice(choice);
-        // Each call replaces the stored promise, so with nested dialogs only the newest one
-        // resolves.
-        choicePromise = new Promise();
-        return choicePromise;
+        // The newest dialog takes the clicks; closing it shows the one beneath again.
+        openChoices.Push((choice, new Promise()));
+        return openChoices.Peek().promise;
     }
 
     void OnClickOption(RegionChoice.Option option)
@@ -40,7 +40,12 @@ public class RegionChoiceViewController : MonoBehaviour
             // Closing options are queued on the reaction tree; the promise resolves right away,
             // before the callback runs.
             VoSingleton<ReactionTree>.I.Add(option.callback, "RegionChoice: Select Option");
-            choicePromise.Resolve();
+            var closedPromise = openChoices.Pop().promise;
+            if (openChoices.Count > 0)
+            {
+                view.ShowChoice(openChoices.Peek().choice);
+            }
+            closedPromise.Resolve();
             choiceDepth--;
             gameObject.SetActive(choiceDepth > 0);
         }

@@ -294,13 +294,8 @@ public class RegionViewController : VoSingleton<RegionViewController>
                 // Notify leave cell
                 return PromiseHelpers.Invoke(onAvatarLeaveCell);
             }, "GotoCoords: Trigger OnAvatarLeaveCell");
-            // onAvatarLeaveCell is invoked both in the previous step and again here, so each
-            // subscriber runs twice per move.
             VoSingleton<ReactionTree>.I.Add(() =>
             {
-                // Notify leave cell
-                onAvatarLeaveCell?.Invoke();
-
                 // Leave cell
                 List<RegionCell> cellsInRange = region.GetCellsInRange(avatarCoords, 1);
                 foreach (RegionCell cell in cellsInRange)

@@ -126,20 +126,49 @@ namespace Tests
 				if (!p.shopZone.isActiveAndEnabled) return step > 0 ? null : Play.ToWin(p);
 				switch (step++)
 				{
-					case 1: return "click Healing Draught";
-					case 2: return "click Heavy Pommel";
-					case 3: return "click Moth Dust";
-					case 4: return "click Tower Shield";
-					case 5: return "click Tower Shield";
-					case 6: return "click Healing Draught";
+					case 1: return "click Mana Vial";
+					case 2: return "click Feather Grip";
+					case 3: return "click Stunning Maul";
+					case 4: return "click Thorn Spear";
+					case 5: return "click Thorn Spear";
+					case 6: return "click Mana Vial";
 					default: return null;
 				}
 			});
 
-			Assert.Contains("Purchased Healing Draught!", output);
-			Assert.Contains("Purchased Heavy Pommel!", output);
-			Assert.Contains("You cannot afford Tower Shield", output);
-			Assert.Contains("Gained +5 Health!", output);
+			Assert.Contains("Purchased Mana Vial!", output);
+			Assert.Contains("Purchased Feather Grip!", output);
+			Assert.Contains("You cannot afford Thorn Spear", output);
+			Assert.Contains("Gained +3 Mana!", output);
+		}
+
+		[Fact]
+		public void GrabbedShardsLeaveTheGround()
+		{
+			var output = Play.Expedition(1, "click Fight", "click Worn Hilt", "click Change Aim", "click Change Aim", "click Worn Hilt", "click Worn Hilt", "show");
+
+			Play.InOrder(output, "Removed 1 scale!", "Removed 1 scale!", "Grabbed 1 shards!", "> show", "Shards  21", "Shards on Ground:  1");
+		}
+
+		[Fact]
+		public void WithFewAbilitiesRewardsOfferWhatThereIsAndTheShopNoneOwned()
+		{
+			int rewards = -1, abilities = -1;
+			Play.Expedition(1, p =>
+			{
+				var helm = p.abilityDefs.Single(a => a.name == "Fang Helm");
+				if (p.abilityDefs.RemoveAll(a => a.rarity != Rarity.None && a != helm) > 0) p.Equip(helm.component, helm);
+				if (p.rewardZone.isActiveAndEnabled && rewards < 0) rewards = p.rewardZone.view.rewards.Count;
+				if (p.shopZone.isActiveAndEnabled)
+				{
+					abilities = p.shopZone.view.abilityPool.GetAll<AbilityView>().Count;
+					return null;
+				}
+				return p.branchZone.isActiveAndEnabled && p.branchZone.view.branchPool.GetAll<BranchButtonView>()[0].textField.text == "Rest" ? "click Shop" : Play.ToWin(p);
+			});
+
+			Assert.Equal(1, rewards);
+			Assert.Equal(0, abilities);
 		}
 
 		[Fact]

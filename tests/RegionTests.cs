@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using BeastBreaker;
 using BeastBreaker.RegionObjects;
+using RSG;
 using UnityEngine;
 using Xunit;
 using Beast = BeastBreaker.RegionObjects.Beast;
@@ -94,6 +95,49 @@ namespace Tests
 				"> show", "Essence: Acid  Item 1: Damage", "Materials:  2", "Craft Essence", "[Explosive (2 materials)]", "[Poison (2 materials)]",
 				"[Acid (2 materials)]", "[Strong Explosive (5 materials)]", "[Strong Poison (5 materials)]", "[Strong Acid (5 materials)]", "[Back]",
 				"> show", "You can't afford to craft that!", "[OK]", "> click Close", "GotoCoords: Move Beast", "> show", "Essence: Acid", "Materials:  2");
+		}
+
+		[Fact]
+		public void AMoveTellsOfLeavingTheCellOnce()
+		{
+			var left = -1;
+			var script = new Queue<string>(Opening.Append("tap -50 -173"));
+			Play.Run("region --seed 1", () =>
+			{
+				if (left < 0)
+				{
+					left = 0;
+					RegionViewController.I.onAvatarLeaveCell += () => left++;
+				}
+				return script.Count > 0 ? script.Dequeue() : null;
+			});
+
+			Assert.Equal(1, left);
+		}
+
+		[Fact]
+		public void ADialogOpenedByAnOptionClosesBackToTheDialogBeneath()
+		{
+			var closed = new List<string>();
+			var script = new Queue<string>(new[] { "click Open Inner", "click Close Inner", "show", "click Close Outer", "show" });
+			var output = Play.Run("region --seed 1", () =>
+			{
+				if (script.Count == 5)
+				{
+					var choices = RegionViewController.I.choice;
+					var inner = new RegionChoice("Inner");
+					inner.AddOption("Close Inner", () => Promise.Resolved());
+					var outer = new RegionChoice("Outer");
+					outer.AddOption("Open Inner", () => choices.ResolveChoice(inner).Then(() => closed.Add("inner")), false);
+					outer.AddOption("Close Outer", () => Promise.Resolved());
+					choices.ResolveChoice(outer).Then(() => closed.Add("outer"));
+				}
+				return script.Count > 0 ? script.Dequeue() : null;
+			});
+
+			Play.InOrder(output, "> click Close Inner", "> show", "Outer", "[Open Inner]", "[Close Outer]", "> click Close Outer", "> show",
+				"What kind of equipment do you bring with you?", "[Heavy damage equipment]");
+			Assert.Equal(new[] { "inner", "outer" }, closed);
 		}
 
 		[Fact]

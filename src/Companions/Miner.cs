@@ -37,7 +37,7 @@ namespace BeastBreaker.Companions
 				cell.SetVisible(true);
 				// The real object is checked after revealing the cell; if it is no longer the
 				// crystal, the trip reports "Too late!".
-				if(cell.regionObject.definition == def.crystalDef)
+				if(cell.regionObject?.definition == def.crystalDef)
 				{
 					var crystal = cell.regionObject as Crystal;
 					// The crystal index picks which beast buff to clear, and the buff is marked

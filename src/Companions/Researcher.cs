@@ -38,11 +38,11 @@ namespace BeastBreaker.Companions
 					cell.SetVisible(true);
 					// The object is read after revealing; if it changed since last seen, the
 					// result is "Nothing here!".
-					if(cell.regionObject.definition == def.tracksDef)
+					if(cell.regionObject?.definition == def.tracksDef)
 					{
 						RegionViewController.I.PerformRecon(coords);
 					}
-					else if(cell.regionObject.definition == def.crystalDef)
+					else if(cell.regionObject?.definition == def.crystalDef)
 					{
 						// Researching a crystal acts as if the avatar entered its cell.
 						cell.regionObject.OnAvatarEnter(region);

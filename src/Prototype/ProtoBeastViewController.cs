@@ -227,6 +227,7 @@ namespace BeastBreaker.Prototype {
 				// pickup money
 				if((int)beast.moneyOnGround > 0 && UnityEngine.Random.value <= beast.pickupMoneyChance) {
 					var amnt = Mathf.Min((int)pickup, (int)beast.moneyOnGround);
+					beast.moneyOnGround.Lose(amnt);
 					money.Gain(amnt);
 					LogSuccess($"  Grabbed <b>{amnt}</b> shards!");
 				}

@@ -38,10 +38,9 @@ namespace BeastBreaker.Prototype
         {
             var abilities = VoSingleton<ExpeditionProto>.I.GetAbilitiesFromBeast(beast.type);
 
-            // Offers three random abilities from this beast; GetRange throws if the beast has
-            // fewer than three.
+            // Offers three random abilities from this beast, or all of them if it has fewer.
             view.ShowRewards(
-                VoHelp.ShuffleList(abilities).GetRange(0, 3)
+                VoHelp.ShuffleList(abilities).GetRange(0, Mathf.Min(3, abilities.Count))
             );
         }
 

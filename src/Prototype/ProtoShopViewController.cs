@@ -124,11 +124,15 @@ namespace BeastBreaker.Prototype
             // Generate choice of abilities
             for (int i = 0; i < 3; ++i)
             {
+                // With every ability in the deck owned, no further ability is offered.
+                if (!VoSingleton<ExpeditionProto>.I.abilityDefs.Any(a => (int)a.rarity > 0 && !VoSingleton<ExpeditionProto>.I.HasAbility(a)))
+                {
+                    break;
+                }
                 AbilityChoice c = new AbilityChoice();
 
                 c.ability = abilityDeck.Draw();
-                // Redraws until it finds an ability the player lacks; this never ends if the deck
-                // yields only owned ones.
+                // Redraws until it finds an ability the player lacks.
                 while (VoSingleton<ExpeditionProto>.I.HasAbility(c.ability))
                 {
                     c.ability = abilityDeck.Draw();
