@@ -33,8 +33,8 @@ public class RegionCell
     }
 
     /// <summary>
-    /// The become-visible reaction is queued only the first time the cell is set visible while
-    /// holding an object.
+    /// The become-visible reaction is queued only the first time the cell is visible, if it holds
+    /// an object then.
     /// </summary>
     public void SetVisible(bool flag)
     {
