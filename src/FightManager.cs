@@ -123,8 +123,8 @@ namespace BeastBreaker
         void EndFightInternal(EndCondition endCondition)
         {
             Log("Phase: END");
-            // Setting this makes isFightOver true, so ResolveNextTurn and ResolveReactionTree
-            // return at once from now on.
+            // Setting this makes isFightOver true, so from now on ResolveNextTurn returns at once
+            // and ResolveReactionTree rejects, which stops the turn chain.
             this.endCondition = endCondition;
             flee.onBecomeZero -= OnFlee;
             beast.onGoldScaleDestroyed -= OnGoldScaleDestroyed;
@@ -198,14 +198,19 @@ namespace BeastBreaker
             {
                 reactionTree = new Reaction(null, 0f, null, null, null);
                 resolvingReaction = null;
-                EndFightInternal(fightOverComplete.endCondition);
+                if (!isFightOver)
+                {
+                    EndFightInternal(fightOverComplete.endCondition);
+                }
                 return;
             }
 
-            // Other errors are only logged, and the broken chain is not restarted.
+            // Other errors are only logged, and the broken chain is not restarted; the reaction
+            // tree is freed so later resolutions run what is queued.
             if (isResolvingReactionTree)
             {
                 Debug.LogError($"(In Reaction Tree: {resolvingReaction.description})\n{exception}");
+                resolvingReaction = null;
                 return;
             }
 
@@ -343,7 +348,7 @@ namespace BeastBreaker
         /// </summary>
         public Promise ResolveReactionTree()
         {
-            if (isFightOver) return Promise.Resolved() as Promise;
+            if (isFightOver) return Promise.Rejected(new FightCompleteException(endCondition)) as Promise;
             if (isResolvingReactionTree)
             {
                 return Promise.Resolved() as Promise;
@@ -357,7 +362,8 @@ namespace BeastBreaker
             // The root becomes the current node; the walk then moves depth-first through its
             // children.
             resolvingReaction = reactionTree;
-            return ResolveNextReaction().Catch(HandlePromiseException) as Promise;
+            return ResolveNextReaction().Catch(HandlePromiseException)
+                .Then(() => isFightOver ? Promise.Rejected(new FightCompleteException(endCondition)) : Promise.Resolved()) as Promise;
         }
 
         /// <summary>

@@ -67,16 +67,22 @@ namespace BeastBreaker
             }
         }
 
-        protected void AddListener(Action emitter, Action response)
+        /// <summary>
+        /// The emitter's field is reached through its add and remove, e.g.
+        /// AddListener(r => beast.onEndTurn += r, r => beast.onEndTurn -= r, OnEndTurn).
+        /// </summary>
+        protected void AddListener(Action<Action> addToEmitter, Action<Action> removeFromEmitter, Action response)
         {
-            emitter += response;
-            onRemoveEvents += delegate { emitter -= response; };
+            addToEmitter(response);
+            onRemoveEvents += delegate { removeFromEmitter(response); };
+            eventsAdded = true;
         }
 
-        protected void AddListener<T>(Action<T> emitter, Action<T> response)
+        protected void AddListener<T>(Action<Action<T>> addToEmitter, Action<Action<T>> removeFromEmitter, Action<T> response)
         {
-            emitter += response;
-            onRemoveEvents += delegate { emitter -= response; };
+            addToEmitter(response);
+            onRemoveEvents += delegate { removeFromEmitter(response); };
+            eventsAdded = true;
         }
 
         protected void RemoveListeners()
@@ -91,7 +97,6 @@ namespace BeastBreaker
 
         public virtual void OnDestroy()
         {
-            // Only the reflection-based overloads set this flag.
             if (eventsAdded)
             {
                 RemoveListeners();

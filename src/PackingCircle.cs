@@ -52,11 +52,15 @@ namespace BeastBreaker
                 Vector2 otherCenter = Vector2.zero;
                 foreach (var other in otherCircles)
                 {
-                    //Ignore the 0 (or near 0) because it means this packingCircle is itself
+                    //Ignore this packingCircle itself
+                    if (other == this)
+                    {
+                        continue;
+                    }
                     Vector2 newCenter = other.GetPushedCircleCenter(currentPosition, radius);
                     float dist = (newCenter - currentPosition).sqrMagnitude;
                     // Takes the largest push each pass; moves under about 0.1 units count as no
-                    // push, which skips this circle itself.
+                    // push.
                     if (dist > closest && dist > 0.01f)
                     {
                         var moveDir = (newCenter - currentPosition).normalized;

@@ -299,7 +299,7 @@ namespace BeastBreaker
 
             // The time scale grows every frame by secondsSpeedUp, so long shots resolve faster as
             // they go.
-            var secondsSpeed = GameSettings.I.secondsPerSecond + timeFactor;
+            var secondsSpeed = GameSettings.I.secondsPerSecond * timeFactor;
             while (stepsRemaining > 0)
             {
                 secondsSpeed += GameSettings.I.secondsSpeedUp * World.deltaTime;
@@ -563,7 +563,7 @@ namespace BeastBreaker
             isResolving = false;
             // Resolved only after onEndMove reactions finish, so callers chaining on Shoot see a
             // fully settled move.
-            shootPromise.Resolve();
+            promise.Resolve();
         }
 
         public void FollowPath(MovePath path)

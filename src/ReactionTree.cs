@@ -94,7 +94,11 @@ namespace BeastBreaker
 			// top-level reactions no indentation.
 			depth = -1;
 			resolvingReaction = root;
-			return ResolveNextReaction().Catch(exceptionHandler) as Promise;
+			return ResolveNextReaction().Catch(exception =>
+			{
+				exceptionHandler(exception);
+				resolvingReaction = null;
+			}) as Promise;
 
 		}
 

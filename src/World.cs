@@ -108,11 +108,12 @@ namespace BeastBreaker
 				{
 					float cur = Time.time;
 					// Measured between polls, so the time counts at the world scale in effect at
-					// each poll rather than from a fixed start.
+					// each poll rather than from a fixed start, and 1.5 times faster than Unity
+					// time as deltaTime does.
 					float delta = cur - lastQuery;
 					lastQuery = cur;
 
-					timePassed += delta * World.timeScale;
+					timePassed += delta * World.timeScale * 1.5f;
 
 					return timePassed < totalTime;
 				}

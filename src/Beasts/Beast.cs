@@ -225,9 +225,7 @@ namespace BeastBreaker.Beasts
             })
             .Then(() =>
             {
-                // The post-resolve promise is not returned, so this chain completes without
-                // waiting for its reaction tree.
-                PromisePostResolve();
+                return PromisePostResolve();
             });
         }
         

@@ -21,6 +21,12 @@ namespace BeastBreaker.Beasts
         /// </summary>
         public void     Die(DeathRecord record)
         {
+            if (didDie)
+            {
+                return;
+            }
+            didDie = true;
+
             Beast beast = GetComponentInParent<Beast>();
 
             Entity[] entities = GetComponentsInChildren<Entity>();
@@ -44,7 +50,6 @@ namespace BeastBreaker.Beasts
                 barrier.Hide();
             }
             
-            // There is no visited check, so two bones linking each other recurse without end.
             foreach (BeastBone bone in linkedBones)
             {
                 bone.Die(record);

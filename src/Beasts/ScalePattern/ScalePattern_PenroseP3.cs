@@ -377,12 +377,11 @@ namespace BeastBreaker.Beasts.ScalePattern {
 			while (!corner.isSolved && safety < 20) {
 				Line baseLine = corner.pendingLine1;
 				
-				// Tries a random option first and falls back to the other; this assumes the list
-				// has at least two entries, so the single-def overload can only succeed on its
-				// first pick.
+				// Tries a random option first and falls back to the other when there is one, so the
+				// single-def overload can only succeed on its first pick.
 				ShapeDef[] ids = optionsList.ShuffleList();
 				Shape newShape = AddShape(baseLine, ids[0]);
-				if (newShape == null) {
+				if (newShape == null && ids.Length > 1) {
 					// try other option
 					newShape = AddShape(baseLine, ids[1]);
                 }

@@ -153,11 +153,11 @@ namespace BeastBreaker.Beasts.Tiles
             matBlock.SetColor("AddColor", flashColor);
             ApplyMaterialBlock();
 
-            // The promise is assigned after StartCoroutine, but the coroutine only checks it after
-            // at least one frame, so it sees the new one.
+            // The promise is assigned before StartCoroutine, so a fade that ends at once still
+            // resolves it.
+            flashPromise = new Promise();
             StartCoroutine(FlashCo(flashColor, fadeTime, endAlpha));
 
-            flashPromise = new Promise();
             return flashPromise;
         }
 

@@ -42,7 +42,7 @@ namespace BeastBreaker.Beasts.Tiles
             {
                 foreach (GameObject adjacencyObject in adjacencies[tile.gameObject])
                 {
-                    Tile adjacentTile = adjacencyObject.GetComponent<Tile>();
+                    Tile adjacentTile = adjacencyObject ? adjacencyObject.GetComponent<Tile>() : null;
 
                     if (adjacentTile)
                     {
@@ -93,15 +93,13 @@ namespace BeastBreaker.Beasts.Tiles
         }
 
         /// <summary>
-        /// Returns true whenever the key exists, even if the link was absent, so removing a missing
-        /// pair still decrements the count.
+        /// Returns false if the link was absent.
         /// </summary>
         private bool        RemoveMonodirectionalAdjacency(Tile fromTile, Tile toTile)
         {
             if (adjacencies.ContainsKey(fromTile.gameObject))
             {
-                adjacencies[fromTile.gameObject].Remove(toTile.gameObject);
-                return true;
+                return adjacencies[fromTile.gameObject].Remove(toTile.gameObject);
             }
 
             return false;
