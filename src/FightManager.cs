@@ -124,7 +124,8 @@ namespace BeastBreaker
         {
             Log("Phase: END");
             // Setting this makes isFightOver true, so from now on ResolveNextTurn returns at once
-            // and ResolveReactionTree rejects, which stops the turn chain.
+            // and ResolveReactionTree returns a promise that never settles, which stops the turn
+            // chain and whatever else waits on the tree.
             this.endCondition = endCondition;
             flee.onBecomeZero -= OnFlee;
             beast.onGoldScaleDestroyed -= OnGoldScaleDestroyed;
@@ -198,10 +199,7 @@ namespace BeastBreaker
             {
                 reactionTree = new Reaction(null, 0f, null, null, null);
                 resolvingReaction = null;
-                if (!isFightOver)
-                {
-                    EndFightInternal(fightOverComplete.endCondition);
-                }
+                EndFightInternal(fightOverComplete.endCondition);
                 return;
             }
 
@@ -348,7 +346,7 @@ namespace BeastBreaker
         /// </summary>
         public Promise ResolveReactionTree()
         {
-            if (isFightOver) return Promise.Rejected(new FightCompleteException(endCondition)) as Promise;
+            if (isFightOver) return new Promise();
             if (isResolvingReactionTree)
             {
                 return Promise.Resolved() as Promise;
@@ -362,8 +360,7 @@ namespace BeastBreaker
             // The root becomes the current node; the walk then moves depth-first through its
             // children.
             resolvingReaction = reactionTree;
-            return ResolveNextReaction().Catch(HandlePromiseException)
-                .Then(() => isFightOver ? Promise.Rejected(new FightCompleteException(endCondition)) : Promise.Resolved()) as Promise;
+            return ResolveNextReaction().Catch(HandlePromiseException).Then(() => isFightOver ? new Promise() : Promise.Resolved()) as Promise;
         }
 
         /// <summary>

@@ -9,10 +9,10 @@ namespace BeastBreaker
 	public class World : VoSingleton<World>
 	{
 		/// <summary>
-		/// World time runs 1.5 times faster than Unity time; at timeScale 1 a 0.02 second frame
-		/// gives 0.03.
+		/// World time is Unity time scaled by timeScale, as World.WaitForSeconds counts it; at
+		/// timeScale 1 a 0.02 second frame gives 0.02.
 		/// </summary>
-		public static float deltaTime { get { return timeScale * Time.deltaTime * 1.5f; } }
+		public static float deltaTime { get { return timeScale * Time.deltaTime; } }
 		public static float timeScale = 1.0f;
 
 		private static int freezeFrameId = 0;
@@ -108,12 +108,11 @@ namespace BeastBreaker
 				{
 					float cur = Time.time;
 					// Measured between polls, so the time counts at the world scale in effect at
-					// each poll rather than from a fixed start, and 1.5 times faster than Unity
-					// time as deltaTime does.
+					// each poll rather than from a fixed start.
 					float delta = cur - lastQuery;
 					lastQuery = cur;
 
-					timePassed += delta * World.timeScale * 1.5f;
+					timePassed += delta * World.timeScale;
 
 					return timePassed < totalTime;
 				}

@@ -71,7 +71,7 @@ namespace Tests
 		public void EachEndOfTheFightShowsItsTextAndRestartReloads()
 		{
 			var win = Play.Fight("--seed 1", "click Sword", "show", "click Basic Strike", "aim -40 342", "fire", "click Basic Pierce", "aim -356 110", "fire",
-				"click Short Strike", "aim -456 -585", "fire", "show", "click Restart", "show", "click Sword", "show");
+				"click Short Strike", "aim -300 -500", "fire", "wait 5", "show", "click Restart", "show", "click Sword", "show");
 			var worlds = win.Split("World:").Skip(1).Select(w => w.Split(">")[0]).ToList();
 			var knockedOut = Play.Fight("--seed 2", "click Sword", "click End Turn", "click End Turn", "click End Turn", "show");
 			var fled = Play.Fight("--seed 4 --beast RiggedFrog", "click Sword", "click End Turn", "click End Turn", "click End Turn", "click End Turn",
@@ -79,14 +79,16 @@ namespace Tests
 
 			Play.InOrder(win, "Queued End Fight Reaction: BeastDefeated", "Phase: END", "You win!", "> click Restart", "Choose Your Weapon");
 			Assert.NotEqual(worlds.First(), worlds.Last());
-			Play.InOrder(knockedOut, "Queued End Fight Reaction: AvatarDied", "You've been knocked out. You lose.");
+			Assert.DoesNotContain("Phase: Resolve Beast Attack", Play.Between(win, "Phase: END", "> click Restart"));
+			Play.InOrder(knockedOut, "Queued End Fight Reaction: AvatarDied", "Turns Until Flee:  4", "You've been knocked out. You lose.");
 			Play.InOrder(fled, "Queued End Fight Reaction: BeastFlee", "Turns Until Flee:  0", "The beast has fled. You lose.");
 		}
 
 		[Fact]
-		public void ReactionTreeResolvesQueuedChildrenBeforeLaterSiblings()
+		public void ReactionTreesResolveQueuedChildrenBeforeLaterSiblingsAndGoOnAfterAReactionThrows()
 		{
-			Play.Expedition(1);
+			Play.Fight("--seed 2", "click Sword");
+			var fight = FightManager.I;
 			var tree = new GameObject("Tree").AddComponent<ReactionTree>();
 			var order = new List<string>();
 			IPromise Note(string name)
@@ -107,11 +109,19 @@ namespace Tests
 			tree.Add(() => Note("B"), "B");
 
 			tree.Resolve();
+			tree.Add(() => throw new System.Exception("Broken"), "Broken");
+			tree.Resolve();
 			tree.Add(() => Note("C"), "C");
+			tree.Resolve();
+			tree.Add(() => Note("D"), "D");
 			tree.enabled = false;
 			tree.Resolve();
+			fight.AddReaction(() => throw new System.Exception("Broken"), "Broken");
+			fight.ResolveReactionTree();
+			fight.AddReaction(() => Note("E"), "E");
+			fight.ResolveReactionTree();
 
-			Assert.Equal(new[] { "A", "A1", "A2", "A2a", "B" }, order);
+			Assert.Equal(new[] { "A", "A1", "A2", "A2a", "B", "C", "E" }, order);
 		}
 	}
 }
