@@ -57,8 +57,7 @@ namespace BeastBreaker.SpawnEffects {
         public void DamageTouchedEntity(Entity touchedEntity, ImpactRecord impact = null) {
 
             FightManager.I.AddReaction(() => {
-                // Always deals 1 damage; the definition's base damage is not used here.
-                return touchedEntity.Damage(1, ball.entity, impact);
+                return touchedEntity.Damage(def.baseDamage, ball.entity, impact);
             }, "DamageBall: Damage touching entity");
 
             FightManager.I.AddReaction(() => {

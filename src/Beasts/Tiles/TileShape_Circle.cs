@@ -60,9 +60,8 @@ namespace BeastBreaker.Beasts.Tiles
             if (stretch == 0f && degrees == 360)
             {
                 var circle = gameObject.AddComponent<CircleCollider2D>();
-                // This adds half the mortar, while the polygon path in the base class adds the
-                // full mortarSize.
-                circle.radius = radius + mortarSize * 0.5f;
+                // Adds the full mortarSize, as the polygon path in the base class does.
+                circle.radius = radius + mortarSize;
                 return circle; 
             }
 
