@@ -170,8 +170,7 @@ namespace BeastBreaker.Player
             if (ability == null) return Promise.Resolved();
             if (ability != readiedAbility) return Promise.Resolved();
             readiedAbility = null;
-            // Listeners receive null here, not the ability being unreadied.
-            if (onAbilityUnready != null) onAbilityUnready(null);
+            if (onAbilityUnready != null) onAbilityUnready(ability);
             FightManager.I.StopActiveEffect(ability);
             return FightManager.I.ResolveReactionTree().Then(() => RemoveAbilityCollision(ability));
         }

@@ -3,6 +3,7 @@ using BeastBreaker.Player.Ability;
 using BeastBreaker.StatusEffects;
 using RSG;
 using UnityEngine;
+using Avatar = BeastBreaker.Player.Avatar;
 
 namespace BeastBreaker.PlayerAbilities {
 

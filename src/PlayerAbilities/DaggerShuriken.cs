@@ -95,8 +95,7 @@ namespace BeastBreaker.PlayerAbilities
                 
                 SpawnParticles(impact, def.hitEffect);
 
-                // SingleOrDefault throws if more than one living organ is hit in one impact.
-                var hitEntity = impact.hitEntities.SingleOrDefault(e => e.isBeastOrgan && e.isAlive);
+                var hitEntity = impact.hitEntities.FirstOrDefault(e => e.isBeastOrgan && e.isAlive);
                 Debug.Log($"Hit entity: {hitEntity}");
                 
                 if (hitEntity != null)

@@ -2,6 +2,7 @@ using BeastBreaker.Player;
 using BeastBreaker.Player.Ability;
 using RSG;
 using UnityEngine;
+using Avatar = BeastBreaker.Player.Avatar;
 
 namespace BeastBreaker.PlayerAbilities {
     public class EndTurnDefinition : PlayerAbilityDefinition {

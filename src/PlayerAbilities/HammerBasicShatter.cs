@@ -83,8 +83,7 @@ namespace BeastBreaker.PlayerAbilities
                         hitCount++;
                         FightManager.I.AddReaction(() =>
                         {
-                            // A fixed 1 damage is dealt here, not the "damage" variable.
-                            return entity.Damage(1, targetEntity);
+                            return entity.Damage(GetVariable("damage"), targetEntity);
                         }, "HammerBasicShatterDefinition: Damage");
                         FightManager.I.AddReaction(() =>
                         {

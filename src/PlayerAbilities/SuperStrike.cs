@@ -3,6 +3,7 @@ using BeastBreaker.Player.Ability;
 using BeastBreaker.Records;
 using RSG;
 using UnityEngine;
+using Avatar = BeastBreaker.Player.Avatar;
 
 namespace BeastBreaker.PlayerAbilities {
 

@@ -81,6 +81,14 @@ namespace BeastBreaker.Player.Ability
         {
             button.onClick.RemoveListener(OnClickButton);
         }
+
+        private void OnDestroy()
+        {
+            if (popup != null)
+            {
+                Destroy(popup.gameObject);
+            }
+        }
         
         /// <summary>
         /// Polls the step count each frame because nothing here raises an event when steps change.
@@ -231,9 +239,9 @@ namespace BeastBreaker.Player.Ability
                 popup.transform.localScale = Vector3.one;
                 
                 popup.hoverPopup.AttachTo(hoverAttachPoint);
-                popup.SetAbility(ability);
             }
             
+            popup.SetAbility(ability);
             popup.hoverPopup.Summon();
         }
 

@@ -266,8 +266,8 @@ namespace BeastBreaker.Player.Weapons
             }
 
             // With scaling on, a cost of 5 gives factor 1 and a cost of 2 gives 2.5; a zero cost
-            // yields infinity in float, not an exception.
-            float timeFactor = scaleMovementSpeedByCost ? 5f / selectedAbility.cost : 1f;
+            // counts as 1.
+            float timeFactor = scaleMovementSpeedByCost ? 5f / Mathf.Max(1, selectedAbility.cost) : 1f;
            
             abilityPromise = avatar.StartAbility()
                 .Then(() => FightManager.I.avatar.ResolveShoot(timeFactor)).Then(() => avatar.EndAbility())
@@ -277,6 +277,7 @@ namespace BeastBreaker.Player.Weapons
 
         private void OnClickEndTurn()
         {
+            if (isResolvingAbility) return;
             // Unlike the bow, nothing is emptied here; the charge left over stays for the next
             // turn.
             PromiseEndTurn().Catch((e) => Debug.LogError(e));
@@ -332,12 +333,12 @@ namespace BeastBreaker.Player.Weapons
             
             avatar.StopAiming();
             
-            // Entered at once and again when unready resolves, so the UI returns to input whatever
-            // the promise timing.
+            // Entered at once and again when unready resolves, unless the UI has moved on to
+            // another state by then.
             EnterState(State.WaitingForInput);
 
             avatar.UnreadyAbility(ability)
-                .Then(() => EnterState(State.WaitingForInput))
+                .Then(() => { if (state == State.WaitingForInput) EnterState(State.WaitingForInput); })
                 .Catch(e => Debug.LogError(e));
         }
 

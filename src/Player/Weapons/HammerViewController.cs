@@ -234,8 +234,8 @@ namespace BeastBreaker.Player.Weapons {
             }
 
             // With scaling on, a cost of 5 gives a factor of 1, a cost of 10 gives 0.5; a cost of
-            // 0 gives infinity.
-            float timeFactor = scaleMovementSpeedByCost ? 5f / selectedAbility.cost : 1f;
+            // 0 counts as 1.
+            float timeFactor = scaleMovementSpeedByCost ? 5f / Mathf.Max(1, selectedAbility.cost) : 1f;
 
             selectedAbility.usedThisTurn = true;
             // Chain order: start, resolve the shot, end, grow the combo, then decide whether the
@@ -253,6 +253,9 @@ namespace BeastBreaker.Player.Weapons {
         */
 
         private void OnClickEndTurn() {
+            if (isResolvingAbility) {
+                return;
+            }
             PromiseEndTurn()
                 .Catch(e => { Debug.LogError(e); });
         }
@@ -304,10 +307,10 @@ namespace BeastBreaker.Player.Weapons {
             selectedAbility = null;
             avatar.StopAiming();
             // WaitingForInput is entered twice: at once so buttons update, and again when the
-            // unready animation finishes.
+            // unready animation finishes if nothing has moved the panel on by then.
             EnterState(State.WaitingForInput);
             avatar.UnreadyAbility(ability)
-                .Then(() => { EnterState(State.WaitingForInput); })
+                .Then(() => { if (state == State.WaitingForInput) EnterState(State.WaitingForInput); })
                 .Catch(e => { Debug.LogError(e); });
         }
 

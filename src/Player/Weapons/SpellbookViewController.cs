@@ -244,8 +244,8 @@ namespace BeastBreaker.Player.Weapons {
             }
 
             // With scaling on, a cost of 5 gives a factor of 1, a cost of 10 gives 0.5; a cost of
-            // 0 gives infinity.
-            float timeFactor = scaleMovementSpeedByCost ? 5f / selectedAbility.cost : 1f;
+            // 0 counts as 1.
+            float timeFactor = scaleMovementSpeedByCost ? 5f / Mathf.Max(1, selectedAbility.cost) : 1f;
 
             // Unlike the hammer there is no combo; after resolving, the turn continues or ends
             // depending on what is affordable.
@@ -261,6 +261,9 @@ namespace BeastBreaker.Player.Weapons {
         */
 
         private void OnClickEndTurn() {
+            if (isResolvingAbility) {
+                return;
+            }
             // Actions are emptied before ending the turn, even if the turn is not in progress.
             avatar.actions.LoseAll();
             PromiseEndTurn()
@@ -312,7 +315,7 @@ namespace BeastBreaker.Player.Weapons {
             avatar.StopAiming();
             EnterState(State.WaitingForInput);
             avatar.UnreadyAbility(ability)
-                .Then(() => { EnterState(State.WaitingForInput); })
+                .Then(() => { if (state == State.WaitingForInput) EnterState(State.WaitingForInput); })
                 .Catch(e => { Debug.LogError(e); });
         }
 

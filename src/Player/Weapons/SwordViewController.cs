@@ -249,7 +249,7 @@ public class SwordViewController : WeaponViewController
       .Then(() => this.avatar.EndAbility())
       .Then(() => {
         // Deselect reads selectedAbilityView, so it must still point at the fired ability here.
-        this.DeselectAbility(this.selectedAbilityView.ability);
+        return this.DeselectAbility(this.selectedAbilityView.ability);
       })
       .Then(() => PromiseEndTurn())
       .Catch(e => {
@@ -303,14 +303,14 @@ public class SwordViewController : WeaponViewController
       .Catch((e) => Debug.LogError(e));
   }
 
-  private void DeselectAbility(PlayerAbility ability)
+  private IPromise DeselectAbility(PlayerAbility ability)
   {
     var view = this.GetAbilityView(ability);
     view.animator.SetBool("StaySelected", false);
     this.selectedAbilityView = null;
 
     this.EnterState(State.WaitingForResolve);
-    this.avatar.UnreadyAbility(ability)
+    return this.avatar.UnreadyAbility(ability)
       .Then(() => EnterState(State.WaitingForInput))
       .Catch((e) => Debug.LogError(e));
   }

@@ -187,9 +187,9 @@ public class SwordViewController2 : WeaponViewController
         break;
     }
 
-    // W and S step the selection up and down while controls are interactable; steps outside 0–5
-    // are ignored.
-    if (canvasGroup.interactable)
+    // W and S step the selection up and down while controls are interactable and no ability
+    // resolves; steps outside 0–5 are ignored.
+    if (canvasGroup.interactable && !isResolvingAbility)
     {
       var select = -1;
       if (Input.GetKeyDown(KeyCode.W))
@@ -264,7 +264,7 @@ public class SwordViewController2 : WeaponViewController
       .Then(() => this.avatar.EndAbility())
       .Then(() => {
         // Deselect runs before discard because it finds the button by the ability it still shows.
-        this.DeselectAbility(resolvingAbility);
+        return this.DeselectAbility(resolvingAbility);
       })
       .Then(() => {
         this.DiscardAbility(resolvingAbility);
@@ -319,14 +319,14 @@ public class SwordViewController2 : WeaponViewController
       .Catch((e) => Debug.LogError(e));
   }
 
-  private void DeselectAbility(PlayerAbility ability)
+  private IPromise DeselectAbility(PlayerAbility ability)
   {
     var index = this.GetAbilityIndex(ability);
     this.abilityViews[index].animator.SetBool("StaySelected", false);
     this.selectedAbilityIndex = -1;
 
     this.EnterState(State.WaitingForResolve);
-    this.avatar.UnreadyAbility(ability)
+    return this.avatar.UnreadyAbility(ability)
       .Then(() => EnterState(State.WaitingForInput))
       .Catch((e) => Debug.LogError(e));
   }

@@ -149,6 +149,7 @@ namespace BeastBreaker.Player.Weapons
 			}
 			playerAbilities.Clear();
 			abilityViews.Clear();
+			abilityList.buttons.Clear();
 			abilityButtonPool.DespawnAll();
 
 			abilityList.onChangeFocus -= OnChangeButtonFocus;
@@ -300,9 +301,8 @@ namespace BeastBreaker.Player.Weapons
 			float timeFactor = 1f;
 			if (scaleMovementSpeedByCost)
 			{
-				// Cost 5 gives a factor of 1 and cost 1 gives 5; a cost of 0 divides by zero, and
-				// integer zero in a float division yields infinity.
-				timeFactor = 5f / (int)selectedAbility.cost;
+				// Cost 5 gives a factor of 1 and cost 1 gives 5; a cost of 0 counts as 1.
+				timeFactor = 5f / Mathf.Max(1, (int)selectedAbility.cost);
 			}
 			abilityPromise = avatar.StartAbility()
 				.Then(() => { return VoSingleton<FightManager>.I.avatar.ResolveShoot(timeFactor); })
@@ -333,6 +333,10 @@ namespace BeastBreaker.Player.Weapons
 		/// </summary>
 		void OnClickEndTurn()
 		{
+			if (isResolvingAbility)
+			{
+				return;
+			}
 			if (abilityList.selectedButton == endTurnButton)
 			{
 				abilityList.LoseFocus(true);
@@ -420,11 +424,11 @@ namespace BeastBreaker.Player.Weapons
 			GetAbilityView(ability)?.animator.SetBool("StaySelected", false);
 			selectedAbility = null;
 			avatar.StopAiming();
-			// Input is enabled at once and again when unreadying finishes, so the panel never
-			// waits on the animation.
+			// Input is enabled at once and again when unreadying finishes, unless the panel has
+			// moved on by then, so the panel never waits on the animation.
 			EnterState(State.WaitingForInput);
 			avatar.UnreadyAbility(ability)
-				.Then(() => { EnterState(State.WaitingForInput); })
+				.Then(() => { if (state == State.WaitingForInput) EnterState(State.WaitingForInput); })
 				.Catch(e => { Debug.LogError(e); });
 		}
 
@@ -484,15 +488,15 @@ namespace BeastBreaker.Player.Weapons
 		}
 
 		/// <summary>
-		/// After each ability the same ability is reselected while anything is still affordable;
-		/// otherwise the turn ends.
+		/// After each ability other than end turn the same ability is reselected while anything is
+		/// still affordable; otherwise the turn ends.
 		/// </summary>
 		IPromise MaybeEndTurn()
 		{
 			PlayerAbility previousAbility = selectedAbility;
 			DeselectAbility(previousAbility);
 
-			if (canAffordAnyAbility)
+			if (previousAbility != endTurnAbility && canAffordAnyAbility)
 			{
 				EnterState(State.WaitingForInput);
 				SelectAbility(previousAbility);

@@ -297,7 +297,7 @@ namespace BeastBreaker.Player.Weapons
 			float timeFactor = 1f;
 			if (scaleMovementSpeedByCost)
 			{
-				timeFactor = 5f / (int)selectedAbility.cost;
+				timeFactor = 5f / Mathf.Max(1, (int)selectedAbility.cost);
 			}
 			abilityPromise = avatar.StartAbility()
 				.Then(() => { return VoSingleton<FightManager>.I.avatar.ResolveShoot(timeFactor); })
@@ -308,10 +308,13 @@ namespace BeastBreaker.Player.Weapons
 
 		void OnClickEndTurn()
 		{
-			// Emptying the actions makes canAffordAnyAbility false when actions are on, so
-			// MaybeEndTurn ends the turn.
+			if (isResolvingAbility)
+			{
+				return;
+			}
 			avatar.actions.LoseAll();
-			MaybeEndTurn().Catch(e => { Debug.LogError(e); });
+			DeselectAbility(selectedAbility);
+			PromiseEndTurn().Catch(e => { Debug.LogError(e); });
 		}
 
 		void OnClickAbility(PlayerAbility ability)
@@ -357,7 +360,7 @@ namespace BeastBreaker.Player.Weapons
 			avatar.StopAiming();
 			EnterState(State.WaitingForInput);
 			avatar.UnreadyAbility(ability)
-				.Then(() => { EnterState(State.WaitingForInput); })
+				.Then(() => { if (state == State.WaitingForInput) EnterState(State.WaitingForInput); })
 				.Catch(e => { Debug.LogError(e); });
 		}
 
@@ -398,6 +401,10 @@ namespace BeastBreaker.Player.Weapons
 
 		PlayerAbilityView GetAbilityView(PlayerAbility ability)
 		{
+			if (ability == null)
+			{
+				return null;
+			}
 			return abilityViews.SingleOrDefault(v => v.ability == ability);
 		}
 
