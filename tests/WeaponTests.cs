@@ -62,6 +62,26 @@ namespace Tests
 			Assert.DoesNotContain("(Clone) step", Play.Between(output, "> click Slambolt\n> aim 0 0", "> show"));
 		}
 
+		[Theory]
+		[InlineData("", "click Daggers", "click Shiv")]
+		[InlineData("", "click Warhammer", "click Slam")]
+		[InlineData("", "click Spellbook", "click Run")]
+		[InlineData("--sword 3", "click Sword", "action 10")]
+		[InlineData("--sword 4", "click Sword", "action 10")]
+		public void EndTurnClickedWhileAShotResolvesIsIgnored(string sword, string weapon, string select)
+		{
+			var lines = new Queue<string>(new[] { weapon, select, "aim 0 0", "fire" });
+			var output = Play.Run("fight --seed 1 " + sword, () =>
+			{
+				var avatar = FightManager.I?.avatar;
+				if (lines.Count == 1) avatar.projectile.onTakeStep += (n, path) => { if (n == 1) ((dynamic)avatar.weapon).endTurnButton.onClick.Invoke(); };
+				return lines.Count > 0 ? lines.Dequeue() : null;
+			});
+
+			Play.InOrder(output, "> fire", "Avatar(Clone) step 2");
+			Assert.DoesNotContain("Beast Attack", output.Substring(output.IndexOf("> fire")));
+		}
+
 		[Fact]
 		public void ComboGrowsOnTheFiredHammerAbilityAndDrainsFromTheOthers()
 		{
