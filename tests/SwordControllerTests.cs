@@ -1,5 +1,7 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
+using BeastBreaker;
 using BeastBreaker.UI;
 using Start;
 using UnityEngine;
@@ -40,6 +42,56 @@ namespace Tests
 				"[Classic Pierce | R | Cost 1 | 6 steps | dimmed]", "[End Turn]", "> fire", "bounces off Scale 5", "Shake: Sword Hit Shake", "> show",
 				"Actions  1/2", "Charge  1/50", "Scale 5 at (0, -260)  destroyed", "> action 14", "Phase: Resolve Beast Attack", "Phase: Resolve Avatar Turn");
 			Assert.DoesNotContain("Beast Attack", Play.Between(output, "> fire", "> action 14"));
+		}
+
+		static string Run(string sword, Action<int> before, params string[] commands)
+		{
+			var lines = new Queue<string>(commands);
+			return Play.Run("fight --seed 2 --sword " + sword, () =>
+			{
+				before(lines.Count);
+				return lines.Count > 0 ? lines.Dequeue() : null;
+			});
+		}
+
+		static dynamic Sword => UnityEngine.Object.FindObjectOfType<TestSetup>().sword;
+
+		[Fact]
+		public void WithoutActionsTheEndTurnsOfSword3And4EndTheTurnAndSword4LetsHiddenSlotsBe()
+		{
+			var sword3 = Run("3", left => { if (left == 4) Sword.hasActions = false; }, "click Sword", "click End Turn", "aim 0 0", "fire");
+			var sword4 = Run("4", left => { if (left == 3) { Sword.hasActions = false; Sword.playerAbilityDefs.RemoveRange(2, 2); } }, "click Sword", "action 12", "action 14");
+
+			Play.InOrder(sword3, "> fire", "Phase: Resolve Beast Attack");
+			Play.InOrder(sword4, "> action 14", "Phase: Resolve Beast Attack");
+			Assert.DoesNotContain("Exception", sword4);
+		}
+
+		[Theory]
+		[InlineData("3")]
+		[InlineData("4")]
+		public void ScalingByCostMovesAZeroCostAbilityStepByStep(string sword)
+		{
+			var frames = new List<int>();
+			Run(sword, left =>
+			{
+				if (left == 4) Sword.scaleMovementSpeedByCost = true;
+				if (left == 1) FightManager.I.avatar.projectile.onTakeStep += (n, path) => frames.Add(Time.frameCount);
+			}, "click Sword", "action 10", "aim 0 0", "fire");
+
+			Assert.Equal(5, frames.Count);
+			Assert.NotEqual(frames[1], frames[4]);
+		}
+
+		[Fact]
+		public void Sword2KeysWaitForTheShotToResolve()
+		{
+			var output = Run("2", left =>
+			{
+				if (left == 1) FightManager.I.avatar.projectile.onTakeStep += (n, path) => { if (n == 1) Input.PressKey(KeyCode.S); };
+			}, "click Sword", "key S", "aim 0 0", "fire");
+
+			Play.InOrder(output, "> fire", "pierces Scale 5", "Phase: Resolve Beast Attack");
 		}
 
 		static List<Button> Buttons(GameObject root, List<string> clicks, params string[] names)
