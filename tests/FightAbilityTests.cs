@@ -66,6 +66,7 @@ namespace Tests
 							p.onEndMove += path => seen.Add($"{p.name} moves {p.stepsMoved} steps");
 						}
 						FightManager.I.onPlayerTurnEnd += () => seen.Add("turn ends");
+						avatar.onAbilityUnready += a => seen.Add(a == null ? "unready nothing" : "unready");
 						return "aim 0 0";
 					case 3:
 						return "fire";
@@ -77,6 +78,21 @@ namespace Tests
 
 			Assert.Equal(parts, string.Join(", ", move.Where(e => e.StartsWith("part ")).Select(e => e.Substring(5))));
 			Assert.All(facts, fact => Assert.Contains(fact, move));
+			Assert.Contains("unready", seen);
+		}
+
+		[Fact]
+		public void HammerShatterDealsItsDamageToTheHitTileAndItsNeighbours()
+		{
+			var lines = new Queue<string>(new[] { "click Warhammer", "click Shatter", "aim 0 0", "fire", "show" });
+			var output = Play.Run("fight --seed 2", () =>
+			{
+				if (lines.Count == 5) ((dynamic)UnityEngine.Object.FindObjectOfType<TestSetup>().hammer).playerAbilityDefs[3].baseDamage = 2;
+				if (lines.Count == 4) FightManager.I.avatar.charge.SetAmount(10);
+				return lines.Count > 0 ? lines.Dequeue() : null;
+			});
+
+			Play.InOrder(output, "bounces off Scale 5", "Found adjacentTiles: 3", "> show", "Core at (0, 0)  health 1");
 		}
 	}
 }
