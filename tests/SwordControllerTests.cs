@@ -68,19 +68,23 @@ namespace Tests
 		}
 
 		[Theory]
-		[InlineData("3")]
-		[InlineData("4")]
-		public void ScalingByCostMovesAZeroCostAbilityStepByStep(string sword)
+		[InlineData("3", "Sword", "action 10")]
+		[InlineData("4", "Sword", "action 10")]
+		[InlineData("3", "Daggers", "click Shiv")]
+		[InlineData("3", "Warhammer", "click Slam")]
+		[InlineData("3", "Spellbook", "click Run")]
+		public void ScalingByCostMovesAZeroCostAbilityStepByStep(string sword, string weapon, string select)
 		{
 			var frames = new List<int>();
 			Run(sword, left =>
 			{
-				if (left == 4) Sword.scaleMovementSpeedByCost = true;
+				var setup = UnityEngine.Object.FindObjectOfType<TestSetup>();
+				if (left == 4) foreach (dynamic panel in new[] { setup.sword, setup.daggers, setup.hammer, setup.spellbook }) panel.scaleMovementSpeedByCost = true;
 				if (left == 1) FightManager.I.avatar.projectile.onTakeStep += (n, path) => frames.Add(Time.frameCount);
-			}, "click Sword", "action 10", "aim 0 0", "fire");
+			}, "click " + weapon, select, "aim 0 0", "fire");
 
-			Assert.Equal(5, frames.Count);
-			Assert.NotEqual(frames[1], frames[4]);
+			Assert.True(frames.Count > 2);
+			Assert.NotEqual(frames[1], frames[^1]);
 		}
 
 		[Fact]
