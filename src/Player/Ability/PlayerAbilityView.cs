@@ -138,10 +138,14 @@ namespace BeastBreaker.Player.Ability
         }
 
         /// <summary>
-        /// Expects a current ability; calling this with none set throws on ability.cost.
+        /// Does nothing on a view that shows no ability, such as a hidden slot.
         /// </summary>
         public virtual void ClearAbility()
         {
+            if (ability == null)
+            {
+                return;
+            }
             costView.ClearResource();
             ability.cost.onChangeAmount -= OnCostChange;
             ability = null;

@@ -424,8 +424,8 @@ namespace BeastBreaker.Player.Weapons
 			GetAbilityView(ability)?.animator.SetBool("StaySelected", false);
 			selectedAbility = null;
 			avatar.StopAiming();
-			// Input is enabled at once and again when unreadying finishes, unless the panel has
-			// moved on by then, so the panel never waits on the animation.
+			// Input is enabled at once, and again when unreadying finishes if the panel still waits
+			// for input then, so the panel never waits on the animation.
 			EnterState(State.WaitingForInput);
 			avatar.UnreadyAbility(ability)
 				.Then(() => { if (state == State.WaitingForInput) EnterState(State.WaitingForInput); })
