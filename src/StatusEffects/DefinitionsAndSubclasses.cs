@@ -7,6 +7,7 @@ using BeastBreaker.Player.Ability;
 using BeastBreaker.Resources;
 using BeastBreaker.Records;
 using BeastBreaker.SpawnEffects;
+using Avatar = BeastBreaker.Player.Avatar;
 
 namespace BeastBreaker.StatusEffects
 {
