@@ -11,7 +11,6 @@ public class RegionChoiceViewController : MonoBehaviour
     public RegionChoiceView view;
 
     Stack<(RegionChoice choice, Promise promise)> openChoices = new Stack<(RegionChoice choice, Promise promise)>();
-    int choiceDepth = 0;
 
     private void OnEnable()
     {
@@ -25,7 +24,6 @@ public class RegionChoiceViewController : MonoBehaviour
 
     public IPromise ResolveChoice(RegionChoice choice)
     {
-        choiceDepth++;
         gameObject.SetActive(true);
         view.ShowChoice(choice);
         // The newest dialog takes the clicks; closing it shows the one beneath again.
@@ -46,8 +44,7 @@ public class RegionChoiceViewController : MonoBehaviour
                 view.ShowChoice(openChoices.Peek().choice);
             }
             closedPromise.Resolve();
-            choiceDepth--;
-            gameObject.SetActive(choiceDepth > 0);
+            gameObject.SetActive(openChoices.Count > 0);
         }
         else
         {
