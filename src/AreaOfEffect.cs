@@ -11,7 +11,7 @@ namespace BeastBreaker
 		/// <summary>
 		/// Unity layer index given to new AOE objects when the component is reset in the editor.
 		/// </summary>
-		public const int ATTACK_LAYER = 11;
+		public const int ATTACK_LAYER = (int)GameLayer.AvatarAttack;
 
 		public Action<List<Entity>> onAddEntities;
 		public Action<List<Entity>> onRemoveEntities;

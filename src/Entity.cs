@@ -67,10 +67,10 @@ namespace BeastBreaker
         // Layers
 
         public bool isBeastComponent => isBeastScale || isBeastCore || isBeastBarrier;
-        public bool isBeastScale => gameObject.layer == 13;
-        public bool isBeastOrgan => gameObject.layer == 17 || isBeastCore;
-        public bool isBeastCore => gameObject.layer == 12;
-        public bool isBeastBarrier => gameObject.layer == 10;
+        public bool isBeastScale => gameObject.layer == (int)GameLayer.BeastScale;
+        public bool isBeastOrgan => gameObject.layer == (int)GameLayer.BeastOrgan || isBeastCore;
+        public bool isBeastCore => gameObject.layer == (int)GameLayer.BeastCore;
+        public bool isBeastBarrier => gameObject.layer == (int)GameLayer.BeastBarrier;
 
         // IDamageDealer
 

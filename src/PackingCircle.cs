@@ -12,7 +12,7 @@ namespace BeastBreaker
         /// <summary>
         /// Keeps its own layer apart from the beast and attack layers defined in GameManager.
         /// </summary>
-        public const int PackingLayer = 15; //Beast uses 10, Entities use 11
+        public const int PackingLayer = (int)GameLayer.PackingGuide; //Beast uses 10, Entities use 11
 
         public float radius = 1000f;
 

@@ -57,23 +57,23 @@ namespace BeastBreaker
                 // the same way as hits on the part it stands for.
                 if (targetEntity.GetComponent<BeastCore>() != null)
                 {
-                    if (gameObject.layer != 12)
+                    if (gameObject.layer != (int)GameLayer.BeastCore)
                     {
-                        gameObject.layer = 12;
+                        gameObject.layer = (int)GameLayer.BeastCore;
                     }
                 }
                 else if (targetEntity.GetComponent<BeastScale>() != null)
                 {
-                    if (gameObject.layer != 13)
+                    if (gameObject.layer != (int)GameLayer.BeastScale)
                     {
-                        gameObject.layer = 13;
+                        gameObject.layer = (int)GameLayer.BeastScale;
                     }
                 }
                 else if (targetEntity.GetComponent<BeastBarrier>() != null)
                 {
-                    if (gameObject.layer != 10)
+                    if (gameObject.layer != (int)GameLayer.BeastBarrier)
                     {
-                        gameObject.layer = 10;
+                        gameObject.layer = (int)GameLayer.BeastBarrier;
                     }
                 }
             }

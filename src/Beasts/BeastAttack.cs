@@ -123,7 +123,7 @@ namespace BeastBreaker.Beasts
         {
             // Sets the layer only when the component is first added or reset in the editor, not at
             // runtime.
-            gameObject.layer = 9;
+            gameObject.layer = (int)GameLayer.DamageZone;
             
             TileShape tileShape = GetComponent<TileShape>();
             // Zero mortar so the zone outline matches the tile shape exactly.
