@@ -446,11 +446,11 @@ namespace BeastBreaker
                     var finalTransPos = transform.position;
                     var finalMoveDir = moveDir;
 
-                    var steps = (finalTransPos - prevTransPos).magnitude;
-                    var raycastDist = steps;
+                    var subMoveDist = (finalTransPos - prevTransPos).magnitude;
+                    var raycastDist = subMoveDist;
                     // Each pass of this loop crosses one step boundary; e.g. stepSize 100,
                     // distanceMoved 250 and a 180 move crosses 300 and 400, so two steps fire and
-                    // 30 is left over for line 433.
+                    // 30 is left over for the addition after the loop.
                     while (((stepsMoved + 1) * GameSettings.I.stepSize) < distanceMoved + raycastDist)
                     {
                         stepsMoved++;
@@ -462,7 +462,7 @@ namespace BeastBreaker
                         // Puts the piece at the exact boundary point along this sub-move so step
                         // effects and reactions see the position of that step, not the end of the
                         // frame.
-                        transform.position = prevTransPos + ((finalTransPos - prevTransPos) * (1 - (raycastDist / steps)));
+                        transform.position = prevTransPos + ((finalTransPos - prevTransPos) * (1 - (raycastDist / subMoveDist)));
                         // Uses the pre-impact direction for step events; the real end position and
                         // direction are put back after the loop.
                         moveDir = prevMoveDir;
