@@ -195,11 +195,11 @@ namespace BeastBreaker
         /// </summary>
         void HandlePromiseException(Exception exception)
         {
-            if (exception is FightCompleteException fightOverComplete)
+            if (exception is FightCompleteException fightComplete)
             {
                 reactionTree = new Reaction(null, 0f, null, null, null);
                 resolvingReaction = null;
-                EndFightInternal(fightOverComplete.endCondition);
+                EndFightInternal(fightComplete.endCondition);
                 return;
             }
 

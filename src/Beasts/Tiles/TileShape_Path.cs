@@ -64,10 +64,10 @@ namespace BeastBreaker.Beasts.Tiles
         public void Recenter(Vector3 newGlobalCenter)
         {
             newGlobalCenter.z = 0;
-            var offsetFromPoisition = transform.InverseTransformPoint(newGlobalCenter);
+            var offsetFromPosition = transform.InverseTransformPoint(newGlobalCenter);
             for (var i = 0; i < pathPoints.Count; i++)
             {
-                pathPoints[i] -= (Vector3)(Vector2)offsetFromPoisition;
+                pathPoints[i] -= (Vector3)(Vector2)offsetFromPosition;
             }
 
             transform.position = newGlobalCenter;
