@@ -38,8 +38,7 @@ namespace BeastBreaker.Beasts.Brains
         {
             // Plan strings are used directly as animator trigger names and must match the
             // parameters in the animator.
-            var trigger = plan;
-            beast.animator.SetTrigger(trigger);
+            beast.animator.SetTrigger(plan);
             beast.animator.SetBool("Turned Around", turnedAround);
         }
 
