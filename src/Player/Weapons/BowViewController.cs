@@ -179,23 +179,23 @@ namespace BeastBreaker.Player.Weapons
             // Buttons 10 to 13 map to ability slots 0 to 3 and 14 to end turn; abilityViews needs
             // at least four entries or these indexes throw.
             Rewired.Player player = Rewired.ReInput.players.GetPlayer(0);
-            if (player.GetButtonDown(10))
+            if (player.GetButtonDown(RewiredConsts.Action.AU0))
             {
                 OnClickAbility(abilityViews[0].ability);
             }
-            else if (player.GetButtonDown(11))
+            else if (player.GetButtonDown(RewiredConsts.Action.AU1))
             {
                 OnClickAbility(abilityViews[1].ability);
             }
-            else if (player.GetButtonDown(12))
+            else if (player.GetButtonDown(RewiredConsts.Action.AU2))
             {
                 OnClickAbility(abilityViews[2].ability);
             }
-            else if (player.GetButtonDown(13))
+            else if (player.GetButtonDown(RewiredConsts.Action.AU3))
             {
                 OnClickAbility(abilityViews[3].ability);
             }
-            else if (player.GetButtonDown(14))
+            else if (player.GetButtonDown(RewiredConsts.Action.End))
             {
                 OnClickEndTurn();
             }

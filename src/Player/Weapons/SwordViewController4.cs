@@ -206,11 +206,11 @@ namespace BeastBreaker.Player.Weapons
 		/// Rewired action ids for slots 0 to 3 and end turn; they must match the Rewired input
 		/// setup.
 		/// </summary>
-		const int aimPrimaryAction = 10;
-		const int aimSecondaryAction = 11;
-		const int aimTertiaryAction = 12;
-		const int aimQuaternaryAction = 13;
-		const int aimEndTurnAction = 14;
+		const int aimPrimaryAction = RewiredConsts.Action.AU0;
+		const int aimSecondaryAction = RewiredConsts.Action.AU1;
+		const int aimTertiaryAction = RewiredConsts.Action.AU2;
+		const int aimQuaternaryAction = RewiredConsts.Action.AU3;
+		const int aimEndTurnAction = RewiredConsts.Action.End;
 
 		void UpdateControls()
 		{
