@@ -39,18 +39,18 @@ namespace BeastBreaker.PlayerAbilities
             avatar.loadedProjectiles.Clear();
             // Six projectiles, 60 degrees apart, centred on the aim. The first offset is -(5 * 60)
             // / 2 = -150, giving -150, -90, -30, 30, 90 and 150.
-            int num = 6;
-            float num2 = 60f;
-            float num3 = -((num - 1) * num2) * 0.5f;
+            int arrowCount = 6;
+            float angleStep = 60f;
+            float firstAngle = -((arrowCount - 1) * angleStep) * 0.5f;
             // A fresh list each ready; unready destroys only the arrows in this list.
             this.arrows = new List<Projectile>();
-            for (int i = 0; i < num; i++)
+            for (int i = 0; i < arrowCount; i++)
             {
                 Projectile projectile = UnityEngine.Object.Instantiate<Projectile>(this.def.arrowPrefab);
                 // Each arrow uses the avatar's normal starting speed, unlike the faster single
                 // missile.
                 projectile.speed.SetAmount(avatar.startingSpeed);
-                projectile.shootModifications.angleOffset = num3 + (num2 * i);
+                projectile.shootModifications.angleOffset = firstAngle + (angleStep * i);
                 projectile.transform.position = avatar.transform.position;
                 avatar.loadedProjectiles.Add(projectile);
                 this.arrows.Add(projectile);
