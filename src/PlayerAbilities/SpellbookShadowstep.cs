@@ -40,26 +40,26 @@ namespace BeastBreaker.PlayerAbilities
         {
             projectile.moveDir = impact.preImpactDir;
             Arena arena = VoSingleton<FightManager>.I.arena;
-            Vector2 vector = projectile.transform.position;
-            if ((vector + (projectile.moveDir * 500)).x > arena.right)
+            Vector2 position = projectile.transform.position;
+            if ((position + (projectile.moveDir * 500)).x > arena.right)
             {
                 // Only the position is mirrored; moveDir still points the same way.
-                vector.x *= -1f;
+                position.x *= -1f;
             }
-            else if ((vector + (projectile.moveDir * 500)).x < arena.left)
+            else if ((position + (projectile.moveDir * 500)).x < arena.left)
             {
-                vector.x *= -1f;
+                position.x *= -1f;
             }
             // The y check runs on the already-mirrored x, so a corner hit can flip both axes.
-            if ((vector + (projectile.moveDir * 500)).y > arena.top)
+            if ((position + (projectile.moveDir * 500)).y > arena.top)
             {
-                vector.y *= -1f;
+                position.y *= -1f;
             }
-            else if ((vector + (projectile.moveDir * 500)).y < arena.bottom)
+            else if ((position + (projectile.moveDir * 500)).y < arena.bottom)
             {
-                vector.y *= -1f;
+                position.y *= -1f;
             }
-            projectile.transform.position = vector;
+            projectile.transform.position = position;
         }
     }
 

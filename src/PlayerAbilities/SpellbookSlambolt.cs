@@ -69,12 +69,12 @@ namespace BeastBreaker.PlayerAbilities
             }
             // Integer division already floors: 12 steps with 5 steps per damage gives 2, and fewer
             // than 5 steps gives 0. A stepsPerDamage of 0 throws DivideByZeroException.
-            int num = (int)Mathf.Floor(this.stepsTraveled / this.def.stepsPerDamage);
-            if (base.Damage(impact, num, new AttackTarget[] { AttackTarget.Default }))
+            int damage = (int)Mathf.Floor(this.stepsTraveled / this.def.stepsPerDamage);
+            if (base.Damage(impact, damage, new AttackTarget[] { AttackTarget.Default }))
             {
                 base.FreezeFrame(this.def.pauseTime);
                 // Shake strength scales with the damage dealt.
-                base.Shake(this.def.damageShake, (float)num);
+                base.Shake(this.def.damageShake, (float)damage);
                 base.SpawnParticles(impact, this.def.hitEffect);
             }
         }
