@@ -323,12 +323,12 @@ namespace BeastBreaker.Player.Weapons
 
 			// True when the clicked ability differs from the current one; clicking the current one
 			// only deselects it.
-			bool thisWasSelected = selectedAbility != ability && ability != null;
+			bool selectingNewAbility = selectedAbility != ability && ability != null;
 			if (selectedAbility != null)
 			{
 				DeselectAbility(selectedAbility);
 			}
-			if (thisWasSelected)
+			if (selectingNewAbility)
 			{
 				// Unaffordable picks flash the charge display and leave nothing selected.
 				if (ability.cost > avatar.charge)
