@@ -110,10 +110,8 @@ namespace BeastBreaker.Player
             if (projectile.stepsRemaining <= 1)
             {
                 ShowEmptyHand();
-                // The "isVertical" flag is true when horizontal motion dominates, and that is the
-                // case that picks the side animation.
-                bool isVertical = Mathf.Abs(projectile.moveDir.x) > Mathf.Abs(projectile.moveDir.y);
-                if (isVertical)
+                bool isHorizontal = Mathf.Abs(projectile.moveDir.x) > Mathf.Abs(projectile.moveDir.y);
+                if (isHorizontal)
                 {
                     animator.SetTrigger("StopSide");
                 }
@@ -156,8 +154,8 @@ namespace BeastBreaker.Player
 
         private void OnEndMove(MovePath movePath)
         {
-            bool isVertical = Mathf.Abs(projectile.moveDir.x) > Mathf.Abs(projectile.moveDir.y);
-            if (isVertical)
+            bool isHorizontal = Mathf.Abs(projectile.moveDir.x) > Mathf.Abs(projectile.moveDir.y);
+            if (isHorizontal)
             {
                 animator.SetTrigger("StopSide");
             }
