@@ -166,9 +166,9 @@ namespace BeastBreaker.Player.Ability
         }
         
 
-        public void SetDark(bool flag)
+        public void SetDark(bool dark)
         {
-            darkOverlay.SetActive(flag);
+            darkOverlay.SetActive(dark);
         }
 
         /// <summary>
