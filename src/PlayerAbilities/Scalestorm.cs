@@ -22,7 +22,7 @@ namespace BeastBreaker.PlayerAbilities {
 			foreach(var scale in nearbyScales) {
 				// One reaction is queued per scale found, so strength stacks once for each one; no
 				// scales found means nothing is queued.
-				FightManager.I.AddReaction(() => PromiseGainSrength(scale, avatar.entity), "Scalestorm: Gain Strength");
+				FightManager.I.AddReaction(() => PromiseGainStrength(scale, avatar.entity), "Scalestorm: Gain Strength");
 			}
 		}
 
@@ -30,7 +30,7 @@ namespace BeastBreaker.PlayerAbilities {
 		/// Applies the per-scale effect, then waits briefly so the queued gains play one after
 		/// another.
 		/// </summary>
-		IPromise PromiseGainSrength(Collider2D scale, Entity entity) {
+		IPromise PromiseGainStrength(Collider2D scale, Entity entity) {
 			return entity.ApplyStatusEffect(def.effectPerScale).Then( () => PromiseClock.Wait(0.05f));
 		}
 	}
