@@ -36,14 +36,14 @@ public class RegionCell
     /// The become-visible reaction is queued only the first time the cell is visible, if it holds
     /// an object then.
     /// </summary>
-    public void SetVisible(bool flag)
+    public void SetVisible(bool visible)
     {
-        canSee = flag;
+        canSee = visible;
         if (isVisible && !wasVisible && regionObject != null)
         {
             VoSingleton<BeastBreaker.ReactionTree>.I.Add(() => regionObject.OnBecomeVisible(region), "RegionCell: Object Visible");
         }
-        // Remembers the object as last seen even when the flag is false.
+        // Remembers the object as last seen even when visible is false.
         lastVisibleObjDef = regionObject != null ? regionObject.definition : null;
         wasVisible = wasVisible || isVisible;
         onChangeVisibility?.Invoke();
