@@ -410,25 +410,25 @@ public class RegionViewController : VoSingleton<RegionViewController>
                     score += bonus;
                 }
 
-                int bonus2 = 0;
+                int essenceBonus = 0;
                 if (region.stats.essence == beastStats.element.essenceMatch)
                 {
-                    bonus2 = 3;
-                    messages.Add($"You crafted the essence that this beast is weak to! <b>+{bonus2}</b>");
-                    score += bonus2;
+                    essenceBonus = 3;
+                    messages.Add($"You crafted the essence that this beast is weak to! <b>+{essenceBonus}</b>");
+                    score += essenceBonus;
                 }
                 else if (region.stats.essence != RegionStats.EssenceType.None)
                 {
-                    bonus2 = 1;
-                    messages.Add($"You crafted an essence! <b>+{bonus2}</b>");
-                    score += bonus2;
+                    essenceBonus = 1;
+                    messages.Add($"You crafted an essence! <b>+{essenceBonus}</b>");
+                    score += essenceBonus;
                 }
                 // The strong-essence bonus repeats the essence bonus; with no essence crafted
-                // bonus2 is 0 and it adds nothing.
+                // essenceBonus is 0 and it adds nothing.
                 if (region.stats.essenceStrength > 1)
                 {
-                    messages.Add($"AND you crafted the strong version of that essence! <b>+{bonus2}</b>");
-                    score += bonus2;
+                    messages.Add($"AND you crafted the strong version of that essence! <b>+{essenceBonus}</b>");
+                    score += essenceBonus;
                 }
 
                 Dictionary<RegionStats.EquipmentType, int> typeToCount = new Dictionary<RegionStats.EquipmentType, int>();
@@ -456,9 +456,9 @@ public class RegionViewController : VoSingleton<RegionViewController>
                     // weaknesses.
                     if(kvp.Key == RegionStats.EquipmentType.Damage)
                     {
-                        int bonus3 = kvp.Value * 4;
-                        messages.Add($"You do damage with your damage items! <b>+{bonus3}</b>");
-                        score += bonus3;
+                        int itemBonus = kvp.Value * 4;
+                        messages.Add($"You do damage with your damage items! <b>+{itemBonus}</b>");
+                        score += itemBonus;
                         continue;
                     }
 
@@ -466,42 +466,42 @@ public class RegionViewController : VoSingleton<RegionViewController>
                     // with integer division, so one such item gives 1.
                     if(kvp.Key != region.stats.baseGear)
                     {
-                        int bonus3 = kvp.Value * 3;
+                        int itemBonus = kvp.Value * 3;
                         if (beastStats.IsWeakVersus(kvp.Key))
                         {
-                            bonus3 *= 2;
-                            messages.Add($"You do damage with your {kvp.Key} items, which the beast is weak to! <b>+{bonus3}</b>");
+                            itemBonus *= 2;
+                            messages.Add($"You do damage with your {kvp.Key} items, which the beast is weak to! <b>+{itemBonus}</b>");
                         }
                         else if (beastStats.IsStrongVersus(kvp.Key))
                         {
-                            bonus3 /= 2;
-                            messages.Add($"You do damage with your {kvp.Key} items, but the beast is strong against it. <b>+{bonus3}</b>");
+                            itemBonus /= 2;
+                            messages.Add($"You do damage with your {kvp.Key} items, but the beast is strong against it. <b>+{itemBonus}</b>");
                         }
                         else
                         {
-                            messages.Add($"You do damage with your {kvp.Key} items! <b>+{bonus3}</b>");
+                            messages.Add($"You do damage with your {kvp.Key} items! <b>+{itemBonus}</b>");
                         }
-                        score += bonus3;
+                        score += itemBonus;
                     }
                     else
                     {
-                        int bonus3 = kvp.Value * 4;
+                        int itemBonus = kvp.Value * 4;
                         if (beastStats.IsWeakVersus(kvp.Key))
                         {
-                            bonus3 *= 2;
-                            messages.Add($"You use your equipment to combo with {kvp.Key}, which the beast is weak to! <b>+{bonus3}</b>");
-                            score += bonus3;
+                            itemBonus *= 2;
+                            messages.Add($"You use your equipment to combo with {kvp.Key}, which the beast is weak to! <b>+{itemBonus}</b>");
+                            score += itemBonus;
                         }
                         else if (beastStats.IsStrongVersus(kvp.Key))
                         {
-                            bonus3 /= 2;
-                            messages.Add($"You use your equipment to combo with {kvp.Key}, but the beast is strong against it. <b>+{bonus3}</b>");
-                            score += bonus3;
+                            itemBonus /= 2;
+                            messages.Add($"You use your equipment to combo with {kvp.Key}, but the beast is strong against it. <b>+{itemBonus}</b>");
+                            score += itemBonus;
                         }
                         else
                         {
-                            messages.Add($"You use your equipment to combo with {kvp.Key}! <b>+{bonus3}</b>");
-                            score += bonus3;
+                            messages.Add($"You use your equipment to combo with {kvp.Key}! <b>+{itemBonus}</b>");
+                            score += itemBonus;
                         }
                     }
                 }
