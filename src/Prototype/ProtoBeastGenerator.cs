@@ -50,39 +50,39 @@ namespace BeastBreaker.Prototype {
 			
 			// Spread the min/max on all the stats evenly
 			int count = 5;
-			var arr = new float[count];
+			var rolls = new float[count];
 			var min = float.MaxValue;
 			var max = float.MinValue;
 			for(var i=0;i<count;i++) {
-				arr[i] = UnityEngine.Random.value;
-				min = Mathf.Min(min, arr[i]);
-				max = Mathf.Max(max, arr[i]);
+				rolls[i] = UnityEngine.Random.value;
+				min = Mathf.Min(min, rolls[i]);
+				max = Mathf.Max(max, rolls[i]);
 			}
-			var arr2 = new float[count];
+			var spread = new float[count];
 			// The five random rolls are renormalised so the lowest becomes 0 and the highest 1.
 			// Each beast then always has one stat at its minimum and one at its maximum. If all
 			// rolls were equal, min and max would coincide.
 			for(var i=0;i<count;i++) {
-				arr2[i] = Vo.VoHelp.Delerp(min, max, arr[i]);
+				spread[i] = Vo.VoHelp.Delerp(min, max, rolls[i]);
 			}
 			// Apply min/max ranges
-			var health = Mathf.RoundToInt(Mathf.Lerp(healthMin, healthMax, arr2[0]));
+			var health = Mathf.RoundToInt(Mathf.Lerp(healthMin, healthMax, spread[0]));
 			health += healthAdd*(difficulty-1);
 			beast.health = new Resource(health, health);
-			var scales = Mathf.RoundToInt(Mathf.Lerp(scalesMin, scalesMax, arr2[1]));
+			var scales = Mathf.RoundToInt(Mathf.Lerp(scalesMin, scalesMax, spread[1]));
 			scales += scalesAdd*(difficulty-1);
 			beast.scaleCount = new Resource(scales, scales);
-			var flee = Mathf.RoundToInt(Mathf.Lerp(fleeMin, fleeMax, arr2[2]));
+			var flee = Mathf.RoundToInt(Mathf.Lerp(fleeMin, fleeMax, spread[2]));
 			flee += fleeAdd*(difficulty-1);
 			// The boss, at difficulty 4, gets 2 extra turns before it flees.
 			if(difficulty == 4) {
 				flee += 2;
 			}
 			beast.flee = new Resource(flee, flee, true);	
-			var atks = Mathf.RoundToInt(Mathf.Lerp(attackCountMin, attackCountMax, arr2[3]));
+			var atks = Mathf.RoundToInt(Mathf.Lerp(attackCountMin, attackCountMax, spread[3]));
 			atks += attackCountAdd*(difficulty-1);
 			beast.attackCount = new Resource(atks, atks);
-			var atk = Mathf.RoundToInt(Mathf.Lerp(attackDamageMin, attackDamageMax, arr2[4]));
+			var atk = Mathf.RoundToInt(Mathf.Lerp(attackDamageMin, attackDamageMax, spread[4]));
 			atk += attackDamageAdd*(difficulty-1);
 			beast.attackDamage = new Resource(atk);
 			beast.moneyOnGround = new Resource(0);
