@@ -39,8 +39,8 @@ namespace BeastBreaker.Prototype {
 			stunAttackCount.SetResource(beast.stunAttackCount);
 			tagPool.DespawnAll();
 			foreach(var tagData in beast.tags) {
-				var obj = tagPool.Spawn<ProtoBeastTagView>();
-				obj.ShowTag(tagData);
+				var tagView = tagPool.Spawn<ProtoBeastTagView>();
+				tagView.ShowTag(tagData);
 			}
 		}
 
