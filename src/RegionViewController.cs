@@ -37,7 +37,7 @@ public class RegionViewController : VoSingleton<RegionViewController>
     public Vector3 avatarCoords { get; private set; }
     public Region region { get; private set; }
     public RegionStats stats { get; private set; }
-    public global::BeastBreaker.RegionObjects.Beast beast { get; private set; }
+    public BeastBreaker.RegionObjects.Beast beast { get; private set; }
     public BeastBreaker.Beasts.Beast beastPrefab { get; private set; }
     public BeastStats beastStats { get; private set; }
 
@@ -163,7 +163,7 @@ public class RegionViewController : VoSingleton<RegionViewController>
 
         // Get other objects
         RegionObject settlement = region.GetClosestObject(Vector3.zero, settlementDef);
-        beast = region.GetClosestObject(Vector3.zero, beastDef) as global::BeastBreaker.RegionObjects.Beast;
+        beast = region.GetClosestObject(Vector3.zero, beastDef) as BeastBreaker.RegionObjects.Beast;
 
         // Without both a settlement and a beast the map cannot be played, so the player picks
         // between retrying and a larger grid before any setup runs.
