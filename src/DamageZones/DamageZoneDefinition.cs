@@ -58,40 +58,39 @@ namespace BeastBreaker.DamageZones
         /// </summary>
         public List<Entity> GetAllPossibleEntities()
         {
-            HashSet<Entity> hashSet = new HashSet<Entity>();
-            DamageZoneTarget damageTarget = this.damageTarget;
-            switch (damageTarget)
+            HashSet<Entity> entities = new HashSet<Entity>();
+            switch (this.damageTarget)
             {
                 case DamageZoneTarget.AvatarsOnly:
                     foreach (Avatar avatar in Avatar.allAvatars)
                     {
-                        hashSet.Add(avatar.entity);
+                        entities.Add(avatar.entity);
                     }
                     break;
                 case DamageZoneTarget.ProjectilesOnly:
                     foreach (Projectile projectile in Projectile.allProjectiles)
                     {
-                        hashSet.Add(projectile.entity);
+                        entities.Add(projectile.entity);
                     }
                     break;
                 case DamageZoneTarget.AvatarsAndProjectiles:
-                    foreach (Avatar avatar2 in Avatar.allAvatars)
+                    foreach (Avatar avatar in Avatar.allAvatars)
                     {
-                        hashSet.Add(avatar2.entity);
+                        entities.Add(avatar.entity);
                     }
-                    foreach (Projectile projectile2 in Projectile.allProjectiles)
+                    foreach (Projectile projectile in Projectile.allProjectiles)
                     {
-                        hashSet.Add(projectile2.entity);
+                        entities.Add(projectile.entity);
                     }
                     break;
                 case DamageZoneTarget.AllEntities:
                     // AllEntities takes every entity, not just avatars and projectiles.
-                    hashSet.UnionWith(Entity.allEntities);
+                    entities.UnionWith(Entity.allEntities);
                     break;
                 case DamageZoneTarget.None:
                     break;
             }
-            return hashSet.ToList<Entity>();
+            return entities.ToList();
         }
 
         [Header("Damage Zone")]

@@ -14,8 +14,8 @@ namespace BeastBreaker.DamageZones
         /// </summary>
         public string GetDescriptionString()
         {
-            string str = VoHelp.ColorToHex(VisualSettings.I.varNegativeColor);
-            return this.def.description.Replace("[magnitude]", string.Format("<color=#{0}>{1}</color>", str, this.magnitude.amount));
+            string colorHex = VoHelp.ColorToHex(VisualSettings.I.varNegativeColor);
+            return this.def.description.Replace("[magnitude]", string.Format("<color=#{0}>{1}</color>", colorHex, this.magnitude.amount));
         }
 
         public DamageZoneDefinition def;
