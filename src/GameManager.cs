@@ -90,12 +90,12 @@ namespace BeastBreaker
 
         public static bool IsIntentionButtonDown()
         {
-            var i = ReInput.players.GetPlayer(0);
-            return i.GetButtonDown((int)ActionId.ATTACK_SHORT)
-                   || i.GetButtonDown((int)ActionId.ATTACK_MID)
-                   || i.GetButtonDown((int)ActionId.ATTACK_LONG)
-                   || i.GetButtonDown((int)ActionId.JAB_LEFT)
-                   || i.GetButtonDown((int)ActionId.JAB_RIGHT);
+            var player = ReInput.players.GetPlayer(0);
+            return player.GetButtonDown((int)ActionId.ATTACK_SHORT)
+                   || player.GetButtonDown((int)ActionId.ATTACK_MID)
+                   || player.GetButtonDown((int)ActionId.ATTACK_LONG)
+                   || player.GetButtonDown((int)ActionId.JAB_LEFT)
+                   || player.GetButtonDown((int)ActionId.JAB_RIGHT);
         }
     }
 }
