@@ -209,10 +209,10 @@ namespace BeastBreaker.UI
             // selection is left alone.
             if (EventSystem.current != null)
             {
-                var ee = EventSystem.current.GetComponent<EventSystem>();
-                if (ee.currentSelectedGameObject != null && buttons.Contains(ee.currentSelectedGameObject.GetComponent<Selectable>()))
+                var eventSystem = EventSystem.current.GetComponent<EventSystem>();
+                if (eventSystem.currentSelectedGameObject != null && buttons.Contains(eventSystem.currentSelectedGameObject.GetComponent<Selectable>()))
                 {
-                    ee.SetSelectedGameObject(null);
+                    eventSystem.SetSelectedGameObject(null);
                 }
             }
 

@@ -431,15 +431,15 @@ namespace BeastBreaker.UI
                     if(!buttons[j].gameObject.activeInHierarchy) continue;
                     Vector2 otherV2 = buttons[j].transform.position;
 
-                    var px = otherV2.x - currentV2.x;
-                    var postx = Mathf.Abs(px);
+                    var deltaX = otherV2.x - currentV2.x;
+                    var absDeltaX = Mathf.Abs(deltaX);
 
-                    var py = otherV2.y - currentV2.y;
-                    var posty = Mathf.Abs(py);
+                    var deltaY = otherV2.y - currentV2.y;
+                    var absDeltaY = Mathf.Abs(deltaY);
 
                     // Overlapping buttons are only reported. They match no direction, because x
                     // and y are both equal.
-                    if(postx == 0 && posty == 0)
+                    if(absDeltaX == 0 && absDeltaY == 0)
                     {
                         Debug.LogError("Trying to build grid with overlapping buttons: " + buttons[i].name + " / " + buttons[j].name);
                     }
@@ -448,38 +448,38 @@ namespace BeastBreaker.UI
                     // neighbour.
                     if (otherV2.x > currentV2.x)
                     {
-                        if(map.right.IsCloser(px, posty))
+                        if(map.right.IsCloser(deltaX, absDeltaY))
                         {
-                            map.right.dist = px;
-                            map.right.delta = posty;
+                            map.right.dist = deltaX;
+                            map.right.delta = absDeltaY;
                             map.right.index = j;
                         }
                     }
                     else if (otherV2.x < currentV2.x)
                     {
-                        if (map.left.IsCloser(-px, posty))
+                        if (map.left.IsCloser(-deltaX, absDeltaY))
                         {
-                            map.left.dist = -px;
-                            map.left.delta = posty;
+                            map.left.dist = -deltaX;
+                            map.left.delta = absDeltaY;
                             map.left.index = j;
                         }
                     }
 
                     if(otherV2.y > currentV2.y)
                     {
-                        if (map.up.IsCloser(py, postx))
+                        if (map.up.IsCloser(deltaY, absDeltaX))
                         {
-                            map.up.dist = py;
-                            map.up.delta = postx;
+                            map.up.dist = deltaY;
+                            map.up.delta = absDeltaX;
                             map.up.index = j;
                         }
                     }
                     else if(otherV2.y < currentV2.y)
                     {
-                        if (map.down.IsCloser(-py, postx))
+                        if (map.down.IsCloser(-deltaY, absDeltaX))
                         {
-                            map.down.dist = -py;
-                            map.down.delta = postx;
+                            map.down.dist = -deltaY;
+                            map.down.delta = absDeltaX;
                             map.down.index = j;
                         }
                     }
