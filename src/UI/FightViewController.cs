@@ -83,10 +83,10 @@ namespace BeastBreaker.UI
 
 			// World width covered by the whole canvas. Example: arena width 10, canvas 1920,
 			// playfield 960 gives 20.
-			var cRatio = VoSingleton<FightManager>.I.arena.width * (canvasTransform.rect.width / view.playfield.rect.width);
+			var canvasWorldWidth = VoSingleton<FightManager>.I.arena.width * (canvasTransform.rect.width / view.playfield.rect.width);
 			// Visible world height. Example: 20 / (16/9) = 11.25.
-			var fieldHeight = cRatio / worldCamera.camera.aspect;
-			var unitsPerPixel = cRatio / canvasTransform.rect.width;
+			var fieldHeight = canvasWorldWidth / worldCamera.camera.aspect;
+			var unitsPerPixel = canvasWorldWidth / canvasTransform.rect.width;
 
 			// Negates the arena's offset from the canvas centre, so the camera moves the arena
 			// under the playfield.
@@ -101,7 +101,7 @@ namespace BeastBreaker.UI
 
 		void OnAvatarDamaged(DamageRecord damageRecord)
 		{
-			if ((damageRecord.damageApplied > 0))
+			if (damageRecord.damageApplied > 0)
 			{
 				StartCoroutine(FlashDamageCo());
 			}
