@@ -40,8 +40,8 @@ namespace BeastBreaker.Rendering
         private void OnDamaged(DamageRecord damage)
         {
             // Core tiles flash full white; other tiles get half intensity.
-            Color c = entity.isBeastCore ? Color.white : Color.white * 0.5f;
-            tile.Flash(c, 0.2f, 1f);
+            Color flashColor = entity.isBeastCore ? Color.white : Color.white * 0.5f;
+            tile.Flash(flashColor, 0.2f, 1f);
         }
         private void OnDie(DeathRecord death)
         {
