@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 
-public static class VoMoreExtensions
+public static class VoExtensions
 {
 	public static void Shuffle<T>(this List<T> list)
 	{
