@@ -1,4 +1,4 @@
-// Stand-in written for this project: the maker's framework helpers (VoHelp), the members beyond VoHelp.cs.
+// Stand-in written for this project: the maker's framework helpers (VoHelp): random picks, wrapping, colours, easing and lerps, whitespace removal.
 using System;
 using System.Collections.Generic;
 using System.Linq;
