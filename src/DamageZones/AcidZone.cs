@@ -13,7 +13,7 @@ namespace BeastBreaker.DamageZones
         /// </summary>
         public override void OnEntityStopMove(Entity entity, BeastAttack attack, DamageZoneValue zoneValue)
         {
-            VoSingleton<FightManager>.I.AddReaction(new Func<IPromise>(() => entity.Damage((int)zoneValue.magnitude, (attack.attackingEntities.Count > 0) ? attack.attackingEntities[0] : null, null)), "Acid Zone: Deal Damage", null);
+            VoSingleton<FightManager>.I.AddReaction(() => entity.Damage((int)zoneValue.magnitude, (attack.attackingEntities.Count > 0) ? attack.attackingEntities[0] : null, null), "Acid Zone: Deal Damage", null);
         }
     }
 }

@@ -18,7 +18,7 @@ namespace BeastBreaker.DamageZones
             {
                 // Each overlapping entity gets its own reaction, dealing the magnitude as it
                 // stands when that reaction runs.
-                VoSingleton<FightManager>.I.AddReaction(new Func<IPromise>(() => entity.Damage((int)zoneValue.magnitude, (attack.attackingEntities.Count > 0) ? attack.attackingEntities[0] : null, null)), "BeastAttackZone: Dealing Damage", null);
+                VoSingleton<FightManager>.I.AddReaction(() => entity.Damage((int)zoneValue.magnitude, (attack.attackingEntities.Count > 0) ? attack.attackingEntities[0] : null, null), "BeastAttackZone: Dealing Damage", null);
             }
             if (attack.attackShake != null)
             {

@@ -17,12 +17,12 @@ namespace BeastBreaker.DamageZones
             statusValue.effectDef = poisonEffect;
             // The poison magnitude is fixed now, not when the reaction runs.
             statusValue.magnitude = (int)zoneValue.magnitude;
-            VoSingleton<FightManager>.I.AddReaction(new Func<IPromise>(() =>
+            VoSingleton<FightManager>.I.AddReaction(() =>
             {
                 entity.ApplyStatusEffect(statusValue);
                 attack.gameObject.SetActive(false);
                 return Promise.Resolved();
-            }), "PoisonZone: Apply Poison", null);
+            }, "PoisonZone: Apply Poison", null);
         }
 
         [Header("PoisonZone Definition")]

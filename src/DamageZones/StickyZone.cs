@@ -13,11 +13,11 @@ namespace BeastBreaker.DamageZones
         /// </summary>
         public override void OnEntityStopMove(Entity entity, BeastAttack attack, DamageZoneValue zoneValue)
         {
-            VoSingleton<FightManager>.I.AddReaction(new Func<IPromise>(() =>
+            VoSingleton<FightManager>.I.AddReaction(() =>
             {
                 entity.avatar.actions.Lose((int)zoneValue.magnitude);
                 return Promise.Resolved();
-            }), "StickyZone: Remove Action", null);
+            }, "StickyZone: Remove Action", null);
         }
     }
 }
